@@ -126,7 +126,7 @@ namespace DalleRex.PrimeLogControl
 								endtime = (uint)(start+iDestIntervalSeconds-(start%iDestIntervalSeconds));
 							for ( ; i < a_objAverage.Readings; )
 							{
-								double maxValue = Logger.FLT_MIN;
+								double maxValue = -Logger.FLT_MAX;
 								while ((start <= endtime) && (i < a_objAverage.Readings))
 								{
 									double flDatum = a_objAverage.Data[i];

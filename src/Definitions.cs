@@ -1,6 +1,5 @@
 using System;
 using System.Resources;
-using DalleRex.PrimeLogControl.Analogue;
 
 namespace DalleRex.PrimeLogControl
 {
@@ -103,7 +102,8 @@ namespace DalleRex.PrimeLogControl
 		FUNC_TOTAL,
 		FUNC_CURRENT,
 		FUNC_STATE,
-		FUNC_NOTSET
+		FUNC_NOTSET,
+		FUNC_TEMP
 	};
 	
 	/// <summary>
@@ -114,7 +114,11 @@ namespace DalleRex.PrimeLogControl
 		LOG_NOTHING=0,
 		LOG_STARTSTOP,
 		LOG_STOPWHENFULL,
-		LOG_CYCLIC
+		LOG_CYCLIC,
+		LOG_MODE_DAYLIGHT_SAVE = 4,
+		LOG_MODE_MASK = 7,
+		LOG_MODE_QUICK_START = 0x08,
+		LOG_MODE_DATA_SIZE_MASK = 0xE0
 	};
 
 	/// <summary>
@@ -198,7 +202,9 @@ namespace DalleRex.PrimeLogControl
 	{
 		SENS_TRANSDUCER=1,
 		SENS_VOLTAGE,
-		SENS_CURRENT
+		SENS_CURRENT,
+		SENS_PRESSURE,
+		SENS_PRESSURE_LINE
 	};
 
 	/// <summary>
@@ -228,6 +234,14 @@ namespace DalleRex.PrimeLogControl
 		APP_DISSOLVED_OXYGEN,
 		APP_CONDUCTIVITY,
 		APP_NOTSET
+	}
+
+	/// <summary>
+	/// Flow meter type, the meter configuration byte shifted right by 3.
+	/// </summary>
+	public enum enMeterType
+	{
+		FLOW = 1
 	}
 
 	public enum enSync

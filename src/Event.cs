@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using DalleRex.UTF;
-using DalleRex.Comms;
 using DalleRex.CommonData;
 using DalleRex.PrimeLogComms;
 

@@ -119,7 +119,7 @@ namespace DalleRex.PrimeLogControl
 					}
 
 					objLoggerChan = a_objLogger.LoggChannel[strctLogEntry.m_intChannel];
-					strctLogEntry.m_dblValue = (double)objLoggerChan.CalValue(a_chrpData[7] << 8 | a_chrpData[6], true, true, (DalleRex.CommonData.eCVRNumber)strctLogEntry.m_bytCVR);					
+					strctLogEntry.m_dblValue = (double)objLoggerChan.CalValue(a_chrpData[7] << 8 | a_chrpData[6], true, true, (eCVRNumber)strctLogEntry.m_bytCVR);					
 					break;
 
 				case DalleRex.CommonData.EventType.Event_System:

@@ -327,7 +327,7 @@ namespace DalleRex.PrimeLogControl {
                         {
                             if (chan.Derived((enLogFuncType)i))
                             {
-                                chan.DeriveValues(this.EventLog, chan.m_objLoggerData[i], chan.m_objLoggerData[i]);
+                                chan.DeriveValues(this.EventLog, chan.m_objLoggerData[(int)enLogFuncType.FUNC_AVERAGE], chan.m_objLoggerData[i]);
                             }
                             else
                             {
@@ -554,7 +554,7 @@ namespace DalleRex.PrimeLogControl {
 				enComms eCommErr = enComms.COMMS_NO_ERR;
 
 				// These models read the ANALOGUE_1 block. Other models keep the default index.
-				if ((LoggerType == enLoggerType.PrimeLog_PM) || (LoggerType == enLoggerType.PrimeLog_1PM) ||
+				if ((LoggerType == enLoggerType.PrimeLog_1P) || (LoggerType == enLoggerType.PrimeLog_1PM) ||
 					(LoggerType == enLoggerType.PrimeLog_1A)) 
 				{
 					cmdAnalogueInfo.Index = CmdHostInfo.enHostBlock.ANALOGUE_1;
@@ -881,9 +881,7 @@ namespace DalleRex.PrimeLogControl {
 					{
 						if (cmdEventTrigger.EventTrigger != 0)
 						{
-							// The slave offset here is 2 per slave, while the output triggers
-							// below use 3.
-							int chanIndex = (PLUtility.Instance.CVRToChannel(cmdEventTrigger.CVR) + (intSlave * 2));
+							int chanIndex = (PLUtility.Instance.CVRToChannel(cmdEventTrigger.CVR) + (intSlave * 3));
 							Channel chan = LoggChannel[chanIndex];
 
 							int typeIndex = PLUtility.Instance.CVRToFuncType(cmdEventTrigger.CVR);

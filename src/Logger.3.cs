@@ -32,7 +32,7 @@ namespace DalleRex.PrimeLogControl
                 byte[] CVRList = new byte[1];
 
                 //Get the channel number
-                enChanNum ChanNum = enChanNum.CHAN_1a;
+                enChanNum ChanNum = enChanNum.CHANNEL_DIG1A;
                 // Channel numbers above 2 are folded down by 3, so the second slave's channels
                 // reuse the first slave's CVR numbering. For example, channel 4 maps to 1.
                 if (a_objChannel.ChannelNum > 2)
@@ -342,7 +342,7 @@ namespace DalleRex.PrimeLogControl
         {
             // Only channel 5 and 2 need to be checked to see if they are PL2 channels
             // and have a transducer connected
-            if ((a_objChannel.ChannelNum == (int)enChanNum.CHAN_2a) || (a_objChannel.ChannelNum == (int)enChanNum.CHAN_3a))
+            if ((a_objChannel.ChannelNum == (int)enChanNum.CHANNEL_ANA1) || (a_objChannel.ChannelNum == (int)enChanNum.CHANNEL_ANA2))
             {
                 // Only pressure channels have transducers connected
                 if ((a_objChannel.AnaSensor.Sensor.enType == enAnaSensType.SENSTYPE_TRANSDUCER) && (a_objChannel.MeasType == LoggingFunctionEnum.PressureType))
@@ -352,7 +352,7 @@ namespace DalleRex.PrimeLogControl
                     Result.SiteName = this.SiteName;
 
                     Result.DataInterval = TimeSpan.FromSeconds(PLUtility.Instance.IndexToMeasInt(a_objChannel.m_objLoggerData[FuncType].MeasurementInterval));
-                    if (PLUtility.Instance.SensorIndexToAppGroup(a_objChannel.AnaSensor.SensorIndex) == enAppGroup.APP_GROUP_FLOW)
+                    if (PLUtility.Instance.SensorIndexToAppGroup(a_objChannel.AnaSensor.SensorIndex) == sAppGroup.enAppGroup.APP_GROUP_FLOW)
                     {
                         Result.Type = (LoggingFunctionType)LoggingFunctionEnum.FlowRateType;
                         Result.DataUnits = new DataUnitsType(DataUnitsEnum.UnitsLitersPerSec);
@@ -365,7 +365,7 @@ namespace DalleRex.PrimeLogControl
 
                     Result.ReadingsType = (ReadingsType)(ReadingsTypeEnum)FuncType;
                     // The name ends in 2 for CHAN_3a and in 1 for CHAN_2a.
-                    Result.Name = String.Format("{0} {1}", Result.Type.ToString(), a_objChannel.ChannelNum == (int)enChanNum.CHAN_3a ? 2 : 1);
+                    Result.Name = String.Format("{0} {1}", Result.Type.ToString(), a_objChannel.ChannelNum == (int)enChanNum.CHANNEL_ANA2 ? 2 : 1);
 
                     ArrayList values = new ArrayList();
 
@@ -441,7 +441,7 @@ namespace DalleRex.PrimeLogControl
             short[] shtTimeTo = new short[2];
             // A size of 1 means the value always goes through 16-bit sign extension. Index 1
             // writes into the two-element scratch array, which is then discarded.
-            return CalibrateValue(false, 1, a_objChannel, 1, a_intCVR, a_intFrom, (int)enLogFuncType.FUNC_A, ref shtTimeTo);
+            return CalibrateValue(false, 1, a_objChannel, 1, a_intCVR, a_intFrom, (int)enLogFuncType.FUNC_AVERAGE, ref shtTimeTo);
         }
 
         /// <summary>
@@ -535,7 +535,7 @@ namespace DalleRex.PrimeLogControl
 
             uint ulStopWhenFull = 0;
             uint EventMemSize = 0;
-            int intSlave = a_intChannel > (int)enChanNum.CHAN_2a ? 1 : 0;
+            int intSlave = a_intChannel > (int)enChanNum.CHANNEL_ANA1 ? 1 : 0;
             DataLogging[] a_lstLoggingFuncParams = new DataLogging[6];
             for (int i = 0; i < a_lstLoggingFuncParams.Length; ++i)
                 a_lstLoggingFuncParams[i] = new DataLogging();
@@ -597,7 +597,7 @@ namespace DalleRex.PrimeLogControl
             int[] DataTypeSize = { 1, 2, 4 };
             // Only cyclic functions get a stop-when-full size unless a_bForceCyclicTime forces it.
             // Any other mode returns 0.
-            if ((a_objLoggingFuncParams.LogParam & 3) == (int)enLogFuncMode.LOG_MODE_CYCLIC || a_bForceCyclicTime)
+            if ((a_objLoggingFuncParams.LogParam & 3) == (int)enLogFuncMode.LOG_CYCLIC || a_bForceCyclicTime)
             {
                 // Work out the number of samples per 24 hours
                 int intLoggingParams = PLUtility.Instance.CVRToDataSize(a_objLoggingFuncParams.CVR);
@@ -651,7 +651,7 @@ namespace DalleRex.PrimeLogControl
             if (ret == enComms.COMMS_NO_ERR)
             {
                 // CHAN_2a uses the first analogue host block. Every other channel uses the second.
-                CmdHostInfo.enHostBlock block = (a_intChannel == (int)enChanNum.CHAN_2a) ? CmdHostInfo.enHostBlock.AIP_TOE_1 : CmdHostInfo.enHostBlock.AIP_TOE_2;
+                CmdHostInfo.enHostBlock block = (a_intChannel == (int)enChanNum.CHANNEL_ANA1) ? CmdHostInfo.enHostBlock.AIP_TOE_1 : CmdHostInfo.enHostBlock.AIP_TOE_2;
                 ret = SetAnalogueHostInfo(block);
             }
             // The port is closed whatever the result, including after a failed auto zero.
@@ -684,7 +684,7 @@ namespace DalleRex.PrimeLogControl
                     );
 
                 String objMsg;
-                if (a_intChannel == (int)enChanNum.CHAN_2a)
+                if (a_intChannel == (int)enChanNum.CHANNEL_ANA1)
                     objMsg = resourceManager.GetString("srAnalogue1");
                 else
                     objMsg = resourceManager.GetString("srAnalogue2");
@@ -928,7 +928,7 @@ namespace DalleRex.PrimeLogControl
 
                 }
                 //Read the CVRs for the channels
-                if (LoggerType != enLoggerType.PrimeLog_1 && LoggerType != enLoggerType.PrimeLog_1PM && LoggerType != enLoggerType.PrimeLog_1A) // Cant read CVRs for any of these loggers.
+                if (LoggerType != enLoggerType.PrimeLog_1P && LoggerType != enLoggerType.PrimeLog_1PM && LoggerType != enLoggerType.PrimeLog_1A) // Cant read CVRs for any of these loggers.
                 {
                     // Each CVR in this list returns 4 bytes, in list order. For example, entry 3
                     // sits at Data[12..15].
@@ -978,7 +978,7 @@ namespace DalleRex.PrimeLogControl
                         else if (LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.DIG_APP_RAIN_GAUGE && LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.DIG_APP_TIP_COUNT)
                         {
                             ret = (uint)(commandCVR.Data[20] + (commandCVR.Data[21] << 8) + (commandCVR.Data[22] << 16) + (commandCVR.Data[23] << 24));
-                            LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[4]);
+                            LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[5]);
                         }
                         else
                             LoggChannel[channel].CurrentValue = System.BitConverter.ToUInt32(commandCVR.Data, 28);

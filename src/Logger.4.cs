@@ -279,7 +279,7 @@ namespace DalleRex.PrimeLogControl
                 }
             }
             if (CanLog(LoggChannel[intChannel + 1]) && LoggingSet(LoggChannel[intChannel + 1]) &&
-                    (LoggChannel[intChannel + 1].ChannelType == Channel.enChannelType.DIGITAL))
+                    (LoggChannel[intChannel + 1].ChannelType == enChanType.CHANTYPE_DIGITAL))
             {
                 cmdSensor.DigB = LoggChannel[intChannel + 1].DigSensor.SensorConfig;
                 cmdSensor.M1b = Convert.ToInt16(LoggChannel[intChannel + 1].DigSensor.Application.m_usM1);
@@ -307,7 +307,7 @@ namespace DalleRex.PrimeLogControl
             bool bLogging = false;
             // A digital channel with a status, reading or debounce application counts as logging
             // whatever its function settings are.
-            if (a_objChannel.DigSensor != null && a_objChannel.ChannelType == Channel.enChannelType.DIGITAL)
+            if (a_objChannel.DigSensor != null && a_objChannel.ChannelType == enChanType.CHANTYPE_DIGITAL)
             {
                 if (a_objChannel.DigSensor.ApplicationInt == DalleRex.PrimeLogComms.CmdHostDigitalInfo.enDigApp.STATUS ||
                     a_objChannel.DigSensor.ApplicationInt == DalleRex.PrimeLogComms.CmdHostDigitalInfo.enDigApp.READING ||
@@ -322,8 +322,8 @@ namespace DalleRex.PrimeLogControl
                 {
                     if (a_objChannel.m_objLoggerData[FuncType].MeasurementInterval != 0 || a_objChannel.m_objLoggerData[FuncType].PhantomMeasurementInterval != 0)
                     {
-                        if (a_objChannel.m_objLoggerData[FuncType].LoggingMode != enLogFuncMode.LOG_NONE ||
-                           a_objChannel.m_objLoggerData[FuncType].PhantomLoggingMode != enLogFuncMode.LOG_NONE || a_objChannel.Derived((enLogFuncType)FuncType))
+                        if (a_objChannel.m_objLoggerData[FuncType].LoggingMode != enLogFuncMode.LOG_NOTHING ||
+                           a_objChannel.m_objLoggerData[FuncType].PhantomLoggingMode != enLogFuncMode.LOG_NOTHING || a_objChannel.Derived((enLogFuncType)FuncType))
                             bLogging = true;
                     }
                 }
@@ -341,7 +341,7 @@ namespace DalleRex.PrimeLogControl
 
             int flowMeterNo2 = -1;
 
-            if (LoggChannel[a_intChannel + 1].ChannelType == Channel.enChannelType.DIGITAL &&
+            if (LoggChannel[a_intChannel + 1].ChannelType == enChanType.CHANTYPE_DIGITAL &&
                     LoggChannel[a_intChannel + 1].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.PULSE) //2nd pulse channel for MVx meter
                 flowMeterNo2 = ((FlowMeter)LoggChannel[a_intChannel + 1].DigSensor.Application).SensorNumber;
 
@@ -476,11 +476,10 @@ namespace DalleRex.PrimeLogControl
             CheckPhantomFuncs();
 
             // Only the first three channels of the slave are set up, up to CHANNEL_ANA1. Index
-            // intSlave * 3 + intChannel picks the slave's block, but CanLog tests
-            // LoggChannel[intChannel] without that offset.
+            // intSlave * 3 + intChannel picks the slave's block.
             for (int intChannel = 0; intChannel <= (int)enChanNum.CHANNEL_ANA1; intChannel++)
             {
-                if (CanLog(LoggChannel[intChannel]))
+                if (CanLog(LoggChannel[(intSlave * 3) + intChannel]))
                 {
                     for (int FuncType = 0; FuncType <= (int)enLogFuncType.FUNC_TOTAL; FuncType++)
                     {
@@ -740,7 +739,7 @@ namespace DalleRex.PrimeLogControl
                 ((VoltageSensor)a_objChannel.AnaSensor.Sensor).Offset = (float)dblOffsetValue;
                 ((VoltageSensor)a_objChannel.AnaSensor.Sensor).FullScale = (float)dblSpanValue;
 
-                String str = a_objChannel.ChannelNum == 2 ? resourceManager.GetString("Analogue1") : resourceManager.GetString("Analogue2");
+                String str = a_objChannel.ChannelNum == 2 ? resourceManager.GetString("srAnalogue1") : resourceManager.GetString("srAnalogue2");
                 ModelessMessageBox.Show(String.Format("{0} {1} {2:F2} {3} {4:F2} {5} {6:F2}", str, resourceManager.GetString("srChlorineCalibrationSuccessful"), (float)nSetMinValue, resourceManager.GetString("srOffset"), (float)dblOffsetValue, resourceManager.GetString("srFullScale"), (float)dblSpanValue),
                                                 resourceManager.GetString("srChlorineCalibration"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.MessageBoxDefaultButton.Button1);
             }

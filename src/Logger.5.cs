@@ -36,6 +36,7 @@ public partial class Logger
 			ProgressBarUpdate(this, new ProgressBarUpdateEventArgs(enProgressType.PROGRESS_SETTEXT, resourceManager.GetString("srReading")));
 		}
 
+		communication.CommandAdd.Slave = a_intSlave;
 		for (int i = 0; i < intReadings; i++)
 		{
 			if (ProgressBarUpdate != null)
@@ -142,13 +143,13 @@ public partial class Logger
 				for (int k = 0; k < System.Convert.ToInt32(enEventNum.NUM_EVENTS); k++)
 				{
 					Event objEvent = objChannel.m_objLoggerData[j].mEvent[k];
-					if (System.Convert.ToInt32(objEvent.EventType) != System.Convert.ToInt32(enEventType.EVENT_NONE))
+					if (System.Convert.ToInt32(objEvent.EventType) != System.Convert.ToInt32(enEventType.EVENT_NOTSET))
 					{
 						if ((objEvent.Output != -1))
 						{
 							// Output Trigger.
 							int intDigOut = objEvent.Output - (a_intSlave * 2);
-							objEvent.PackOutputBlock(intDigOut, DigOutput[intDigOut], objCmdOutputTrigger, objChannel);
+							objEvent.PackOutputBlock(intDigOut, DigOutput[objEvent.Output], objCmdOutputTrigger, objChannel);
 							if (communication.Set(objCmdOutputTrigger) != RxTx.LoggerResponse.Good)
 							{
 								enCommsError = enComms.COMMS_SETEVENT_ERR;
@@ -336,7 +337,7 @@ public partial class Logger
 		// An available channel can always log. An unavailable analogue channel can still log if
 		// its extended number is below the analogue channel count.
 		if (ch.ChannelAvailable) return true;
-		if (ch.ChannelType == enLogSensorType.SENSTYPE_DIGITAL)
+		if (ch.ChannelType == enChanType.CHANTYPE_DIGITAL)
 			return ch.ChannelAvailable;
 		else
 			if (ch.ChanNumEx < NumberAnalogueChannels) return true;
@@ -468,7 +469,7 @@ public partial class Logger
 
 				if (objLoggerData.PhantomMeasurementInterval > 0)
 				{
-					if ((objLoggerData.PhantomLoggingMode != enLogFuncMode.LOG_NO_LOG) ||
+					if ((objLoggerData.PhantomLoggingMode != enLogFuncMode.LOG_NOTHING) ||
 					  (m_objChannel[intChannelIndex].Derived((enLogFuncType)j)))
 					{
 						intLogInterval = objLoggerData.PhantomMeasurementInterval;
@@ -479,7 +480,7 @@ public partial class Logger
 				// overrides the phantom interval.
 				if (objLoggerData.MeasurementInterval > 0)
 				{
-					if ((objLoggerData.LoggingMode != enLogFuncMode.LOG_NO_LOG) ||
+					if ((objLoggerData.LoggingMode != enLogFuncMode.LOG_NOTHING) ||
 					  (m_objChannel[intChannelIndex].Derived((enLogFuncType)j)))
 					{
 						intLogInterval = objLoggerData.MeasurementInterval;
@@ -616,7 +617,7 @@ public partial class Logger
 		objLoggerData = GetLoggerData(Channel, enLogFuncType.FUNC_AVERAGE);
 		// 0xff in the first function's interval byte means phantom cyclic logging. In that case
 		// the real interval is stored as 0.
-		objLoggerData.PhantomLoggingMode = (a_bytSource[m_intLoggingFunc1MI] == 0xff) ? enLogFuncMode.LOG_CYCLIC : enLogFuncMode.LOG_NO_LOG;
+		objLoggerData.PhantomLoggingMode = (a_bytSource[m_intLoggingFunc1MI] == 0xff) ? enLogFuncMode.LOG_CYCLIC : enLogFuncMode.LOG_NOTHING;
 		objLoggerData.MeasurementInterval = (objLoggerData.PhantomLoggingMode == enLogFuncMode.LOG_CYCLIC) ? 0 : System.Convert.ToInt32(a_bytSource[m_intLoggingFunc1MI]);
 		objLoggerData.MeasurementType = m_objChannel[Channel].MeasType;
 		objLoggerData.MeasurementUnits = DataUnitsType.FindPrimeLogDataUnit(objLoggerData.MeasurementType, (int)a_bytSource[m_intLoggingFunc1Unit]);
@@ -864,7 +865,7 @@ public partial class Logger
 
 		// Logging info.
 		LoggerData objLoggerData = GetLoggerData(channelIndex, enLogFuncType.FUNC_AVERAGE);
-		objLoggerData.PhantomLoggingMode = (a_bytSource[m_intLoggingFunc1MI2] == 0xff) ? enLogFuncMode.LOG_CYCLIC : enLogFuncMode.LOG_NO_LOG;
+		objLoggerData.PhantomLoggingMode = (a_bytSource[m_intLoggingFunc1MI2] == 0xff) ? enLogFuncMode.LOG_CYCLIC : enLogFuncMode.LOG_NOTHING;
 		objLoggerData.MeasurementInterval = (objLoggerData.PhantomLoggingMode == enLogFuncMode.LOG_CYCLIC) ? 0 : a_bytSource[m_intLoggingFunc1MI2];
 		objLoggerData.MeasurementType = ch.MeasType;
 		objLoggerData.MeasurementUnits = DataUnitsType.FindPrimeLogDataUnit(objLoggerData.MeasurementType,

@@ -5,10 +5,7 @@ using DalleRex.CommonData;
 using DalleRex.CommonLib;
 using DalleRex.PrimeLogComms;
 using DalleRex.PrimeLogControl.Sensors;
-using DalleRex.SerialComms;
-using DalleRex.ModemComms;
 
-using DalleRex.PrimeLogControl.Sensors.Conversions;
 
 namespace DalleRex.PrimeLogControl
 {
@@ -254,8 +251,8 @@ namespace DalleRex.PrimeLogControl
 
 
 
-				// The analogue blocks use the same minus-4 mapping, so their enum values must
-				// follow on from the digital ones.
+				// The analogue blocks use the same minus-4 mapping: analogue 1 and 2 are blocks 6
+				// and 9, channels 2 and 5, between the digital ones.
 				case CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1:
 				case CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2:
 					{

@@ -827,7 +827,7 @@ namespace DalleRex.PrimeLogControl
       m_strModemStrings[4] = "ATH";
 
       //Select default logger
-      SetLoggerType(DalleRex.PrimeLogComms.enLoggerType.PrimeLog_4);
+      SetLoggerType(enLoggerType.PrimeLog_4);
 
     }
     #endregion

@@ -857,12 +857,12 @@ namespace DalleRex.PrimeLogControl
 		/// </summary>
 		/// <param name="a_intMeasType">Logging function</param>
 		/// <returns>Number of logging functions</returns>
-		public int GetMaxLoggingFunction(LoggingFunctionEnum a_intMeasType)
+		public int GetMaxLoggingFunction(enLogFuncType a_intMeasType)
 		{
 			switch (a_intMeasType)
 			{
-				case LoggingFunctionEnum.FUNC_CURRENT    :
-				case LoggingFunctionEnum.FUNC_STATE      :
+				case enLogFuncType.FUNC_CURRENT    :
+				case enLogFuncType.FUNC_STATE      :
 					return m_strLoggFunctionName.Length;
 				default             :
 					// Total is the last entry of m_strLoggFunctionName. Subtracting one drops it

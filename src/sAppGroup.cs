@@ -13,6 +13,7 @@ namespace DalleRex.PrimeLogControl
 			AG_PRESTRANS,
 			AG_VOLTCURR,
 			AG_CHLORINE,
+			APP_GROUP_FLOW,
 			NUM_AGS
 		}
 
@@ -55,6 +56,9 @@ namespace DalleRex.PrimeLogControl
 
 			m_arlAppGroup[(int)enAppGroup.AG_CHLORINE] = new ArrayList();
 			m_arlAppGroup[(int)enAppGroup.AG_CHLORINE].Add(enAnaApp.APP_CHLORINE);
+
+			m_arlAppGroup[(int)enAppGroup.APP_GROUP_FLOW] = new ArrayList();
+			m_arlAppGroup[(int)enAppGroup.APP_GROUP_FLOW].Add(enAnaApp.APP_FLOW);
 		}
 		/// <summary>
 		/// Convert application index to application enumeration

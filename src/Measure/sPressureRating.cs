@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using DalleRex.PrimeLogControl.Analogue;
 
 namespace DalleRex.PrimeLogControl.Measure
 {

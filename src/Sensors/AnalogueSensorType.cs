@@ -128,8 +128,8 @@ namespace DalleRex.PrimeLogControl.Sensors
 			
         	int intIndex = 0;
 
-        	if (a_objLoggerData.LoggingMode != LoggerData.enLoggingMode.MODE_INACTIVE ||
-        		a_objLoggerData.PhantomLoggingMode != LoggerData.enLoggingMode.MODE_INACTIVE)
+        	if (a_objLoggerData.LoggingMode != enLogFuncMode.LOG_NOTHING ||
+        		a_objLoggerData.PhantomLoggingMode != enLogFuncMode.LOG_NOTHING)
         		{
         		if (a_objLoggerData.LoggingFunctionType == enLogFuncType.FUNC_CURRENT)
         			{
@@ -137,7 +137,7 @@ namespace DalleRex.PrimeLogControl.Sensors
 					if (a_objLoggerData.MeasurementInterval == 1)
 						{
 						// at level logging we also do a run logging function per minute
-						a_LoggingFuncParams[intIndex].CVR = Convert.ToByte(eCVRNumber.CVR11);
+						a_LoggingFuncParams[intIndex].CVR = Convert.ToByte(eCVRNumber.cvr11);
 						// With a one-unit interval, CVR11 records every interval and CVR12 samples
 						// at the index for a 60 period.
 						a_LoggingFuncParams[intIndex].MeasureInt = 1;
@@ -146,7 +146,7 @@ namespace DalleRex.PrimeLogControl.Sensors
 								PLUtility.Instance.MeasIntToSampPer(a_objLoggerData.MeasurementInterval));
             
 						// now setup the first level/run logging function
-						a_LoggingFuncParams[intIndex].CVR = Convert.ToByte(eCVRNumber.CVR12);
+						a_LoggingFuncParams[intIndex].CVR = Convert.ToByte(eCVRNumber.cvr12);
 						a_LoggingFuncParams[intIndex].MeasureInt = 0;
 						a_LoggingFuncParams[intIndex++].SamplePeriod =
 							Convert.ToByte(PLUtility.Instance.SampPerToIndex(60));
@@ -154,7 +154,7 @@ namespace DalleRex.PrimeLogControl.Sensors
 					else
 						{
 						// then setup the rolling average
-						a_LoggingFuncParams[intIndex].CVR = Convert.ToByte(eCVRNumber.CVR12);
+						a_LoggingFuncParams[intIndex].CVR = Convert.ToByte(eCVRNumber.cvr12);
 						// With longer intervals, CVR12 carries the rolling average over the
 						// interval and CVR11 takes an instantaneous sample.
 						a_LoggingFuncParams[intIndex].MeasureInt = Convert.ToByte(a_objLoggerData.MeasurementInterval);
@@ -165,7 +165,7 @@ namespace DalleRex.PrimeLogControl.Sensors
             
 						intIndex++;
 						// and the instantaneous
-						a_LoggingFuncParams[intIndex].CVR = Convert.ToByte(eCVRNumber.CVR11);
+						a_LoggingFuncParams[intIndex].CVR = Convert.ToByte(eCVRNumber.cvr11);
 						a_LoggingFuncParams[intIndex].MeasureInt = 0; 
 						a_LoggingFuncParams[intIndex++].SamplePeriod = 
 							Convert.ToByte(

@@ -143,9 +143,9 @@ namespace DalleRex.PrimeLogControl.Sensors
             { // value of 'undefined' Return Nullstr
                 return Logger.FLOAT_NO_VALUE;
             }
-            // 0x8101 (33153)
-            if (ui == 0x8101)
-                {	// value of 0x8101 is 'under range'
+            // 0x8181 (33153)
+            if (ui == 0x8181)
+                {	// value of 0x8181 is 'under range'
 				return Logger.FLOAT_UNDER_RANGE;
 				}
             // 0x7F7F (32639)

@@ -147,13 +147,13 @@ namespace DalleRex.PrimeLogControl.Sensors
             return false;
             }
 
-        public double CalDigitalValue(UInt32 a_intValue, DalleRex.PrimeLogComms.eCVRNumber a_eCVRNumber)
+        public double CalDigitalValue(UInt32 a_intValue, eCVRNumber a_eCVRNumber)
             {
             // Application must be set first, or this throws NullReferenceException.
             return m_objDigitalApplication.CalDigitalValue(a_intValue, a_eCVRNumber);
             }
 
-        public int UnCalDigitalValue(double a_dblValue, DalleRex.PrimeLogComms.eCVRNumber a_eCVRNumber)
+        public int UnCalDigitalValue(double a_dblValue, eCVRNumber a_eCVRNumber)
             {
             return m_objDigitalApplication.UnCalDigitalValue(a_dblValue, a_eCVRNumber);
             }
