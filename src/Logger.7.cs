@@ -176,21 +176,136 @@ namespace DalleRex.PrimeLogControl
 		/// <param name="a_enBlock">The analogue host block of the channel.</param>
 		private enComms SetAnalogueHostInfo(CmdHostInfo.enHostBlock a_enBlock)
 		{
-			CmdHostAnalogueInfo cmdAnalogueInfo = new CmdHostAnalogueInfo();
-			cmdAnalogueInfo.Index = a_enBlock;
+			return SetHostInfo(new CmdHostAnalogueInfo(), a_enBlock);
+		}
+
+		/// <summary>
+		/// Pack the settings of a channel into its analogue or digital host block and write it.
+		/// </summary>
+		private enComms SetHostInfo(CmdHostInfo a_objHostInfo, CmdHostInfo.enHostBlock a_enBlock)
+		{
+			a_objHostInfo.Index = a_enBlock;
 
 			// The block is read first so that the bytes PackData does not own are kept.
-			if (!ReadHostBlock(cmdAnalogueInfo))
+			if (!ReadHostBlock(a_objHostInfo))
 				return enComms.COMMS_RDHOST_ERR;
 
-			PackData(a_enBlock, cmdAnalogueInfo.Data);
-			if (communication.Set(cmdAnalogueInfo) != RxTx.LoggerResponse.RESPONSE_OK)
+			PackData(a_enBlock, a_objHostInfo.Data);
+			if (communication.Set(a_objHostInfo) != RxTx.LoggerResponse.RESPONSE_OK)
 				return enComms.COMMS_WRITEHOST_ERR;
 
 			if (!UpdateCommsProgress())
 				return enComms.COMMS_ABORTED;
 
 			return enComms.COMMS_NO_ERR;
+		}
+		#endregion
+
+		#region WriteConfig
+		/// <summary>
+		/// Program the logger with this configuration: site information, notes, survey details,
+		/// host blocks, phone numbers, and per slave the clock, sensors, memory, logging functions
+		/// and events. The log memory is cleared.
+		/// </summary>
+		/// <param name="a_blnDisconnect">Disconnect when done.</param>
+		/// <param name="a_blnAutoDialOrAlarmInProgress">Suppresses message boxes.</param>
+		/// <returns>Error code.</returns>
+		public enComms WriteConfig(bool a_blnDisconnect, bool a_blnAutoDialOrAlarmInProgress)
+		{
+			m_blnAutoDialOrAlarmInProgress = a_blnAutoDialOrAlarmInProgress;
+			enComms enReturn = enComms.COMMS_NO_ERR;
+
+			try
+			{
+				if (ProgressBarUpdate != null)
+				{
+					ProgressBarUpdate(this, new ProgressBarUpdateEventArgs(enProgressType.PROGRESS_SETTEXT, resourceManager.GetString(m_enCommsSetting == enCommsSettings.Modem ? "srConnect" : "srInitialisation")));
+					ProgressBarUpdate(this, new ProgressBarUpdateEventArgs(enProgressType.PROGRESS_SETVALUE, "1"));
+				}
+
+				if (!Connect())
+				{
+					enReturn = enComms.COMMS_CONNECT_ERR;
+					goto END;
+				}
+
+				if ((enReturn = ReadLogInfo(true)) != enComms.COMMS_NO_ERR)
+					goto END;
+
+				int intSlaves = Channels <= 3 ? 1 : 2;
+				if (ProgressBarUpdate != null)
+					ProgressBarUpdate(this, new ProgressBarUpdateEventArgs(enProgressType.PROGRESS_SETMAX, (40 * intSlaves).ToString()));
+
+				if ((enReturn = SetSiteInfo()) != enComms.COMMS_NO_ERR
+					|| (enReturn = SetHostNotes()) != enComms.COMMS_NO_ERR
+					|| (enReturn = SetHostSurveyTest()) != enComms.COMMS_NO_ERR
+					|| (enReturn = SetHostSurveyLocation()) != enComms.COMMS_NO_ERR)
+					goto END;
+
+				if (NewConfig)
+				{
+					// Auto zero sets the sensor offset that the analogue block carries.
+					if (m_bolAutoZero1 && (enReturn = AutoZero((int)enChanNum.CHANNEL_ANA1)) != enComms.COMMS_NO_ERR)
+						goto END;
+					if (m_bolAutoZero2 && m_intNumAnalogueChannels > 1 && (enReturn = AutoZero((int)enChanNum.CHANNEL_ANA2)) != enComms.COMMS_NO_ERR)
+						goto END;
+					communication.CommandAdd.Slave = 0;
+
+					// The blocks are written as ReadNewConfig reads them.
+					foreach (CmdHostInfo.enHostBlock index in CmdHostInfo.AnalogueChannelIndices)
+					{
+						if ((index != CmdHostInfo.enHostBlock.ANALOGUE_2 || m_intNumAnalogueChannels > 1)
+							&& (enReturn = SetAnalogueHostInfo(index)) != enComms.COMMS_NO_ERR)
+							goto END;
+					}
+					foreach (CmdHostInfo.enHostBlock index in CmdHostInfo.DigitalChannelIndices)
+					{
+						if ((m_intNumDigitalChannels > 1 || (index != CmdHostInfo.enHostBlock.DIGITAL_3 && index != CmdHostInfo.enHostBlock.DIGITAL_4))
+							&& (enReturn = SetHostInfo(new CmdHostDigitalInfo(), index)) != enComms.COMMS_NO_ERR)
+							goto END;
+					}
+				}
+
+				if ((enReturn = SetPhoneNumbers()) != enComms.COMMS_NO_ERR)
+					goto END;
+
+				for (int intSlave = 0; intSlave < intSlaves; intSlave++)
+				{
+					communication.CommandAdd.Slave = intSlave;
+					if ((enReturn = UpdateClock(m_enUpdateClock, m_intTimeBandSecs)) != enComms.COMMS_NO_ERR
+						|| (enReturn = ClearLogMem()) != enComms.COMMS_NO_ERR
+						|| (enReturn = SetSensorConfig(intSlave * 3, m_byteHWVersion)) != enComms.COMMS_NO_ERR
+						|| (enReturn = GetAvailableMemory(intSlave)) != enComms.COMMS_NO_ERR)
+						goto END;
+
+					// The memory left after the phantom and stored functions is shared between
+					// the event counts and the cyclic functions.
+					CheckPhantomFuncs();
+					m_ulMemAvailable = CalcNumCyclicBytesPerDay(intSlave, m_ulMemAvailable);
+					uint ulEventCount = m_ulMemAvailable / 160;
+					m_ulMemAvailable -= CalcEventMemory(ref ulEventCount);
+
+					if ((enReturn = ReserveEventMemory(intSlave, ulEventCount)) != enComms.COMMS_NO_ERR
+						|| (enReturn = SetLoggingFuncs(intSlave)) != enComms.COMMS_NO_ERR
+						|| (enReturn = SetEvents(intSlave, false)) != enComms.COMMS_NO_ERR)
+						goto END;
+				}
+
+				communication.CommandAdd.Slave = 0;
+			}
+			catch (SerialCommsException)
+			{
+				enReturn = enComms.COMMS_COMMS_ERR;
+			}
+
+			END:
+			if (a_blnDisconnect && enReturn != enComms.COMMS_CONNECT_ERR)
+				Disconnect(false);
+
+			if (enReturn != enComms.COMMS_NO_ERR && enReturn != enComms.COMMS_ABORTED)
+				ShowError(enReturn);
+
+			return enReturn;
 		}
 		#endregion
 	}
