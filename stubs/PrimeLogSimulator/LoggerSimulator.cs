@@ -54,7 +54,7 @@ namespace PrimeLogSimulator
 		private readonly TcpListener m_objListener;
 		private readonly Thread m_objThread;
 		private TcpClient m_objClient;
-		private volatile bool m_blnStop, m_blnSilent;
+		private volatile bool m_blnStop, m_blnSilent, m_blnReadOnly;
 		private int m_intClockOffset;
 		#endregion
 
@@ -78,6 +78,8 @@ namespace PrimeLogSimulator
 		public int Port { get { return ((IPEndPoint)m_objListener.LocalEndpoint).Port; } }
 		/// <summary>When true, requests are read but never answered (the PC times out).</summary>
 		public bool Silent { get { return m_blnSilent; } set { m_blnSilent = value; } }
+		/// <summary>When true, the logger is write protected: every write is refused.</summary>
+		public bool ReadOnly { get { return m_blnReadOnly; } set { m_blnReadOnly = value; } }
 		/// <summary>Seconds the logger clock runs ahead of the PC clock.</summary>
 		public int ClockOffset { get { lock (m_objLock) return m_intClockOffset; } set { lock (m_objLock) m_intClockOffset = value; } }
 		/// <summary>The logger clock now, in logger time.</summary>
@@ -224,7 +226,7 @@ namespace PrimeLogSimulator
 				lock (m_objLock)
 				{
 					int intSlave = (bytHead[0] == m_objIdentity.AddressZero) ? 0 : (bytHead[0] == m_objIdentity.AddressOne) ? 1 : -1;
-					if ((intSum & 0xFF) == 0 && intSlave >= 0)
+					if ((intSum & 0xFF) == 0 && intSlave >= 0 && !(blnWrite && m_blnReadOnly))
 						bytReply = Answer(m_objBoards[intSlave], (CmdCode)bytHead[1], blnWrite, bytKey, bytPayload, intLen, ref blnHangUp);
 				}
 				Send(a_objStream, bytReply);
