@@ -25,6 +25,7 @@ namespace PrimeLogExample
 				Logger objLogger = new Logger(objPort);
 				objLogger.SiteName = "Example reservoir";
 				objLogger.NewConfig = true;
+				objLogger.Version = 2;	// host information that carries the sensor numbers
 				Channel objChannel = objLogger.LoggChannel[(int)enChanNum.CHANNEL_ANA1];
 				objChannel.ChannelAvailable = true;
 				objChannel.AnaSensor.SetSensor(5);
@@ -45,7 +46,7 @@ namespace PrimeLogExample
 				objReader.DataRead += (sender, objFunction) => Console.WriteLine("Read {0}", objFunction.Name);
 				Report("ReadBack", objReader.ReadBack(true, true, false), objReader);
 
-				foreach (LoggingFunction objFunction in objReader.GetLogData(new ReadingsTypeEnum[] { ReadingsTypeEnum.Average }, ""))
+				foreach (LoggingFunction objFunction in objReader.GetLogData(new ReadingsTypeEnum[] { ReadingsTypeEnum.Average, ReadingsTypeEnum.Minimum, ReadingsTypeEnum.Maximum, ReadingsTypeEnum.Total }, ""))
 				{
 					Console.WriteLine("{0} ({1}):", objFunction.Name, objFunction.DataUnits.ShortDescription);
 					foreach (LoggedDataBlock objBlock in objFunction.Blocks)
