@@ -180,6 +180,21 @@ namespace PrimeLogControl.Tests
 		}
 
 		[Fact]
+		public void ReadBack_StopsOnALowLoggerBattery()
+		{
+			Assert.Equal(enComms.COMMS_NO_ERR, Configured(enAnaApp.APP_PRESSURE).WriteConfig(true, true));
+			Logger objReader = ReadBackLogger();
+			// Battery calibration: 3 V reads 1000, 3.6 V reads 1600 (stored times 16); the logger
+			// battery register reports under range.
+			m_objDevice.SetNvr(0, 412, 0xE8, 0x03);
+			m_objDevice.SetNvr(0, 420, 0x00, 0x64);
+			m_objDevice.SetRegister(0, 18, BatteryLevel.LOGGER_UNDER_RANGE);
+			Assert.Equal(enComms.COMMS_LOWBATTERY, objReader.ReadBack(true, true, false));
+			m_objDevice.SetRegister(0, 18, 1300);
+			Assert.Equal(enComms.COMMS_NO_ERR, objReader.ReadBack(true, true, false));
+		}
+
+		[Fact]
 		public void ReadCurrentValues_CalibratesTheAverageOfTenZeroReadings()
 		{
 			Assert.Equal(enComms.COMMS_NO_ERR, Configured(enAnaApp.APP_PRESSURE).WriteConfig(true, true));
