@@ -170,9 +170,18 @@ namespace PrimeLogControl.Tests
 			Assert.Equal(dtmFirst, objBlock.TimeOf(0));
 			Assert.Equal(dtmFirst.AddMinutes(7 * 15), objBlock.TimeOf(7));
 
-			// The hourly total is derived from the average, not read from the logger.
+			// The hourly total is derived from the average, not read from the logger: each hour
+			// after the first sums the quarter-hour flows that end within it.
+			LoggerData objFlow = objChannel.m_objLoggerData[(int)enLogFuncType.FUNC_AVERAGE];
 			LoggerData objTotalRead = objChannel.m_objLoggerData[(int)enLogFuncType.FUNC_TOTAL];
-			Assert.True(objTotalRead.Readings > 0);
+			Assert.True(objTotalRead.Readings >= 2);
+			for (int k = 1; k < objTotalRead.Readings; k++)
+			{
+				long lngEnd = objTotalRead.Start + 3600L * k;
+				double dblSum = Enumerable.Range(0, objFlow.Readings).Where(i => objFlow.Start + 900L * i <= lngEnd && objFlow.Start + 900L * i > lngEnd - 3600)
+					.Sum(i => objFlow.Data[i]);
+				Assert.Equal(dblSum, objTotalRead.Data[k], 6);
+			}
 			// Before deriving, the transducer's heads are handed on as they were logged.
 			LoggingFunction objHeads = (LoggingFunction)objRead[0];
 			Assert.Equal(DataUnitsEnum.UnitsMetres, (DataUnitsEnum)objHeads.DataUnits);
