@@ -1,9 +1,7 @@
 using System;
-using System.Windows.Forms;
 using Valmebex.SerialComms;
 using DalleRex.CommonLib;
 using DalleRex.PrimeLogComms;
-using DalleRex.PrimeLogControl.Sensors;
 
 namespace DalleRex.PrimeLogControl
 {
