@@ -33,9 +33,9 @@ namespace DalleRex.PrimeLogComms
 		public byte SettlingTime { get { return m_bytData[4]; } set { m_bytData[4] = value; } }
 		public uint CurDateTime { get { return U32(8); } set { Put(8, value); } }
 		/// <summary>Start time of a start/stop function.</summary>
-		public uint StartDateTime { get { return U32(12); } set { Put(12, value); } }
+		public uint StartDateTime { get { return U32(12); } }
 		/// <summary>Stop time of a start/stop function.</summary>
-		public uint StopDateTime { get { return U32(16); } set { Put(16, value); } }
+		public uint StopDateTime { get { return U32(16); } }
 		public uint ValueCount { get { return U32(20); } set { Put(20, value); } }
 		/// <summary>Position the next value is logged at.</summary>
 		public uint CurPos { get { return U32(24); } internal set { Put(24, value); } }
