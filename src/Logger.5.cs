@@ -54,6 +54,7 @@ public partial class Logger
 			{
 				// One failed read ends the whole sequence, and the caller's zero value keeps what
 				// it had before.
+				communication.CommandAdd.Slave = 0;
 				return enComms.COMMS_AUTOZERO_ERR;
 			}
 		}
@@ -80,6 +81,7 @@ public partial class Logger
 			enCommsError = enComms.COMMS_ABORTED;
 		}
 
+		communication.CommandAdd.Slave = 0;
 		return (enCommsError);
 	}
 
@@ -107,6 +109,8 @@ public partial class Logger
 			}
 		}
 
+		// The slave's triggers are sent to it, and slave 0 is selected again on every return.
+		communication.CommandAdd.Slave = a_intSlave;
 		// Stop existing event triggers.
 		for (i = 1; i < 18; i++)
 		{
@@ -119,6 +123,7 @@ public partial class Logger
 				enCommsError = StopEvent(i, objCmdEventTrigger);
 				if (System.Convert.ToInt32(enCommsError) != System.Convert.ToInt32(enComms.COMMS_NO_ERR))
 				{
+					communication.CommandAdd.Slave = 0;
 					return (enCommsError);
 				}
 			}
@@ -129,6 +134,7 @@ public partial class Logger
 			enCommsError = StopOutput(i, objCmdOutputTrigger);
 			if (System.Convert.ToInt32(enCommsError) != System.Convert.ToInt32(enComms.COMMS_NO_ERR))
 			{
+				communication.CommandAdd.Slave = 0;
 				return (enCommsError);
 			}
 		}
@@ -187,6 +193,7 @@ public partial class Logger
 			communication.Serial.Disconnect();
 		}
 
+		communication.CommandAdd.Slave = 0;
 		return (enCommsError);
 	}
 

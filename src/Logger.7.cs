@@ -247,7 +247,6 @@ namespace DalleRex.PrimeLogControl
 						goto END;
 					if (m_bolAutoZero2 && m_intNumAnalogueChannels > 1 && (enReturn = AutoZero((int)enChanNum.CHANNEL_ANA2)) != enComms.COMMS_NO_ERR)
 						goto END;
-					communication.CommandAdd.Slave = 0;
 
 					// The blocks are written as ReadNewConfig reads them.
 					foreach (CmdHostInfo.enHostBlock index in CmdHostInfo.AnalogueChannelIndices)

@@ -139,7 +139,8 @@ namespace PrimeLogControl.Tests
 			objTotal.LoggingMode = enLogFuncMode.LOG_CYCLIC;
 			uint uiProgrammed = m_objDevice.LoggerTime;
 			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.WriteConfig(true, true));
-			m_objDevice.AddLoggedValues(0, 12, 1, 2, 3, 4, 5, 6, 7, 8);
+			// Twelve quarter hours hold two whole hours whatever the minute of programming.
+			m_objDevice.AddLoggedValues(0, 12, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12);
 			// A high threshold event (code 3, state 1) on the analogue average register.
 			m_objDevice.AddEvent(0, uiProgrammed + 60, 3 | (1 << 3), 12, 2);
 
@@ -161,7 +162,7 @@ namespace PrimeLogControl.Tests
 			ArrayList objData = objReader.GetLogData(new[] { ReadingsTypeEnum.Average, ReadingsTypeEnum.Minimum, ReadingsTypeEnum.Maximum, ReadingsTypeEnum.Total }, "");
 			LoggingFunction objAverage = objData.Cast<LoggingFunction>().Single(f => f.Blocks[0].Interval == TimeSpan.FromMinutes(15));
 			LoggedDataBlock objBlock = objAverage.Blocks[0];
-			Assert.Equal(8, objBlock.Values.Length);
+			Assert.Equal(12, objBlock.Values.Length);
 			// The weir's flow from the head: raw 1 is 1 / 100 * 15.30 = 0.153 m of head.
 			Assert.Equal(objChannel.AnaSensor.Application.CalAppValue(0.153), objBlock.Values[0], 3);
 			Assert.True(objBlock.Values[7] > objBlock.Values[0]);

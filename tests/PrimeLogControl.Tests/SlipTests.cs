@@ -45,6 +45,16 @@ namespace PrimeLogControl.Tests
 			return objReader;
 		}
 
+		/// <summary>Analogue 2, the analogue channel of slave 1, with a 1.5 bar transducer.</summary>
+		private static Channel Analogue2(Logger a_objLogger)
+		{
+			Channel objChannel = a_objLogger.LoggChannel[(int)enChanNum.CHANNEL_ANA2];
+			objChannel.ChannelAvailable = true;
+			objChannel.AnaSensor.SetSensor(5);
+			objChannel.SetMeasType(LoggingFunctionEnum.PressureType);
+			return objChannel;
+		}
+
 		private static LoggerData Function(Logger a_objLogger, int a_intChannel, enLogFuncType a_enType)
 		{
 			return a_objLogger.LoggChannel[a_intChannel].m_objLoggerData[(int)a_enType];
@@ -93,6 +103,55 @@ namespace PrimeLogControl.Tests
 			int intZero = 0;
 			Assert.Equal(enComms.COMMS_NO_ERR, ReadBack().ReadAutoZero(1, ref intZero));
 			Assert.Equal(250, intZero);
+		}
+
+		// SetEvents addresses the slave it is given and selects slave 0 again.
+		[Fact]
+		public void SetEvents_SendsEachSlavesTriggersToItsOwnBoard()
+		{
+			const int ANA2 = (int)enChanNum.CHANNEL_ANA2;
+			Logger objLogger = Start(0x003, 2, 2);
+			Analogue2(objLogger);
+			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.WriteConfig(true, true));
+			Event objDigital = Function(objLogger, 0, enLogFuncType.FUNC_AVERAGE).mEvent[(int)enEventNum.EVENT_INTERNAL];
+			objDigital.EventType = enEventType.EVENT_GTTHRES;
+			objDigital.cvr = (byte)PLUtility.Instance.ChannelToCVR(enChanNum.CHANNEL_DIG1A, enLogFuncType.FUNC_AVERAGE);
+			objDigital.HighThreshold = 50;
+			LoggerData objAverage = Function(objLogger, ANA2, enLogFuncType.FUNC_AVERAGE);
+			Event objEvent = objAverage.mEvent[(int)enEventNum.EVENT_INTERNAL];
+			objEvent.EventType = enEventType.EVENT_GTTHRES;
+			objEvent.cvr = (byte)PLUtility.Instance.ChannelToCVR(enChanNum.CHANNEL_ANA1, enLogFuncType.FUNC_AVERAGE);
+			objEvent.HighThreshold = 9.18f;
+			objEvent.DeadBand = 0.5f;
+			Event objOutput = objAverage.mEvent[(int)enEventNum.EVENT_OUTPUT2];
+			objOutput.EventType = enEventType.EVENT_LTTHRES;
+			objOutput.cvr = objEvent.cvr;
+			objOutput.LowThreshold = 3.06f;
+			objOutput.Output = 3;                       // the second output of slave 1
+			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.SetEvents(0, false));
+			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.SetEvents(1, true));
+
+			Logger objReader = ReadBack();
+			Assert.Equal(enEventType.EVENT_GTTHRES, Function(objReader, 0, enLogFuncType.FUNC_AVERAGE).mEvent[(int)enEventNum.EVENT_INTERNAL].EventType);
+			Event[] objRead = Function(objReader, ANA2, enLogFuncType.FUNC_AVERAGE).mEvent;
+			Assert.Equal(enEventType.EVENT_GTTHRES, objRead[(int)enEventNum.EVENT_INTERNAL].EventType);
+			Assert.Equal(9.18, objRead[(int)enEventNum.EVENT_INTERNAL].HighThreshold, 1);
+			Assert.Equal(0.5, objRead[(int)enEventNum.EVENT_INTERNAL].DeadBand, 1);
+			Assert.Equal(3, objRead[(int)enEventNum.EVENT_OUTPUT2].Output);
+			Assert.Equal(3.06, objRead[(int)enEventNum.EVENT_OUTPUT2].LowThreshold, 1);
+		}
+
+		// ReadAutoZero selects slave 0 again, where the host blocks are.
+		[Fact]
+		public void AutoCalOfAnalogue2_WritesTheOffsetToTheHostBlockThatReadConfigReads()
+		{
+			Logger objLogger = Start(0x003, 2, 2);
+			Analogue2(objLogger);
+			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.WriteConfig(true, true));
+			m_objDevice.SetZeroReading(1, 52);
+			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.AutoCal((int)enChanNum.CHANNEL_ANA2, objLogger, true));
+			JobTests.CloseMessageBox();
+			Assert.Equal(52f, ReadBack().LoggChannel[(int)enChanNum.CHANNEL_ANA2].AnaSensor.Sensor.Offset);
 		}
 	}
 }
