@@ -60,6 +60,15 @@ namespace PrimeLogControl.Tests
 			return a_objLogger.LoggChannel[a_intChannel].m_objLoggerData[(int)a_enType];
 		}
 
+		/// <summary>A trigger in a slot of a channel's average, on the register of the slave's own channel.</summary>
+		private static Event Trigger(Logger a_objLogger, int a_intChannel, enEventNum a_enSlot, enEventType a_enType, enChanNum a_enLocal)
+		{
+			Event objEvent = Function(a_objLogger, a_intChannel, enLogFuncType.FUNC_AVERAGE).mEvent[(int)a_enSlot];
+			objEvent.EventType = a_enType;
+			objEvent.cvr = (byte)PLUtility.Instance.ChannelToCVR(a_enLocal, enLogFuncType.FUNC_AVERAGE);
+			return objEvent;
+		}
+
 		// (b) Logger.2.cs:886, (d) Logger.5.cs:151
 		[Fact]
 		public void TriggersOfTheSecondSlave_ComeBackOnItsChannelAndOutput()
@@ -69,13 +78,8 @@ namespace PrimeLogControl.Tests
 			LoggerData objAverage = Function(objLogger, DIG, enLogFuncType.FUNC_AVERAGE);
 			objAverage.MeasurementInterval = PLUtility.Instance.MeasIntToIndex(900);
 			objAverage.LoggingMode = enLogFuncMode.LOG_CYCLIC;
-			Event objEvent = objAverage.mEvent[(int)enEventNum.EVENT_INTERNAL];
-			objEvent.EventType = enEventType.EVENT_GTTHRES;
-			objEvent.cvr = (byte)PLUtility.Instance.ChannelToCVR(enChanNum.CHANNEL_DIG1A, enLogFuncType.FUNC_AVERAGE);
-			objEvent.HighThreshold = 50;
-			Event objOutput = objAverage.mEvent[(int)enEventNum.EVENT_OUTPUT1];
-			objOutput.EventType = enEventType.EVENT_LTTHRES;
-			objOutput.cvr = objEvent.cvr;
+			Trigger(objLogger, DIG, enEventNum.EVENT_INTERNAL, enEventType.EVENT_GTTHRES, enChanNum.CHANNEL_DIG1A).HighThreshold = 50;
+			Event objOutput = Trigger(objLogger, DIG, enEventNum.EVENT_OUTPUT1, enEventType.EVENT_LTTHRES, enChanNum.CHANNEL_DIG1A);
 			objOutput.LowThreshold = 20;
 			objOutput.Output = 2;                       // the first output of slave 1
 			objLogger.DigOutput[0].ActiveHigh = false;
@@ -113,19 +117,11 @@ namespace PrimeLogControl.Tests
 			Logger objLogger = Start(0x003, 2, 2);
 			Analogue2(objLogger);
 			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.WriteConfig(true, true));
-			Event objDigital = Function(objLogger, 0, enLogFuncType.FUNC_AVERAGE).mEvent[(int)enEventNum.EVENT_INTERNAL];
-			objDigital.EventType = enEventType.EVENT_GTTHRES;
-			objDigital.cvr = (byte)PLUtility.Instance.ChannelToCVR(enChanNum.CHANNEL_DIG1A, enLogFuncType.FUNC_AVERAGE);
-			objDigital.HighThreshold = 50;
-			LoggerData objAverage = Function(objLogger, ANA2, enLogFuncType.FUNC_AVERAGE);
-			Event objEvent = objAverage.mEvent[(int)enEventNum.EVENT_INTERNAL];
-			objEvent.EventType = enEventType.EVENT_GTTHRES;
-			objEvent.cvr = (byte)PLUtility.Instance.ChannelToCVR(enChanNum.CHANNEL_ANA1, enLogFuncType.FUNC_AVERAGE);
+			Trigger(objLogger, 0, enEventNum.EVENT_INTERNAL, enEventType.EVENT_GTTHRES, enChanNum.CHANNEL_DIG1A).HighThreshold = 50;
+			Event objEvent = Trigger(objLogger, ANA2, enEventNum.EVENT_INTERNAL, enEventType.EVENT_GTTHRES, enChanNum.CHANNEL_ANA1);
 			objEvent.HighThreshold = 9.18f;
 			objEvent.DeadBand = 0.5f;
-			Event objOutput = objAverage.mEvent[(int)enEventNum.EVENT_OUTPUT2];
-			objOutput.EventType = enEventType.EVENT_LTTHRES;
-			objOutput.cvr = objEvent.cvr;
+			Event objOutput = Trigger(objLogger, ANA2, enEventNum.EVENT_OUTPUT2, enEventType.EVENT_LTTHRES, enChanNum.CHANNEL_ANA1);
 			objOutput.LowThreshold = 3.06f;
 			objOutput.Output = 3;                       // the second output of slave 1
 			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.SetEvents(0, false));
