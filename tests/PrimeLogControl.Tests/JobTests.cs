@@ -137,8 +137,8 @@ namespace PrimeLogControl.Tests
 			LoggerData objTotal = objLogger.LoggChannel[ANA].m_objLoggerData[(int)enLogFuncType.FUNC_TOTAL];
 			objTotal.MeasurementInterval = PLUtility.Instance.MeasIntToIndex(3600);
 			objTotal.LoggingMode = enLogFuncMode.LOG_CYCLIC;
-			uint uiProgrammed = m_objDevice.LoggerTime;
 			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.WriteConfig(true, true));
+			uint uiProgrammed = m_objDevice.LoggerTime;
 			// Twelve quarter hours hold two whole hours whatever the minute of programming.
 			m_objDevice.AddLoggedValues(0, 12, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12);
 			// A high threshold event (code 3, state 1) on the analogue average register.
