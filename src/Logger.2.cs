@@ -156,6 +156,9 @@ namespace DalleRex.PrimeLogControl {
                                     bitt[i] = cmdRam.Data[i];
                                 }
 
+                                // Each channel's chain starts afresh from its own first block.
+                                bFirst = false;
+
                                 // Bits 0 to 3 are skipped because those records serve as block
                                 // points, so the first data block is bit 4. Each set bit marks a
                                 // block owned by the current channel.
@@ -234,8 +237,9 @@ namespace DalleRex.PrimeLogControl {
                     {
                         ulong u;
                         // The loop reads 15 events per request, and the position wraps modulo
-                        // EventCount. It ends when the position lands exactly on CurrentEvent.
-                        for (u = cmdEventStatus.OldestEvent; u != cmdEventStatus.CurrentEvent; u %= cmdEventStatus.EventCount)
+                        // EventCount. It ends when the position lands exactly on CurrentEvent,
+                        // or on an abort.
+                        for (u = cmdEventStatus.OldestEvent; u != cmdEventStatus.CurrentEvent && eCommErr != enComms.COMMS_ABORTED; u %= cmdEventStatus.EventCount)
                         {
                             cmdEventData.EventPosition = u;
                             cmdEventData.NumEvents = 0x0F;
@@ -805,11 +809,11 @@ namespace DalleRex.PrimeLogControl {
 
                         if ((eErr = communication.Read(cmdLogging, cmdLogging.ReadNext(communication.CommandAdd))) == RxTx.LoggerResponse.RESPONSE_OKAY) // May be an event only channel
                         {
-                            // A channel with a zero interval ends the scan early and returns
-                            // success.
+                            // A channel with a zero interval ends the scan early with
+                            // success, keeping the earliest read time found so far.
                             if (cmdLogging.MeasureInt == 0)
                             {
-                                return eCommErr;
+                                break;
                             }
 
                             // LastRead ends up as the earliest next-value time across all

@@ -85,15 +85,16 @@ namespace DalleRex.PrimeLogControl
 
             bool bCalcValsToRead = false;
 
-            // With no dates the whole file is read, and with only a start date the read begins at
+            // With no dates the whole file is read, and with only a stop date the read begins at
             // the next position. Otherwise quick start mode reads from the oldest values, and the
-            // remaining case works out the start position from the dates.
+            // remaining case works out the start position from the dates, up to now when only a
+            // start date is given.
             if ((a_untStart == 0) && (a_untStop == 0))
             {
                 //Read the whole file from start to finish
                 a_objReadData.StartPos = a_objCmdLogReadFunc.OldestPos;
             }
-            else if ((a_untStart != 0) && (a_untStop == 0))
+            else if ((a_untStart == 0) && (a_untStop != 0))
             {
                 //Read from the start and stop at the current position
                 a_objReadData.StartPos = a_objCmdLogReadFunc.NextPos;
@@ -423,7 +424,7 @@ namespace DalleRex.PrimeLogControl
             {
                 // One entry of a_bytFrom is taken per value, whatever a_intSize is.
                 uint val = Convert.ToUInt32(a_bytFrom[j++]);
-                Val = CalibrateValue(blnTimeData, a_intSize, a_objChannel, h, CVR, val, a_intFuncType, ref a_shtTimeTo);
+                Val = CalibrateValue(ref blnTimeData, a_intSize, a_objChannel, h, CVR, val, a_intFuncType, ref a_shtTimeTo);
 
                 // No-value, over-range and under-range results are all stored as NO_VALUE, so
                 // range information is not passed on.
@@ -439,16 +440,17 @@ namespace DalleRex.PrimeLogControl
         public double CalibrateValue(Channel a_objChannel, int a_intCVR, uint a_intFrom)
         {
             short[] shtTimeTo = new short[2];
+            bool blnTimeData = false;
             // A size of 1 means the value always goes through 16-bit sign extension. Index 1
             // writes into the two-element scratch array, which is then discarded.
-            return CalibrateValue(false, 1, a_objChannel, 1, a_intCVR, a_intFrom, (int)enLogFuncType.FUNC_AVERAGE, ref shtTimeTo);
+            return CalibrateValue(ref blnTimeData, 1, a_objChannel, 1, a_intCVR, a_intFrom, (int)enLogFuncType.FUNC_AVERAGE, ref shtTimeTo);
         }
 
         /// <summary>
         /// Calibrate a value from a_dwFrom
         /// </summary>
         public double CalibrateValue(
-                    bool a_blnTimeData,// I - set if time
+                    ref bool a_blnTimeData,// O - set if time
                     int a_intSize,						// I - data size
                     Channel a_objChannel,				// I - containing signs for the channel we are calibrating for
                     int a_intIndex,						// I - index for containing the result
@@ -658,8 +660,9 @@ namespace DalleRex.PrimeLogControl
             communication.Serial.Disconnect();
 
             // Must display a message after Disconnecting from the logger since the user could
-            // remove the logger connection while the messagebox is showing!
-            if (!blnAutoZero)
+            // remove the logger connection while the messagebox is showing! It is shown only once
+            // the offset is written.
+            if (!blnAutoZero && ret == enComms.COMMS_NO_ERR)
             {
                 LoggingFunctionEnum objMeasurement = LoggingFunctionEnum.None;
                 DataUnitsType objUnits = new DataUnitsType();
@@ -803,20 +806,20 @@ namespace DalleRex.PrimeLogControl
                     if (!SerialConnect())
                         return enComms.COMMS_CONNECT_ERR;
                 }
+            }
 
-                //Read in the log info to confirm logger connection
-                if (communication.Read(commandLogInfo) != RxTx.LoggerResponse.LOGGER_NO_ERR)
-                {
-                    Ret = enComms.COMMS_CONNECT_ERR;
-                    communication.Serial.Disconnect();
-                }
-                else
-                {
-                    //Write the request to factory reset the logger
-                    communication.Read(commandReset);
-                }
+            //Read in the log info to confirm logger connection
+            if (communication.Read(commandLogInfo) != RxTx.LoggerResponse.LOGGER_NO_ERR)
+            {
+                Ret = enComms.COMMS_CONNECT_ERR;
                 communication.Serial.Disconnect();
             }
+            else
+            {
+                //Write the request to factory reset the logger
+                communication.Read(commandReset);
+            }
+            communication.Serial.Disconnect();
             return Ret;
         }
 
@@ -900,11 +903,15 @@ namespace DalleRex.PrimeLogControl
                         }
                         else
                         {
+                            communication.CommandAdd.Slave = 0;
                             return enComms.COMMS_AUTOZERO_ERR;
                         }
 
                         if (!UpdateCommsProgress())
+                        {
+                            communication.CommandAdd.Slave = 0;
                             return enComms.COMMS_ABORTED;
+                        }
 
                     }
 
@@ -915,12 +922,8 @@ namespace DalleRex.PrimeLogControl
                         int channel = j * 3 + 2;
 
 
-                        // Only a positive sum is averaged. A zero or negative sum is stored
-                        // unchanged, not divided by 10.
-                        if (ad_running > 0)
-                            ad_average = ad_running / 10;
-                        else
-                            ad_average = ad_running;
+                        // The sum of the ten readings is averaged, whatever its sign.
+                        ad_average = ad_running / 10;
 
                         LoggChannel[channel].CurrentValue = LoggChannel[channel].CalPressureValue(ad_average, true, true);
                         m_intAtoDCount = ad_average;
@@ -937,7 +940,10 @@ namespace DalleRex.PrimeLogControl
                     commandCVR.Init(CVRlist);
                     // Read the command
                     if (communication.Read(commandCVR) != RxTx.LoggerResponse.LOGGER_NO_ERR)
+                    {
+                        communication.CommandAdd.Slave = 0;
                         return enComms.COMMS_RDCVR_ERR;
+                    }
 
                     // Convert the value and store it
                     uint ret = (uint)(commandCVR.Data[0] + (commandCVR.Data[1] << 8) + (commandCVR.Data[2] << 16) + (commandCVR.Data[3] << 24));
@@ -986,8 +992,8 @@ namespace DalleRex.PrimeLogControl
                 }
             }
 
-            // The slave address is put back to 0 so later commands reach the first slave. This
-            // happens on the success path only.
+            // The slave address is put back to 0 so later commands reach the first slave, as on
+            // every early return.
             communication.CommandAdd.Slave = 0;
 
             return enComms.COMMS_NO_ERR;

@@ -123,6 +123,8 @@ public partial class Logger
 				enCommsError = StopEvent(i, objCmdEventTrigger);
 				if (System.Convert.ToInt32(enCommsError) != System.Convert.ToInt32(enComms.COMMS_NO_ERR))
 				{
+					if ((a_blnDisconnect) || (a_intSlave == 1))
+						communication.Serial.Disconnect();
 					communication.CommandAdd.Slave = 0;
 					return (enCommsError);
 				}
@@ -134,6 +136,8 @@ public partial class Logger
 			enCommsError = StopOutput(i, objCmdOutputTrigger);
 			if (System.Convert.ToInt32(enCommsError) != System.Convert.ToInt32(enComms.COMMS_NO_ERR))
 			{
+				if ((a_blnDisconnect) || (a_intSlave == 1))
+					communication.Serial.Disconnect();
 				communication.CommandAdd.Slave = 0;
 				return (enCommsError);
 			}
@@ -981,6 +985,7 @@ public partial class Logger
 			AnalogueSensorsFrm frm = new AnalogueSensorsFrm(channel);
 			frm.ShowDialog();
 			sAnalogueSensor sensor = frm.Sensor;
+			frm.Dispose();
 			if (sensor != null)
 				return PLUtility.Instance.SensorNumberToIndex(sensor.SensorNumber, true);
 		}

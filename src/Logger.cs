@@ -874,11 +874,8 @@ namespace DalleRex.PrimeLogControl
         // from a serial number mismatch.
         if(Connect()) 
         {
-            //Read in serial number
-            ReadLogInfo(true);
-
-            //Check id numbers from log and from the Hardware
-            if(originalSerial == SerialNumber)
+            //Read in serial number, then check id numbers from log and from the Hardware
+            if(ReadLogInfo(true) == enComms.COMMS_NO_ERR && originalSerial == SerialNumber)
                 blnReturn = true;
         }
 
@@ -908,8 +905,9 @@ namespace DalleRex.PrimeLogControl
 
         if(!Connect())
         {
-          if(enReturn == enComms.COMMS_ABORTED) //Aborting
+          if(m_blnAbortClicked) //Aborting
           {
+            enReturn = enComms.COMMS_ABORTED;
             blnAbort = true;
           }
           else //Error
@@ -997,9 +995,10 @@ namespace DalleRex.PrimeLogControl
 
         // One slave is read when Channels is three or fewer, otherwise two. Each slave is selected
         // through CommandAdd.Slave before its commands are sent, so the event log, the memory
-        // allocation and the new data all belong to the slave selected at that point.
+        // allocation and the new data all belong to the slave selected at that point. A slave
+        // whose data read fails or is aborted ends the loop with its error.
         int max = Channels <= 3 ? 1 : 2 ;
-        for(int loop = 0 ; loop < max ; loop ++)
+        for(int loop = 0 ; loop < max && enReturn == enComms.COMMS_NO_ERR ; loop ++)
         {
           communication.CommandAdd.Slave = loop ;
           //This clears all the data from the event log

@@ -143,6 +143,13 @@ namespace PrimeLogControl.Tests
 
 			Assert.Equal(enComms.COMMS_NO_ERR, new Logger(Port()).FactoryReset());
 			Assert.Equal(Tuple.Create("", false, RxTx.LoggerResponse.REFUSED), objProbe());
+
+			// A logger still connected from an earlier job is reset too.
+			Program();
+			Logger objConnected = new Logger(Port());
+			Assert.Equal(enComms.COMMS_NO_ERR, objConnected.ReadConfig(false, true));
+			Assert.Equal(enComms.COMMS_NO_ERR, objConnected.FactoryReset());
+			Assert.Equal(Tuple.Create("", false, RxTx.LoggerResponse.REFUSED), objProbe());
 			Assert.Equal(enComms.COMMS_CONNECT_ERR, new Logger(new SerialPortSettings { PortName = DeadPort() }).FactoryReset());
 		}
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using DalleRex.CommonData;
+using DalleRex.PrimeLogComms;
 using DalleRex.PrimeLogControl;
 using PrimeLogSimulator;
 using Valmebex.SerialComms;
@@ -128,6 +129,10 @@ namespace PrimeLogControl.Tests
 			Assert.Equal(enComms.COMMS_SITEINFO_ERR, objLogger.WriteConfig(true, true));
 			Assert.Equal(enComms.COMMS_WRITEHOST_ERR, objLogger.AutoCal(ANA, objLogger, true));
 			CloseMessageBox();
+			// An offset that was not written is not confirmed.
+			Assert.Equal(enComms.COMMS_WRITEHOST_ERR, objLogger.AutoCal(ANA, objLogger, false));
+			Thread.Sleep(1000);
+			Assert.Empty(Application.OpenForms);
 		}
 
 		[Fact]
@@ -190,6 +195,74 @@ namespace PrimeLogControl.Tests
 		}
 
 		[Fact]
+		public void ReadBack_FromAStartDate_ReadsTheValuesLoggedSinceIt()
+		{
+			Assert.Equal(enComms.COMMS_NO_ERR, Configured(enAnaApp.APP_PRESSURE).WriteConfig(true, true));
+			m_objDevice.AddLoggedValues(0, 12, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12);
+			Logger objReader = ReadBackLogger();
+			Assert.Equal(enComms.COMMS_NO_ERR, objReader.ReadBack(true, true, false));
+			LoggerData objAverage = objReader.LoggChannel[ANA].m_objLoggerData[(int)enLogFuncType.FUNC_AVERAGE];
+			uint uiNinth = objAverage.Start + 8 * 900;
+
+			objReader.Start = uiNinth;
+			Assert.Equal(enComms.COMMS_NO_ERR, objReader.ReadBack(true, true, false));
+			Assert.Equal(uiNinth, objAverage.Start);
+			Assert.Equal(new double[] { 9, 10, 11, 12 }.Select(d => objReader.LoggChannel[ANA].CalValue((long)d, true, true, eCVRNumber.cvr12)), objAverage.Data.Cast<double>());
+		}
+
+		[Fact]
+		public void ReadConfig_GivesTheEarliestUnreadTime_PastAFunctionWithNoInterval()
+		{
+			Assert.Equal(enComms.COMMS_NO_ERR, Configured(enAnaApp.APP_PRESSURE).WriteConfig(true, true));
+			uint uiStart = m_objDevice.LoggerTime - 3600;
+			m_objDevice.SetLoggingFunction(0, 12, (byte)PLUtility.Instance.MeasIntToIndex(900), 0x23, uiStart, 0);
+			m_objDevice.SetLoggingFunction(0, 13, 0, 0x23, uiStart, 0);
+			Assert.Equal((uint)new JulianConversion().LoggerTimeToJulian(uiStart), ReadBackLogger().LastRead);
+		}
+
+		[Fact]
+		public void ReadBack_OfACyclicLoggerBefore2_4_LinksEachFunctionsBlocksIntoARingOfItsOwn()
+		{
+			using (LoggerSimulator objOld = new LoggerSimulator(4712, 0x002, 0x23, 0x01, 1, 1))
+			{
+				SerialPortSettings objPort = new SerialPortSettings { PortName = "127.0.0.1:" + objOld.Port };
+				Logger objReader = new Logger(objPort);
+				objReader.NewConfig = true;
+				objReader.Version = 2;
+				Assert.Equal(enComms.COMMS_NO_ERR, objReader.WriteConfig(true, true));
+				foreach (byte bytCvr in new byte[] { 12, 13 })
+					objOld.SetLoggingFunction(0, bytCvr, (byte)PLUtility.Instance.MeasIntToIndex(900), 0x23, objOld.LoggerTime, 100);
+				// Block bitmaps: CVR 12 owns blocks 8 and 16, CVR 13 blocks 24 and 32 (bit 0 of bytes 1 to 4).
+				RxTx objLink = new RxTx();
+				objLink.SetUpConnection(objPort);
+				Assert.True(objLink.Serial.Connect());
+				foreach (int intByte in new[] { 11 * 240 + 1, 11 * 240 + 2, 12 * 240 + 3, 12 * 240 + 4 })
+				{
+					CmdRam objBit = new CmdRam();
+					objBit.Update(65578 + intByte);
+					Assert.Equal(RxTx.LoggerResponse.RSP_SUCCESS, objLink.Set(objBit));
+				}
+				objLink.Serial.Disconnect();
+
+				Assert.Equal(enComms.COMMS_NO_ERR, objReader.ReadConfig(false, true));
+				Assert.Equal(enComms.COMMS_NO_ERR, objReader.ReadBack(true, true, false));
+
+				// Each record's link sits after its 2044 data bytes, from 0x20000 in records of 2046.
+				Assert.True(objLink.Serial.Connect());
+				Func<int, short> objLinkOf = intBlock =>
+				{
+					CmdRam objRam = new CmdRam();
+					objRam.Address = (uint)(0x20000 + intBlock * 2046 + 2044);
+					objRam.Length = 2;
+					Assert.Equal(RxTx.LoggerResponse.RSP_SUCCESS, objLink.Read(objRam));
+					return BitConverter.ToInt16(objRam.Data, 0);
+				};
+				Assert.Equal(new short[] { 16, 8, 32, 24 }, new[] { 8, 16, 24, 32 }.Select(objLinkOf));
+				objLink.Serial.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void ReadBack_StopsOnALowLoggerBattery()
 		{
 			Assert.Equal(enComms.COMMS_NO_ERR, Configured(enAnaApp.APP_PRESSURE).WriteConfig(true, true));
@@ -212,6 +285,11 @@ namespace PrimeLogControl.Tests
 			Logger objReader = ReadBackLogger();
 			Assert.Equal(enComms.COMMS_NO_ERR, objReader.ReadCurrentValues());
 			Assert.Equal(7.65, objReader.LoggChannel[ANA].CurrentValue, 2);
+			// Readings below zero are averaged too.
+			m_objDevice.SetZeroReading(0, -50);
+			Assert.Equal(enComms.COMMS_NO_ERR, objReader.ReadCurrentValues());
+			Assert.Equal(-50, objReader.AtoDCount);
+			Assert.Equal(-7.65, objReader.LoggChannel[ANA].CurrentValue, 2);
 		}
 
 		[Fact]

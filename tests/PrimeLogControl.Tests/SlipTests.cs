@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DalleRex.CommonData;
 using DalleRex.PrimeLogControl;
 using PrimeLogSimulator;
@@ -135,6 +136,59 @@ namespace PrimeLogControl.Tests
 			Assert.Equal(0.5, objRead[(int)enEventNum.EVENT_INTERNAL].DeadBand, 1);
 			Assert.Equal(3, objRead[(int)enEventNum.EVENT_OUTPUT2].Output);
 			Assert.Equal(3.06, objRead[(int)enEventNum.EVENT_OUTPUT2].LowThreshold, 1);
+		}
+
+		// ReadCurrentValues selects slave 0 again when it stops on the second slave.
+		[Fact]
+		public void ReadCurrentValues_AbortedOnTheSecondSlave_LeavesTheFirstSelected()
+		{
+			Assert.Equal(enComms.COMMS_NO_ERR, Start(0x003, 2, 2).WriteConfig(true, true));
+			Logger objReader = ReadBack();
+			int intSteps = 0;
+			// Ten zero readings a slave, one step each: step 11 is the second slave's first.
+			objReader.ProgressBarUpdate += (sender, e) =>
+			{
+				if (e.ProgressType == enProgressType.PROGRESS_PERFORMSTEP && ++intSteps == 11)
+					objReader.AbortClicked = true;
+			};
+			Assert.Equal(enComms.COMMS_ABORTED, objReader.ReadCurrentValues());
+			objReader.AbortClicked = false;
+			objReader.SiteName = "Moved";
+			Assert.Equal(enComms.COMMS_NO_ERR, objReader.WriteConfig(true, true));
+			Assert.Equal("Moved", ReadBack().SiteName);
+		}
+
+		// An abort while events are read ends both the event log read and the slave loop.
+		[Fact]
+		public void ReadBack_AbortedOnTheFirstEvent_ReadsNoFurtherEventsOfEitherSlave()
+		{
+			const int ANA1 = (int)enChanNum.CHANNEL_ANA1;
+			Logger objLogger = Start(0x003, 2, 2);
+			Channel objChannel = objLogger.LoggChannel[ANA1];
+			objChannel.ChannelAvailable = true;
+			objChannel.AnaSensor.SetSensor(5);
+			objChannel.SetMeasType(LoggingFunctionEnum.PressureType);
+			LoggerData objAverage = Function(objLogger, ANA1, enLogFuncType.FUNC_AVERAGE);
+			objAverage.MeasurementInterval = PLUtility.Instance.MeasIntToIndex(900);
+			objAverage.LoggingMode = enLogFuncMode.LOG_CYCLIC;
+			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.WriteConfig(true, true));
+			uint uiTime = m_objDevice.LoggerTime;
+			// Forty events on the first board take three requests of fifteen; one on the second.
+			for (uint i = 0; i < 40; i++)
+				m_objDevice.AddEvent(0, uiTime + i, 3 | (1 << 3), 12, 2);
+			m_objDevice.AddEvent(1, uiTime + 100, 3 | (1 << 3), 12, 2);
+
+			Logger objReader = ReadBack();
+			int intSteps = 0;
+			// Connecting and reading the clock take a step each: step 3 is the first event's.
+			objReader.ProgressBarUpdate += (sender, e) =>
+			{
+				if (e.ProgressType == enProgressType.PROGRESS_PERFORMSTEP && ++intSteps == 3)
+					objReader.AbortClicked = true;
+			};
+			Assert.Equal(enComms.COMMS_ABORTED, objReader.ReadBack(true, true, false));
+			Assert.Equal(new[] { new JulianConversion().JulianToDateTime(uiTime) },
+				objReader.EventLog.EventLogEntries.Cast<EventLogEntry>().Where(e => e.EventType == EventType.Event_Threshold).Select(e => e.m_dtDateTime));
 		}
 
 		// ReadAutoZero selects slave 0 again, where the host blocks are.
