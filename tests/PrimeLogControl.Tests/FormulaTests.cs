@@ -97,9 +97,12 @@ namespace PrimeLogControl.Tests
 		/// <summary>
 		/// A number typed into the dialog (keys reach the text box as WM_CHAR, as Windows delivers
 		/// typing) is its Value once OK is clicked; the letter typed among the digits is dropped.
+		/// A lone minus sign, no number yet, gives 0 as an empty box does.
 		/// </summary>
-		[Fact]
-		public void DoubleValueDialogTakesTypedNumberAndDropsLetters()
+		[Theory]
+		[InlineData("1a2.5", "12.5", 12.5)]
+		[InlineData("-", "-", 0.0)]
+		public void DoubleValueDialogTakesTypedNumberAndDropsLetters(string a_strKeys, string a_strText, double a_dblValue)
 		{
 			CultureInfo objCulture = Thread.CurrentThread.CurrentCulture;
 			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
@@ -109,6 +112,7 @@ namespace PrimeLogControl.Tests
 				using (DoubleValue objDialog = new DoubleValue())
 				using (System.Windows.Forms.Timer objTimer = new System.Windows.Forms.Timer())
 				{
+					objDialog.Value = 7;
 					objTimer.Interval = 200;
 					objTimer.Tick += (s, e) =>
 					{
@@ -116,7 +120,7 @@ namespace PrimeLogControl.Tests
 						TextBox objText = (TextBox)objDialog.Controls["textDoubleValue"];
 						objText.Focus();
 						MethodInfo objWndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
-						foreach (char c in "1a2.5")
+						foreach (char c in a_strKeys)
 							objWndProc.Invoke(objText, new object[] { Message.Create(objText.Handle, 0x0102, (IntPtr)c, IntPtr.Zero) });
 						strTyped = objText.Text;
 						Button objOk = (Button)objDialog.Controls["buttonOk"];
@@ -126,8 +130,8 @@ namespace PrimeLogControl.Tests
 					objTimer.Start();
 					objDialog.ShowDialog();
 
-					Assert.Equal("12.5", strTyped);
-					Assert.Equal(12.5, objDialog.Value);
+					Assert.Equal(a_strText, strTyped);
+					Assert.Equal(a_dblValue, objDialog.Value);
 				}
 			}
 			finally

@@ -127,7 +127,7 @@ namespace DalleRex.CommonLib
 		private void textChlorineValue_TextChanged(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			if (this.textDoubleValue.Text != "")
-				m_dblValue = Convert.ToDouble(textDoubleValue.Text);
+				double.TryParse(textDoubleValue.Text, out m_dblValue);	// no number (a lone sign, pasted letters): 0
 			else
 				m_dblValue = 0;
 		}
