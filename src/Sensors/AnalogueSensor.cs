@@ -115,7 +115,7 @@ namespace DalleRex.PrimeLogControl.Sensors
             }
         }
         // Application
-        private AnalogueApplication m_objApplication;
+        private AnalogueApplication m_objApplication = new FlowApplication();
         /// <summary>
         /// the anlogue application object
         /// </summary>
@@ -392,11 +392,9 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// </returns>
         public int UnCalAnalogueValue(double a_dblValue, bool a_bolUseOffset, bool a_bolGrndLevel)
         {
-            // Unused as we do not return back to electrical value
+            // The application reversal gives the electrical value, which the sensor reverses.
             double dblTemp = m_objApplication.UnCalAppValue(a_dblValue); 
-            // The result of the application-level reversal is discarded. Only the sensor-level
-            // reversal of the value passed in is returned.
-            return m_objSensorType.UnCalPressureValue(a_dblValue, a_bolUseOffset, a_bolGrndLevel);
+            return m_objSensorType.UnCalPressureValue(dblTemp, a_bolUseOffset, a_bolGrndLevel);
         }
     }
 }

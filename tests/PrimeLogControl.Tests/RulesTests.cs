@@ -439,6 +439,29 @@ namespace PrimeLogControl.Tests
 		}
 
 		/// <summary>
+		/// A new sensor's readings go through its application, the flow application, which passes
+		/// them on. A program's own application that doubles readings halves values on the way back.
+		/// </summary>
+		[Fact]
+		public void AnalogueSensorTakesReadingsThroughItsApplicationBothWays()
+		{
+			AnalogueSensor objSensor = new AnalogueSensor();
+			objSensor.Sensor = new TransducerSensor(10000f, 1.5f, 100f, 2f, 10f);
+			objSensor.SetApplication(enAnaApp.APP_FLOW);
+			Assert.Equal(10001.5, objSensor.CalAnalogueValue(2100, true, true));
+
+			objSensor.Application = new DoublingApplication();
+			Assert.Equal(20003.0, objSensor.CalAnalogueValue(2100, true, true));
+			Assert.Equal(2100, objSensor.UnCalAnalogueValue(20003.0, true, true));
+		}
+
+		class DoublingApplication : AnalogueApplication
+		{
+			public override double CalAppValue(double a_dblValue) { return a_dblValue * 2; }
+			public override double UnCalAppValue(double a_dblValue) { return a_dblValue / 2; }
+		}
+
+		/// <summary>
 		/// Gain 320/16 = 20 and internal offset 32/16 = 2 counts: raw 14 is (14 - 2) / 20 * 20 =
 		/// 12 mA; offset 400 makes 4-20 mA span MinScale 2 to FullScale 10: (12 - 4) * 8 / 16 + 2.
 		/// UnCal is the reverse.
