@@ -214,7 +214,7 @@ namespace DalleRex.PrimeLogControl
 
 			m_fltDeadband = (float)((float)a_objEventTrigger.HighThreshold - (float)a_objEventTrigger.HighReturn) / 2.0F;
 			m_fltHiThreshold = (float)a_objChannel.CalValue(a_objEventTrigger.HighThreshold - (short)m_fltDeadband, true, false, (eCVRNumber)cvr);
-			m_fltLoThreshold = (float)a_objChannel.CalValue(a_objEventTrigger.LowThreshold + (short)m_fltDeadband, true, false, (eCVRNumber)cvr);
+			m_fltLoThreshold = (float)a_objChannel.CalValue(a_objEventTrigger.LowThreshold + (a_objEventTrigger.LowReturn - a_objEventTrigger.LowThreshold) / 2, true, false, (eCVRNumber)cvr);
 
 			if(m_intEventType == enEventType.EVENT_GTTHRES)
 			{
@@ -244,24 +244,24 @@ namespace DalleRex.PrimeLogControl
 
 			switch(m_intEventType)
 			{
-				case enEventType.EVENT_GTTHRES:		a_objOutputTrigger.HighThreshold = (short)a_objChannel.UnCalValue(m_fltHiThreshold+m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
-					a_objOutputTrigger.HighReturn = (short)a_objChannel.UnCalValue(m_fltHiThreshold-m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
+				case enEventType.EVENT_GTTHRES:		a_objOutputTrigger.HighThreshold = (short)a_objChannel.UnCalValue(m_fltHiThreshold+m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
+					a_objOutputTrigger.HighReturn = (short)a_objChannel.UnCalValue(m_fltHiThreshold-m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
 					a_objOutputTrigger.EventTrigger |= 0x01;
 					break;
-				case enEventType.EVENT_LTTHRES:		a_objOutputTrigger.LowThreshold = (short)a_objChannel.UnCalValue(m_fltLoThreshold-m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
-					a_objOutputTrigger.LowReturn = (short)a_objChannel.UnCalValue(m_fltLoThreshold+m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
+				case enEventType.EVENT_LTTHRES:		a_objOutputTrigger.LowThreshold = (short)a_objChannel.UnCalValue(m_fltLoThreshold-m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
+					a_objOutputTrigger.LowReturn = (short)a_objChannel.UnCalValue(m_fltLoThreshold+m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
 					a_objOutputTrigger.EventTrigger |= 0x02;
 					break;
-				case enEventType.EVENT_OUTTHRES:		a_objOutputTrigger.HighThreshold = (short)a_objChannel.UnCalValue(m_fltHiThreshold+m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
-					a_objOutputTrigger.LowThreshold = (short)a_objChannel.UnCalValue(m_fltLoThreshold-m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
-					a_objOutputTrigger.HighReturn = (short)a_objChannel.UnCalValue(m_fltHiThreshold-m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
-					a_objOutputTrigger.LowReturn = (short)a_objChannel.UnCalValue(m_fltLoThreshold+m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
+				case enEventType.EVENT_OUTTHRES:		a_objOutputTrigger.HighThreshold = (short)a_objChannel.UnCalValue(m_fltHiThreshold+m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
+					a_objOutputTrigger.LowThreshold = (short)a_objChannel.UnCalValue(m_fltLoThreshold-m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
+					a_objOutputTrigger.HighReturn = (short)a_objChannel.UnCalValue(m_fltHiThreshold-m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
+					a_objOutputTrigger.LowReturn = (short)a_objChannel.UnCalValue(m_fltLoThreshold+m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
 					a_objOutputTrigger.EventTrigger |= 0x03;
 					break;
-				case enEventType.EVENT_INTHRES: 		a_objOutputTrigger.HighThreshold = (short)a_objChannel.UnCalValue(m_fltHiThreshold+m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
-					a_objOutputTrigger.LowThreshold = (short)a_objChannel.UnCalValue(m_fltLoThreshold-m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
-					a_objOutputTrigger.HighReturn = (short)a_objChannel.UnCalValue(m_fltHiThreshold-m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
-					a_objOutputTrigger.LowReturn = (short)a_objChannel.UnCalValue(m_fltLoThreshold+m_fltDeadband, false, false, (eCVRNumber)m_ucCVR);
+				case enEventType.EVENT_INTHRES: 		a_objOutputTrigger.HighThreshold = (short)a_objChannel.UnCalValue(m_fltHiThreshold+m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
+					a_objOutputTrigger.LowThreshold = (short)a_objChannel.UnCalValue(m_fltLoThreshold-m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
+					a_objOutputTrigger.HighReturn = (short)a_objChannel.UnCalValue(m_fltHiThreshold-m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
+					a_objOutputTrigger.LowReturn = (short)a_objChannel.UnCalValue(m_fltLoThreshold+m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
 					a_objOutputTrigger.EventTrigger |= 0x04;
 					break;
 				case enEventType.EVENT_VOLACTIVE:	a_objOutputTrigger.EventTrigger |= 0x05;
@@ -314,7 +314,7 @@ namespace DalleRex.PrimeLogControl
 			{
 				m_fltDeadband = (float)((float)a_objOutputTrigger.HighThreshold - (float)a_objOutputTrigger.HighReturn) / 2.0F;
 				m_fltHiThreshold = (float)a_objChannel.CalValue(a_objOutputTrigger.HighThreshold - (short)m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
-				m_fltLoThreshold = (float)a_objChannel.CalValue(a_objOutputTrigger.LowThreshold + (short)m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
+				m_fltLoThreshold = (float)a_objChannel.CalValue(a_objOutputTrigger.LowThreshold + (a_objOutputTrigger.LowReturn - a_objOutputTrigger.LowThreshold) / 2, true, false, (eCVRNumber)m_ucCVR);
 
 				if(m_intEventType == enEventType.EVENT_GTTHRES)
 				{

@@ -243,6 +243,37 @@ namespace PrimeLogControl.Tests
 			Assert.Equal(enEventType.EVENT_DIGBOTH, objChannel.m_objLoggerData[0].mEvent[0].EventType);
 			Assert.Equal(17, objChannel.m_objLoggerData[0].mEvent[0].cvr);
 		}
+
+		/// <summary>
+		/// A below-threshold trigger at 300 with deadband 50 on analogue 1 (10 bar transducer,
+		/// offset 20 counts: (raw - 20) / 100 * 101.97) packs its trip and return points, and
+		/// both the event block and the output block unpack to 300 again.
+		/// </summary>
+		[Fact]
+		public void BelowThresholdTriggersComeBackAtTheirThreshold()
+		{
+			Channel objChannel = new Logger().LoggChannel[(int)enChanNum.CHANNEL_ANA1];
+			objChannel.AnaSensor.Sensor.Offset = 20f;
+			Event objEvent = new Event();
+			objEvent.EventType = enEventType.EVENT_LTTHRES;
+			objEvent.cvr = 12;
+			objEvent.LowThreshold = 300f;
+			objEvent.DeadBand = 50f;
+
+			CmdEventTrigger objTrigger = new CmdEventTrigger();
+			objEvent.PackEventBlock(objTrigger, objChannel);
+			Event objRead = new Event();
+			objRead.UnPackEventBlock(objTrigger, objChannel);
+			Assert.Equal(300.0, objRead.LowThreshold, 0);
+			Assert.Equal(50.0, objRead.DeadBand, 0);
+
+			CmdOutputTrigger objOutput = new CmdOutputTrigger();
+			objEvent.PackOutputBlock(0, new DigitalOutput(), objOutput, objChannel);
+			objRead = new Event();
+			objRead.UnPackOutputBlock(0, new DigitalOutput(), objOutput, objChannel);
+			Assert.Equal(enEventType.EVENT_LTTHRES, objRead.EventType);
+			Assert.Equal(300.0, objRead.LowThreshold, 0);
+		}
 		#endregion
 
 		#region Lookup tables
