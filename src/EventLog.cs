@@ -156,7 +156,7 @@ namespace DalleRex.PrimeLogControl
 			if(m_arEventData.Count > 0)
 			{
 				dtStart = ((EventLogEntry)m_arEventData[0]).m_dtDateTime;
-				dtEnd = ((EventLogEntry)m_arEventData[m_arEventData.Count-1]).m_dtDateTime;
+				dtEnd = DateTime.MaxValue;
 
 				if(a_ulStartTime != 0)
 					dtStart = m_objJC.JulianToDateTime((long)a_ulStartTime);
@@ -216,7 +216,7 @@ namespace DalleRex.PrimeLogControl
 			if(m_arEventData.Count > 0)
 			{
 				dtStart = ((EventLogEntry)m_arEventData[0]).m_dtDateTime;
-				dtEnd = ((EventLogEntry)m_arEventData[m_arEventData.Count-1]).m_dtDateTime;
+				dtEnd = DateTime.MaxValue;
 
 				if(a_ulStartTime != 0)
 					dtStart = m_objJC.JulianToDateTime((long)a_ulStartTime);

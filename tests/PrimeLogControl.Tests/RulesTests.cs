@@ -391,7 +391,8 @@ namespace PrimeLogControl.Tests
 		/// <summary>
 		/// Records as ReadEventLog passes them: a high threshold on analogue 1 of slave 0, a low one
 		/// on analogue 1 of slave 1 (channel 5), a change of state of digital 1a, a system event.
-		/// The default 10 bar transducer gives raw / 100 * 101.97.
+		/// The default 10 bar transducer gives raw / 100 * 101.97. An end time of 0 sets no upper
+		/// bound, so the newest entry, the system event, is found.
 		/// </summary>
 		[Fact]
 		public void EventLogQueriesFindEntriesByTypeCvrAndTime()
@@ -410,10 +411,12 @@ namespace PrimeLogControl.Tests
 			Assert.Equal(1, objLog.NumEntries((int)EventType.Event_System));
 			Assert.Equal(2, objLog.NumEntries(intThreshold, 0, 0, 0));
 			Assert.Equal(1, objLog.NumEntries(intThreshold, 0, 1500, 4000));
+			Assert.Equal(1, objLog.NumEntries((int)EventType.Event_System, 0, 0, 0));
 
 			EventLogEntry[] objFound = new EventLogEntry[4];
 			Assert.Equal(2, objLog.FindEntries(intThreshold, 12, 0, 0, ref objFound));
 			Assert.Equal(0, objLog.FindEntries(intThreshold, 13, 0, 0, ref objFound));
+			Assert.Equal(1, objLog.FindEntries((int)EventType.Event_System, 0, 0, 0, ref objFound));
 			Assert.Equal(2, objLog.FindEntries(intThreshold, ref objFound));
 			EventLogEntry objHigh = objFound[0];
 			Assert.Equal(new DateTime(2000, 1, 1, 0, 16, 40), objHigh.m_dtDateTime);
