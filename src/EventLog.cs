@@ -164,6 +164,7 @@ namespace DalleRex.PrimeLogControl
 				if(a_ulEndTime != 0)
 					dtEnd = m_objJC.JulianToDateTime((long)a_ulEndTime);
 
+				intFindEntriesIndex = 0;
 				foreach(EventLogEntry strctLogEntry in m_arEventData)
 				{
 					if(a_intCVR == 0)
@@ -224,6 +225,7 @@ namespace DalleRex.PrimeLogControl
 				if(a_ulEndTime != 0)
 					dtEnd = m_objJC.JulianToDateTime((long)a_ulEndTime );
 
+				m_intNumEntriesIndex = 0;
 				foreach(EventLogEntry strctLogEntry in m_arEventData)
 				{
 					if(a_intCVR == 0)
