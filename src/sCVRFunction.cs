@@ -65,6 +65,7 @@ namespace DalleRex.PrimeLogControl
 		public sCVRFunction(int a_intCVR, enChanNum a_intChannel, string a_strFuncDesc, int a_intSize, enLogFuncType a_intType)
 		{
 			m_intCVR = a_intCVR;
+			m_eCVRNumber = (eCVRNumber)a_intCVR;
 			m_intChannel = a_intChannel;
 			m_strFuncDesc = a_strFuncDesc;
 			m_intSize = a_intSize;
@@ -78,8 +79,8 @@ namespace DalleRex.PrimeLogControl
 			set
 			{
 				m_intCVR = value;
-				// Only this setter keeps CVRNumber in step with CVR, and it casts the integer
-				// straight to eCVRNumber.
+				// CVRNumber follows CVR, the integer cast straight to eCVRNumber, as in the
+				// constructor.
 				m_eCVRNumber = (eCVRNumber)m_intCVR;
 			}
 			get{return m_intCVR;}

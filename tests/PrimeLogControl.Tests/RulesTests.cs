@@ -374,6 +374,8 @@ namespace PrimeLogControl.Tests
 			Assert.Equal(1, objUtil.CVRToDataSize(12));
 			Assert.Equal("Digital B minimum", objUtil.CVRToFunctionName(10));
 			Assert.Null(objUtil.CVRToFunctionName(15));
+			foreach (sCVRFunction objFunction in objUtil.CVRFunction)
+				Assert.Equal((eCVRNumber)objFunction.CVR, objFunction.CVRNumber);
 		}
 		#endregion
 
