@@ -132,7 +132,7 @@ namespace DalleRex.PrimeLogControl
 						break;
 				case 2: fltPercentage = 9.0F - (3.0F * (m_intModem9V - a_lngBatteryLevel) / (m_intModem9V - m_intModem6V));
 						break;
-				case 3: if((fltPercentage = (3 * (m_intAux9V - (float)a_lngBatteryLevel) / (m_intAux9V - m_intAux6V))) < 0)
+				case 3: if((fltPercentage = 9.0F - (3 * (m_intAux9V - (float)a_lngBatteryLevel) / (m_intAux9V - m_intAux6V))) < 0)
 							fltPercentage = 0;
 						break;
 			}

@@ -528,6 +528,20 @@ namespace PrimeLogControl.Tests
 		}
 
 		/// <summary>
+		/// Battery levels give volts on a straight line through the two calibration readings: the
+		/// aux battery's 6 V reading 6 V, its 9 V reading 9 V, as for the modem battery.
+		/// </summary>
+		[Fact]
+		public void BatteryStateGivesVoltsBetweenTheCalibrationReadings()
+		{
+			BatteryNVR objBattery = new BatteryNVR();
+			objBattery.Aux6V = 300;
+			objBattery.Aux9V = 360;
+			Assert.Equal(9f, objBattery.BatteryState(360, 3), 4);
+			Assert.Equal(6f, objBattery.BatteryState(300, 3), 4);
+		}
+
+		/// <summary>
 		/// Digital channels scale raw counts by m1/3200 plus c1, then by the application: flow
 		/// (6400 * 457 / 3200 + 4) * 2.5 litres; rain gauge 15 tips * 0.2; a pump only scales.
 		/// </summary>
