@@ -193,7 +193,7 @@ namespace DalleRex.PrimeLogControl
 				Lut = new doubleLookup[]
 				{
 					new doubleLookup(0.5859  ,  -0.0026	),
-					new doubleLookup(0.5962  ,  -0.0043	),
+					new doubleLookup(0.5862  ,  -0.0043	),
 					new doubleLookup(0.5865  ,  -0.0058	),
 					new doubleLookup(0.5869  ,  -0.0070	),
 					new doubleLookup(0.5872  ,  -0.0077	),

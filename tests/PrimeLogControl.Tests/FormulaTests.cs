@@ -38,8 +38,9 @@ namespace PrimeLogControl.Tests
 		/// and 65 rows, 20 takes the first row). Rectangular: (0.19355 h/P + 0.6) 2/3 sqrt(2g)
 		/// (b - 0.0009) (h + 0.001)^1.5 x 1000; a zero head has a zero coefficient. Constricted:
 		/// Ce 2/3 sqrt(2g) (b + Kb) (h + 0.001)^1.5 x 1000, with b/B 0.5 giving Kb 0.003064 and
-		/// Ce 0.59804, b/B 0.025 the fixed Kb 0.00245. Venturi: Cv Cd (2/3)^1.5 sqrt(g) b h^1.5 x 1000.
-		/// Polynomial: A + B h + C h^2 + D h^N. A head outside MinHead..MaxHead has no value.
+		/// Ce 0.59804, b/B 0.025 the fixed Kb 0.00245 and Ce 0.5862 - 0.0043 h/2.5. Venturi: Cv Cd
+		/// (2/3)^1.5 sqrt(g) b h^1.5 x 1000. Polynomial: A + B h + C h^2 + D h^N. A head outside
+		/// MinHead..MaxHead has no value.
 		/// </summary>
 		[Theory]
 		[InlineData("vnotch90", 0.3, 67.82142921708245)]
@@ -49,7 +50,7 @@ namespace PrimeLogControl.Tests
 		[InlineData("rect", 0.5, 668.1165547823715)]
 		[InlineData("rect", 0.0, 0.0)]
 		[InlineData("constricted", 0.5, 628.0560954115465)]
-		[InlineData("constrictedNarrow", 0.5, 63.85818787963887)]
+		[InlineData("constrictedNarrow", 0.5, 62.78555397390331)]
 		[InlineData("venturi", 0.4, 301.1086809800416)]
 		[InlineData("venturi", 1.3, double.MinValue)]
 		[InlineData("poly", 0.5, 2.4571067811865475)]
