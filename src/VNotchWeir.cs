@@ -109,7 +109,7 @@ namespace DalleRex.PrimeLogControl
 		
 		/// <summary>
 		/// Interpolates in 5-degree steps by scanning down to the first key strictly below theta.
-		/// Angles of 25 or less return the 20-degree value. Angles above 90 read past the table and
+		/// Angles of 20 or less return the 20-degree value. Angles above 90 read past the table and
 		/// throw.
 		/// </summary>
 		public double LookupK(double a_dblTheta)
@@ -136,7 +136,7 @@ namespace DalleRex.PrimeLogControl
 
 			// 14 is the index of the last entry. It must change whenever the table length does.
 			int result = 14;
-			while(result>0)
+			while(result>=0)
 			{
 				l_dblDifference = a_dblTheta - Lut[result].Param1;
 
@@ -147,7 +147,7 @@ namespace DalleRex.PrimeLogControl
 				result--;
 
 			}
-			if(result == 0)
+			if(result < 0)
 				return .002723;
 
 			// Calculate the fractional part of the difference difference
@@ -159,7 +159,7 @@ namespace DalleRex.PrimeLogControl
 		}
 		
 		/// <summary>
-		/// Uses the same scan and limits as LookupK: angles of 25 or less give the 20-degree value,
+		/// Uses the same scan and limits as LookupK: angles of 20 or less give the 20-degree value,
 		/// and angles above 90 throw.
 		/// </summary>
 		private double LookupC(double a_dblTheta)
@@ -187,7 +187,7 @@ namespace DalleRex.PrimeLogControl
 			// The last index of the table, tied to its length as in LookupK.
 			int result = 14;
 
-			while(result>0)
+			while(result>=0)
 			{
 				l_dblDifference = a_dblTheta - Lut[result].Param1;
 
@@ -197,7 +197,7 @@ namespace DalleRex.PrimeLogControl
 				}
 				result--;
 			}
-			if(result == 0)
+			if(result < 0)
 				return .5921;
 			
 			// Calculate the fractional part of the difference difference
