@@ -259,6 +259,7 @@ namespace DalleRex.PrimeLogControl
 			{
 				if (objSensor.SensorNumber == a_intSensNum)
 				{
+					intResult = 0;
 					foreach (sPressureRating objPressRating in m_objPressureRating)
 					{
 						if (objPressRating.SenseIndex == intSens)
