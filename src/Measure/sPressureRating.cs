@@ -95,9 +95,9 @@ namespace DalleRex.PrimeLogControl.Measure
 
 		private static string CreateADSDescription(double dBarValue, System.Resources.ResourceManager resourceManager)
 		{
-			// The value goes through ConvertUnits from BAR to INCHES_WG and is shown with two
+			// The value goes through ConvertUnits from BAR to DS_PSI and is shown with two
 			// decimals, followed by the srPSI resource text.
-			return string.Format("{0:F2} {1}", DalleRex.CommonData.DataUnitsType.ConvertUnits(dBarValue, DalleRex.CommonData.DataUnitsEnum.BAR, DalleRex.CommonData.DataUnitsEnum.INCHES_WG), resourceManager.GetString("srPSI"));
+			return string.Format("{0:F2} {1}", DalleRex.CommonData.DataUnitsType.ConvertUnits(dBarValue, DalleRex.CommonData.DataUnitsEnum.BAR, DalleRex.CommonData.DataUnitsEnum.DS_PSI), resourceManager.GetString("srPSI"));
 		}
 	}
 	#endregion
