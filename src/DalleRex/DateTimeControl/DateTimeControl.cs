@@ -95,6 +95,7 @@ namespace DalleRex.DateTimeControl
 		#endregion
 
 		private IntPtr _hWnd;
+		private IntPtr _hWndParent;
 
 		#region Constructor and Destructor
 		/// <summary>
@@ -111,6 +112,7 @@ namespace DalleRex.DateTimeControl
 			control.Text = "DalleRex Date Time Control";
              
 			IntPtr hWnd = Win32.FindWindow(null, control.Text);
+			_hWndParent = hWnd;
 
 			control.Text = text; 
 			
@@ -138,6 +140,15 @@ namespace DalleRex.DateTimeControl
 	
 		}
 
+		/// <summary>
+		/// The native picker window goes with the control.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			Win32.DestroyWindow(_hWnd);
+			_hWnd = IntPtr.Zero;
+			base.Dispose(disposing);
+		}
 
 		#endregion
 
@@ -154,9 +165,10 @@ namespace DalleRex.DateTimeControl
 			{
 				Rectangle r;
                   
+				// The native RECT's right and bottom land in Width and Height.
 				Win32.GetWindowRect(_hWnd, out r);
 
-				return new Size(r.Width, r.Height);
+				return new Size(r.Width - r.X, r.Height - r.Y);
 			}
          
 			set
@@ -177,7 +189,11 @@ namespace DalleRex.DateTimeControl
                   
 				Win32.GetWindowRect(_hWnd, out r);
 
-				return new Point(r.Left, r.Top);
+				// Screen coordinates, turned into the parent's client coordinates that the setter
+				// takes.
+				Point p = new Point(r.Left, r.Top);
+				Win32.ScreenToClient(_hWndParent, ref p);
+				return p;
 			}
          
 			set

@@ -127,6 +127,11 @@ namespace DalleRex.DateTimeControl
 			IntPtr hWnd, 
 			out System.Drawing.Rectangle rect);
 
+		[DllImport("Coredll", EntryPoint="ScreenToClient", SetLastError=false)]
+		public static extern bool ScreenToClient(
+			IntPtr hWnd, 
+			ref System.Drawing.Point point);
+
 		[DllImport("Commctrl", EntryPoint="InitCommonControlsEx", SetLastError=false)]
 		public static extern bool InitCommonControlsEx(
 			ref InitCommonControlsExType init);
