@@ -45,7 +45,7 @@ namespace DalleRex.PrimeLogControl.Sensors
                 m_bytSensorConfig = value;
                 }
             }
-        private DigitalApplication m_objDigitalApplication;
+        private DigitalApplication m_objDigitalApplication = new FlowMeter();
         public DigitalApplication Application
             {
             get
@@ -90,9 +90,8 @@ namespace DalleRex.PrimeLogControl.Sensors
 
         #region Constructors 
         /// <summary>
-        /// No application object is created here. The initial ApplicationInt is the flow meter, so
-        /// SetApplication(APP_FLOWMETER) on a new instance returns false and leaves Application
-        /// null.
+        /// A new sensor has a flow meter, the application its initial ApplicationInt names, so
+        /// SetApplication(APP_FLOWMETER) on a new instance returns false and keeps it.
         /// </summary>
         public DigitalSensor()
             {
@@ -149,7 +148,6 @@ namespace DalleRex.PrimeLogControl.Sensors
 
         public double CalDigitalValue(UInt32 a_intValue, eCVRNumber a_eCVRNumber)
             {
-            // Application must be set first, or this throws NullReferenceException.
             return m_objDigitalApplication.CalDigitalValue(a_intValue, a_eCVRNumber);
             }
 

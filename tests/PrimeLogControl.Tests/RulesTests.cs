@@ -543,11 +543,14 @@ namespace PrimeLogControl.Tests
 
 		/// <summary>
 		/// Digital channels scale raw counts by m1/3200 plus c1, then by the application: flow
-		/// (6400 * 457 / 3200 + 4) * 2.5 litres; rain gauge 15 tips * 0.2; a pump only scales.
+		/// (6400 * 457 / 3200 + 4) * 2.5 litres; rain gauge 15 tips * 0.2; a pump only scales. A
+		/// new digital sensor has its flow meter, 1 litre a pulse.
 		/// </summary>
 		[Fact]
 		public void DigitalChannelsScaleCountsThroughTheirApplication()
 		{
+			Assert.Equal(6400.0, new DigitalSensor().CalDigitalValue(6400, eCVRNumber.cvr3));
+
 			Logger objLogger = new Logger();
 			Channel objFlow = objLogger.LoggChannel[0];
 			FlowMeter objMeter = (FlowMeter)objFlow.DigSensor.Application;
