@@ -89,7 +89,7 @@ namespace DalleRex.PrimeLogControl
 				m_objBatteryNVR = new BatteryNVR();
 				m_objBatteryNVR.Address = BATTERY_NVR_ADDRESS;
 				m_objBatteryNVR.Length = BATTERY_NVR_LENGTH;
-				if (communication.Read(m_objBatteryNVR) != RxTx.LoggerResponse.LOGGER_OK)
+				if (communication.Read(m_objBatteryNVR) != RxTx.LoggerResponse.RESPONSE_OK)
 					return enComms.COMMS_RDNVR_ERR;
 			}
 			m_objBatteryNVR.SetBatteryValue(a_intBatteryType);
@@ -97,7 +97,7 @@ namespace DalleRex.PrimeLogControl
 			// The battery registers follow each other in the order of the battery types.
 			CmdCVR objCmdCVR = new CmdCVR();
 			objCmdCVR.Init(new byte[] { (byte)(sCVRFunction.CVR_LOGGER_BATT + a_intBatteryType - LoggerBattery) });
-			if (communication.Read(objCmdCVR) != RxTx.LoggerResponse.LOGGER_OK)
+			if (communication.Read(objCmdCVR) != RxTx.LoggerResponse.RESPONSE_OK)
 				return enComms.COMMS_RDCVR_ERR;
 
 			uint ulLevel = BitConverter.ToUInt32(objCmdCVR.Data, 0);
@@ -251,13 +251,13 @@ namespace DalleRex.PrimeLogControl
 					// The blocks are written as ReadNewConfig reads them.
 					foreach (CmdHostInfo.enHostBlock index in CmdHostInfo.AnalogueChannelIndices)
 					{
-						if ((index != CmdHostInfo.enHostBlock.ANALOGUE_2 || m_intNumAnalogueChannels > 1)
+						if ((index != CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2 || m_intNumAnalogueChannels > 1)
 							&& (enReturn = SetAnalogueHostInfo(index)) != enComms.COMMS_NO_ERR)
 							goto END;
 					}
 					foreach (CmdHostInfo.enHostBlock index in CmdHostInfo.DigitalChannelIndices)
 					{
-						if ((m_intNumDigitalChannels > 1 || (index != CmdHostInfo.enHostBlock.DIGITAL_3 && index != CmdHostInfo.enHostBlock.DIGITAL_4))
+						if ((m_intNumDigitalChannels > 1 || (index != CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_3 && index != CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_4))
 							&& (enReturn = SetHostInfo(new CmdHostDigitalInfo(), index)) != enComms.COMMS_NO_ERR)
 							goto END;
 					}

@@ -160,7 +160,7 @@ public partial class Logger
 							// Output Trigger.
 							int intDigOut = objEvent.Output - (a_intSlave * 2);
 							objEvent.PackOutputBlock(intDigOut, DigOutput[objEvent.Output], objCmdOutputTrigger, objChannel);
-							if (communication.Set(objCmdOutputTrigger) != RxTx.LoggerResponse.Good)
+							if (communication.Set(objCmdOutputTrigger) != RxTx.LoggerResponse.RESPONSE_OK)
 							{
 								enCommsError = enComms.COMMS_SETEVENT_ERR;
 								// This break only leaves the event loop. The outer loops stop
@@ -171,7 +171,7 @@ public partial class Logger
 						else
 						{
 							objEvent.PackEventBlock(objCmdEventTrigger, objChannel);
-							if (communication.Set(objCmdEventTrigger) != RxTx.LoggerResponse.Good)
+							if (communication.Set(objCmdEventTrigger) != RxTx.LoggerResponse.RESPONSE_OK)
 							{
 								enCommsError = enComms.COMMS_SETEVENT_ERR;
 								break;
@@ -211,7 +211,7 @@ public partial class Logger
 	{
 		a_objEventTrigger.ResetObject(System.Convert.ToByte(a_intCvr));
 
-		if (communication.Set(a_objEventTrigger) != RxTx.LoggerResponse.Good)
+		if (communication.Set(a_objEventTrigger) != RxTx.LoggerResponse.RESPONSE_OK)
 		{
 			return (enComms.COMMS_SETEVENT_ERR);
 		}
@@ -234,7 +234,7 @@ public partial class Logger
 	{
 		a_objCmdOuputTrigger.Init(3, a_intOutput);
 
-		if (communication.Set(a_objCmdOuputTrigger) != RxTx.LoggerResponse.Good)
+		if (communication.Set(a_objCmdOuputTrigger) != RxTx.LoggerResponse.RESPONSE_OK)
 		{
 			return (enComms.COMMS_SETEVENT_ERR);
 		}
@@ -253,10 +253,10 @@ public partial class Logger
 	{
 		switch (m_enCommsSetting)
 		{
-			case enCommsSettings.SERIAL_PORT:
+			case enCommsSettings.Serial:
 				communication.Serial.Disconnect();
 				break;
-			case enCommsSettings.GSM_MODEM:
+			case enCommsSettings.Modem:
 				ModemHangupString objModemHangupString = new ModemHangupString();
 				communication.Set(objModemHangupString, objModemHangupString.HangUp(communication.CommandAdd));
 				// The hang-up command goes to the modem before the port closes. The disconnect
@@ -282,7 +282,7 @@ public partial class Logger
 		// directly.
 		if (!a_blnDisconnectDuringConnection)
 		{
-			if (m_enCommsSetting == enCommsSettings.GSM_MODEM)
+			if (m_enCommsSetting == enCommsSettings.Modem)
 			{
 				// The modem is hung up, flushed and aborted before the line is closed. Errors from
 				// closing the line are ignored, so the serial port is always closed afterwards.
@@ -590,20 +590,20 @@ public partial class Logger
 		int Channel;
 		switch (a_enIndex)
 		{
-			case CmdHostInfo.enHostBlock.HOSTBLK_INFO1:
-			case CmdHostInfo.enHostBlock.HOSTBLK_INFO2:
-			case CmdHostInfo.enHostBlock.HOSTBLK_INFO4:
-			case CmdHostInfo.enHostBlock.HOSTBLK_INFO5:
-				// The channel is the block's offset from INFO1. Digital blocks map to channels 0,
-				// 1, 3 and 4.
-				Channel = (int)a_enIndex - (int)CmdHostInfo.enHostBlock.HOSTBLK_INFO1;
+			case CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1:
+			case CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_2:
+			case CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_3:
+			case CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_4:
+				// The channel is the block's offset from the first digital block. Digital blocks map
+				// to channels 0, 1, 3 and 4.
+				Channel = (int)a_enIndex - (int)CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1;
 				UnPackDataDigital(a_enIndex, a_bytSource, Channel);
 				break;
-			case CmdHostInfo.enHostBlock.HOSTBLK_INFO3:
-			case CmdHostInfo.enHostBlock.HOSTBLK_INFO6:
-				// INFO3 maps to channel 2 and INFO6 to channel 5. These are the channels marked
+			case CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1:
+			case CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2:
+				// Analogue 1 maps to channel 2 and analogue 2 to channel 5. These are the channels marked
 				// internal in SetLoggerType.
-				Channel = (int)a_enIndex - (int)CmdHostInfo.enHostBlock.HOSTBLK_INFO1;
+				Channel = (int)a_enIndex - (int)CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1;
 				AnalogueSensor objAnalogueSensor = GetAnaSensor(Channel);
 				UnpackDataAnalogueSensor(a_bytSource, objAnalogueSensor, a_enIndex);
 				break;
@@ -650,7 +650,7 @@ public partial class Logger
 		int intStart;
 		switch (objDigitalSensor.ApplicationInt)
 		{
-			case CmdHostDigitalInfo.enDigApp.DIGAPP_FLOWMETER:
+			case CmdHostDigitalInfo.enDigApp.APP_FLOWMETER:
 				objDigitalSensor.Application = new FlowMeter();
 				((FlowMeter)objDigitalSensor.Application).FCAL = BitConverter.ToSingle(a_bytSource, m_intFCAL);
 				((FlowMeter)objDigitalSensor.Application).SamplePeriod = BitConverter.ToUInt32(a_bytSource, m_intSamplePeriod);
@@ -695,7 +695,7 @@ public partial class Logger
 					}
 				}
 				break;
-			case CmdHostDigitalInfo.enDigApp.DIGAPP_RAINGAUGE:
+			case CmdHostDigitalInfo.enDigApp.APP_RAINGAUGE:
 				objDigitalSensor.Application = new RainGauge();
 				((RainGauge)objDigitalSensor.Application).HeightPerTip = BitConverter.ToSingle(a_bytSource, m_intHeightPerTip);
 
@@ -725,7 +725,7 @@ public partial class Logger
 					}
 				}
 				break;
-			case CmdHostDigitalInfo.enDigApp.DIGAPP_PUMP:
+			case CmdHostDigitalInfo.enDigApp.APP_PUMP:
 				objDigitalSensor.Application = new Pump();
 				((Pump)objDigitalSensor.Application).ActiveHigh = (a_bytSource[m_intActiveHigh] == 0x01);
 				((Pump)objDigitalSensor.Application).FlowRate = BitConverter.ToSingle(a_bytSource, m_intFlowRate);
@@ -750,7 +750,7 @@ public partial class Logger
 					}
 				}
 				break;
-			case CmdHostDigitalInfo.enDigApp.DIGAPP_STORMTANK:
+			case CmdHostDigitalInfo.enDigApp.APP_OVERFLOW:
 				objDigitalSensor.Application = new OverflowSensor();
 				((OverflowSensor)objDigitalSensor.Application).ActiveHigh = (a_bytSource[m_intActiveHigh] == 0x01);
 
@@ -781,7 +781,7 @@ public partial class Logger
 		try
 		{
 			// A block outside the channel array gives null, so the caller can stop.
-			return m_objChannel[(int)hostBlock - (int)CmdHostInfo.enHostBlock.HOSTBLK_INFO1];
+			return m_objChannel[(int)hostBlock - (int)CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1];
 		}
 		catch { }
 		return null;
@@ -791,7 +791,7 @@ public partial class Logger
 	{
 		try
 		{
-			return (int)hostBlock - (int)CmdHostInfo.enHostBlock.HOSTBLK_INFO1;
+			return (int)hostBlock - (int)CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1;
 		}
 		catch { }
 		return 0;
@@ -805,7 +805,7 @@ public partial class Logger
 		// number if using the new software package with old firmware.
 		int sensorIndexType = 2;
 		// INFO3 uses sensor index type 1. All other analogue blocks use type 2.
-		if (hostBlock == CmdHostInfo.enHostBlock.HOSTBLK_INFO3)
+		if (hostBlock == CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1)
 		{
 			sensorIndexType = 1;
 		}

@@ -26,7 +26,7 @@ namespace DalleRex.PrimeLogControl
             enComms Ret = enComms.COMMS_NO_ERR;
 
             // See if channel is a digital channel with a flow meter connected
-            if ((a_objChannel.ChannelType == enChanType.CHANTYPE_DIGITAL) && (a_objChannel.DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.DIG_APP_FLOW))
+            if ((a_objChannel.ChannelType == enChanType.CHANTYPE_DIGITAL) && (a_objChannel.DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER))
             {
                 CmdCVR CommandCVR = new CmdCVR();
                 byte[] CVRList = new byte[1];
@@ -42,7 +42,7 @@ namespace DalleRex.PrimeLogControl
 
                 CVRList[0] = (byte)PLUtility.Instance.ChannelToCVR(ChanNum, enLogFuncType.FUNC_TOTAL);
                 CommandCVR.Init(CVRList);
-                if (communication.Read(CommandCVR) != RxTx.LoggerResponse.LOGGER_NO_ERR)
+                if (communication.Read(CommandCVR) != RxTx.LoggerResponse.RESPONSE_OK)
                     return enComms.COMMS_RDCVR_ERR;
 
                 if (!UpdateCommsProgress())
@@ -653,7 +653,7 @@ namespace DalleRex.PrimeLogControl
             if (ret == enComms.COMMS_NO_ERR)
             {
                 // CHAN_2a uses the first analogue host block. Every other channel uses the second.
-                CmdHostInfo.enHostBlock block = (a_intChannel == (int)enChanNum.CHANNEL_ANA1) ? CmdHostInfo.enHostBlock.AIP_TOE_1 : CmdHostInfo.enHostBlock.AIP_TOE_2;
+                CmdHostInfo.enHostBlock block = (a_intChannel == (int)enChanNum.CHANNEL_ANA1) ? CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1 : CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2;
                 ret = SetAnalogueHostInfo(block);
             }
             // The port is closed whatever the result, including after a failed auto zero.
@@ -795,7 +795,7 @@ namespace DalleRex.PrimeLogControl
             if (!communication.Serial.IsConnected)
             {
                 //Connected via Dialup - Need to re-establish the connection
-                if (this.m_enCommsSetting == enCommsSettings.CommsSettingsModem)
+                if (this.m_enCommsSetting == enCommsSettings.Modem)
                 {
                     if (!Connect())
                         return enComms.COMMS_CONNECT_ERR;
@@ -809,7 +809,7 @@ namespace DalleRex.PrimeLogControl
             }
 
             //Read in the log info to confirm logger connection
-            if (communication.Read(commandLogInfo) != RxTx.LoggerResponse.LOGGER_NO_ERR)
+            if (communication.Read(commandLogInfo) != RxTx.LoggerResponse.RESPONSE_OK)
             {
                 Ret = enComms.COMMS_CONNECT_ERR;
                 communication.Serial.Disconnect();
@@ -840,7 +840,7 @@ namespace DalleRex.PrimeLogControl
             if (!communication.Serial.IsConnected)
             {
                 //Connected via Dialup - Need to re-establish the connection
-                if (this.m_enCommsSetting == enCommsSettings.CommsSettingsModem)
+                if (this.m_enCommsSetting == enCommsSettings.Modem)
                 {
                     if (!Connect())
                         return enComms.COMMS_CONNECT_ERR;
@@ -889,7 +889,7 @@ namespace DalleRex.PrimeLogControl
                 {
                     CmdZCor commandZCor = new CmdZCor();
                     int ad_running = 0;
-                    RxTx.LoggerResponse cmdResponse = RxTx.LoggerResponse.LOGGER_NO_ERR;
+                    RxTx.LoggerResponse cmdResponse = RxTx.LoggerResponse.RESPONSE_OK;
                     int ad_average = 0;
 
                     //Read Normalised value 10x and take an average
@@ -897,7 +897,7 @@ namespace DalleRex.PrimeLogControl
                     {
                         // Any failed read ends the whole method with an auto zero error, so the
                         // average always covers all 10 samples.
-                        if ((cmdResponse = communication.Read(commandZCor)) == RxTx.LoggerResponse.LOGGER_NO_ERR)
+                        if ((cmdResponse = communication.Read(commandZCor)) == RxTx.LoggerResponse.RESPONSE_OK)
                         {
                             ad_running += commandZCor.AnalogReading;
                         }
@@ -915,7 +915,7 @@ namespace DalleRex.PrimeLogControl
 
                     }
 
-                    if (cmdResponse == RxTx.LoggerResponse.LOGGER_NO_ERR)
+                    if (cmdResponse == RxTx.LoggerResponse.RESPONSE_OK)
                     {
                         // Index 2 of each three-channel group holds the pressure reading. For
                         // example, slave 1 uses channel 5.
@@ -939,7 +939,7 @@ namespace DalleRex.PrimeLogControl
                     // Init the command - this must be done after reading the logger info
                     commandCVR.Init(CVRlist);
                     // Read the command
-                    if (communication.Read(commandCVR) != RxTx.LoggerResponse.LOGGER_NO_ERR)
+                    if (communication.Read(commandCVR) != RxTx.LoggerResponse.RESPONSE_OK)
                     {
                         communication.CommandAdd.Slave = 0;
                         return enComms.COMMS_RDCVR_ERR;
@@ -959,7 +959,7 @@ namespace DalleRex.PrimeLogControl
                     {
                         LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[1]);
                     }
-                    else if (LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.DIG_APP_RAIN_GAUGE && LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.DIG_APP_TIP_COUNT)
+                    else if (LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.APP_RAINGAUGE && LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.DIG_APP_TIP_COUNT)
                     {
                         ret = (uint)(commandCVR.Data[8] + (commandCVR.Data[9] << 8) + (commandCVR.Data[10] << 16) + (commandCVR.Data[11] << 24));
                         LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[2]);
@@ -981,7 +981,7 @@ namespace DalleRex.PrimeLogControl
                         {
                             LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[4]);
                         }
-                        else if (LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.DIG_APP_RAIN_GAUGE && LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.DIG_APP_TIP_COUNT)
+                        else if (LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.APP_RAINGAUGE && LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.DIG_APP_TIP_COUNT)
                         {
                             ret = (uint)(commandCVR.Data[20] + (commandCVR.Data[21] << 8) + (commandCVR.Data[22] << 16) + (commandCVR.Data[23] << 24));
                             LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[5]);

@@ -193,7 +193,7 @@ namespace DalleRex.PrimeLogControl
 						a_bytSource[m_intLoggingFunc4Unit] = Convert.ToByte(_lgdData.MeasurementUnits.GetPrimeLogdataUnitIndex(_lgdData.MeasurementType));
 
 						// down load devices higher channels data (3 and 4)
-						if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.DIGAPP_FLOW)
+						if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER)
 						{
 							// digital sensor for channel
 							DigitalSensor _dgsSns = _snsSensor;
@@ -206,7 +206,7 @@ namespace DalleRex.PrimeLogControl
 							IntToByteArray(ref a_bytSource, (int)_flmMeter.SamplePeriod, m_intSamplePeriod);
 							a_bytSource[m_intLowFlows] = (byte)(_flmMeter.LowFlows ? 1 : 0);
 						}
-						else if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.DIGAPP_RAIN)
+						else if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_RAINGAUGE)
 						{
 							// digital sensor for channel
 							DigitalSensor _dgsSns = _snsSensor;
@@ -214,7 +214,7 @@ namespace DalleRex.PrimeLogControl
 
 							FloatToByteArray(ref a_bytSource, _rgRain.HeightPerTip, m_intHeightPerTip);
 						}
-						else if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.DIGAPP_PUMP)
+						else if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_PUMP)
 						{
 							// digital sensor for channel
 							DigitalSensor _dgsSns = _snsSensor;
@@ -225,7 +225,7 @@ namespace DalleRex.PrimeLogControl
 							a_bytSource[m_intActiveHigh] = _pmpRain.ActiveHigh ? Convert.ToByte(1) : Convert.ToByte(0);
 							FloatToByteArray(ref a_bytSource, _pmpRain.FlowRate, m_intFlowRate);
 						}
-						else if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.DIGAPP_OVERFLOW)
+						else if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_OVERFLOW)
 						{
 							// digital sensor for channel
 							DigitalSensor _dgsSns = _snsSensor;

@@ -17,7 +17,7 @@ namespace DalleRex.PrimeLogControl
             enComms l_enState = enComms.COMMS_NO_ERR;
             a_objCmdNVR.Address = 452;
             a_objCmdNVR.Length = 2;
-            if (communication.Read(a_objCmdNVR) == RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Read(a_objCmdNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
                 // The two bytes are read as a signed little-endian 16-bit value with 8 fractional
                 // bits. For example, 0x0180 gives 384 / 256 = 1.5, which is stored as 1.5 * 4096 =
@@ -48,7 +48,7 @@ namespace DalleRex.PrimeLogControl
 
             a_CmdLogNVR.Address = 444;
             a_CmdLogNVR.Length = 2;
-            if (communication.Read(a_CmdLogNVR) == RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Read(a_CmdLogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
                 // Little-endian unsigned 16-bit value divided by 2.56. For example, bytes 0x00
                 // 0x01 give 256 / 2.56 = 100.
@@ -71,7 +71,7 @@ namespace DalleRex.PrimeLogControl
 
             a_LogNVR.Address = 428;
             a_LogNVR.Length = 2;
-            if (communication.Read(a_LogNVR) == RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Read(a_LogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
                 ((VoltageSensor)a_objChannel.AnaSensor.Sensor).VoltGain = Convert.ToUInt32((a_LogNVR.Data[0] + (a_LogNVR.Data[1] << 8)));
             }
@@ -92,7 +92,7 @@ namespace DalleRex.PrimeLogControl
 
             a_objLogNVR.Address = 432;
             a_objLogNVR.Length = 2;
-            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
                 ((VoltageSensor)a_objChannel.AnaSensor.Sensor).VoltOffset = Convert.ToUInt32(a_objLogNVR.Data[0] + (a_objLogNVR.Data[1] << 8));
             }
@@ -113,7 +113,7 @@ namespace DalleRex.PrimeLogControl
 
             a_objLogNVR.Address = 430;
             a_objLogNVR.Length = 2;
-            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
                 ((VoltageSensor)a_objChannel.AnaSensor.Sensor).VoltImpendance = Convert.ToUInt32(a_objLogNVR.Data[0] + (a_objLogNVR.Data[1] << 8));
             }
@@ -134,7 +134,7 @@ namespace DalleRex.PrimeLogControl
 
             a_objLogNVR.Address = 434;
             a_objLogNVR.Length = 2;
-            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
                 ((CurrentSensor)a_objChannel.AnaSensor.Sensor).CurrentGain = Convert.ToUInt32((a_objLogNVR.Data[0] + (a_objLogNVR.Data[1] << 8)));
             }
@@ -155,7 +155,7 @@ namespace DalleRex.PrimeLogControl
 
             a_objCmdNvr.Address = 438;
             a_objCmdNvr.Length = 2;
-            if (communication.Read(a_objCmdNvr) == RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Read(a_objCmdNvr) == RxTx.LoggerResponse.RESPONSE_OK)
             {
                 ((CurrentSensor)a_objChannel.AnaSensor.Sensor).CurrentOffset = a_objCmdNvr.Data[0] + ((uint)a_objCmdNvr.Data[1] << 8);
             }
@@ -177,7 +177,7 @@ namespace DalleRex.PrimeLogControl
 
             a_objLogNVR.Address = 436;
             a_objLogNVR.Length = 2;
-            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
                 ((CurrentSensor)a_objChannel.AnaSensor.Sensor).CurrentImpendence = Convert.ToUInt32((a_objLogNVR.Data[0] + (a_objLogNVR.Data[1] << 8)));
             }
@@ -199,7 +199,7 @@ namespace DalleRex.PrimeLogControl
 
             // Sending a fresh CmdLogInfo is what clears the log memory. Progress is updated only
             // after the clear succeeds.
-            if (communication.Set(cmdLogInfo) != RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Set(cmdLogInfo) != RxTx.LoggerResponse.RESPONSE_OK)
             {
                 l_enState = enComms.COMMS_CLRMEM_ERR;
             }
@@ -213,7 +213,7 @@ namespace DalleRex.PrimeLogControl
         private enComms UpdateClock(enSync a_enUpdateClock, Int32 intTimeBandSecs)
         {
             CmdDateTime cmdTM = new CmdDateTime();
-            if (communication.Read(cmdTM) != RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Read(cmdTM) != RxTx.LoggerResponse.RESPONSE_OK)
             {
                 return (enComms.COMMS_SETTIME_ERR);
             }
@@ -237,7 +237,7 @@ namespace DalleRex.PrimeLogControl
                     // the clock changes. Its response is not checked, so a failure here does not
                     // stop the time being set.
                     communication.Read(cmdLogging);  // Stop logging as the logger clock is being adjusted
-                    if (communication.Set(cmdTM) != RxTx.LoggerResponse.LOGGER_OK)
+                    if (communication.Set(cmdTM) != RxTx.LoggerResponse.RESPONSE_OK)
                     {
                         return (enComms.COMMS_SETTIME_ERR);
                     }
@@ -269,7 +269,7 @@ namespace DalleRex.PrimeLogControl
                 // An MVx pulse meter on the first digital channel also fills the B slot with the
                 // same settings. A logging digital channel at intChannel + 1 then overwrites that
                 // slot.
-                if (LoggChannel[intChannel].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.PULSE &&
+                if (LoggChannel[intChannel].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER &&
                       PLUtility.Instance.IndexToMeterType(((FlowMeter)LoggChannel[intChannel].DigSensor.Application).SensorNumber) !=
                            (0)) //MVx Pulse Channel Configured
                 {
@@ -292,7 +292,7 @@ namespace DalleRex.PrimeLogControl
                 LoggChannel[intChannel + 2].AnaSensor.SensorConfig |= (byte)((byte)LoggChannel[intChannel + 2].AnaSensor.Sensor.enType << 1);
                 cmdSensor.Ana = LoggChannel[intChannel + 2].AnaSensor.SensorConfig;
             }
-            if (communication.Set (cmdSensor) != RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Set (cmdSensor) != RxTx.LoggerResponse.RESPONSE_OK)
                 l_enState = enComms.COMMS_SETSENS_ERR;
             if (!UpdateCommsProgress())
             {
@@ -336,13 +336,13 @@ namespace DalleRex.PrimeLogControl
             CmdSampleRateTable cmdSampleTbl = new CmdSampleRateTable();
             int flowMeterNo = -1;
 
-            if (LoggChannel[a_intChannel].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.PULSE) //Pulse channel
+            if (LoggChannel[a_intChannel].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER) //Pulse channel
                 flowMeterNo = ((FlowMeter)LoggChannel[a_intChannel].DigSensor.Application).SensorNumber;
 
             int flowMeterNo2 = -1;
 
             if (LoggChannel[a_intChannel + 1].ChannelType == enChanType.CHANTYPE_DIGITAL &&
-                    LoggChannel[a_intChannel + 1].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.PULSE) //2nd pulse channel for MVx meter
+                    LoggChannel[a_intChannel + 1].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER) //2nd pulse channel for MVx meter
                 flowMeterNo2 = ((FlowMeter)LoggChannel[a_intChannel + 1].DigSensor.Application).SensorNumber;
 
             // When no pulse meter matches a known name, nSample stays 0 and the table is sent as
@@ -380,7 +380,7 @@ namespace DalleRex.PrimeLogControl
                     }
                 }
             }
-            if (communication.Set(cmdSampleTbl) != RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Set(cmdSampleTbl) != RxTx.LoggerResponse.RESPONSE_OK)
             {
                 return enComms.COMMS_SETSAMP_ERR;
             }
@@ -395,7 +395,7 @@ namespace DalleRex.PrimeLogControl
         {
             enComms l_enState = enComms.COMMS_NO_ERR;
 
-            if (communication.Read(cmdMemAllocation) != RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Read(cmdMemAllocation) != RxTx.LoggerResponse.RESPONSE_OK)
             {
                 return (enComms.COMMS_RDMEMALLOC_ERR);
             }
@@ -413,7 +413,7 @@ namespace DalleRex.PrimeLogControl
         {
             CmdEventCount cmdEventCnt = new CmdEventCount();
             cmdEventCnt.Count = a_ulEventCount;
-            if (communication.Set(cmdEventCnt) != RxTx.LoggerResponse.LOGGER_OK)
+            if (communication.Set(cmdEventCnt) != RxTx.LoggerResponse.RESPONSE_OK)
             {
                 return (enComms.COMMS_ALLOCEVENT_ERR);
             }
@@ -440,7 +440,7 @@ namespace DalleRex.PrimeLogControl
                 }
                 CmdPhoneNum cmdPhoneNum = new CmdPhoneNum(btPhoneSeg);
                 cmdPhoneNum.Index = i;
-                if (communication.Set(cmdPhoneNum) != RxTx.LoggerResponse.LOGGER_OK)
+                if (communication.Set(cmdPhoneNum) != RxTx.LoggerResponse.RESPONSE_OK)
                 {
                     return (enComms.COMMS_SETPHONENUM_ERR);
                 }
@@ -510,7 +510,7 @@ namespace DalleRex.PrimeLogControl
                         for (int i = 0; i < NumFuncsToSet; i++)
                         {
                             CalcCyclicVcnt(intSlave, cmdLogSetupParams[i]);
-                            if (communication.Set(cmdLogSetupParams[i]) != RxTx.LoggerResponse.LOGGER_OK)
+                            if (communication.Set(cmdLogSetupParams[i]) != RxTx.LoggerResponse.RESPONSE_OK)
                             {
                                 if (l_objLogData.LoggingMode == enLogFuncMode.LOG_STARTSTOP)
                                 {
@@ -535,7 +535,7 @@ namespace DalleRex.PrimeLogControl
         private enComms StopLoggingFunc(int a_intCvr, ref DataLogging a_objLoggingFuncParams)
         {
             if (communication.Set(a_objLoggingFuncParams, a_objLoggingFuncParams.Stop((byte)a_intCvr, communication.CommandAdd))
-                    != RxTx.LoggerResponse.LOGGER_OK)
+                    != RxTx.LoggerResponse.RESPONSE_OK)
             {
                 return (enComms.COMMS_SETLOGFUNC_ERR);
             }
@@ -604,7 +604,7 @@ namespace DalleRex.PrimeLogControl
             int nAverageZero = 0;
             double dCalValue = 0.0;
 
-            DalleRex.CommonData.LoggingFunctionEnum logFunc = LoggingFunctionEnum.AVERAGE;
+            DalleRex.CommonData.LoggingFunctionEnum logFunc = LoggingFunctionEnum.None;
             DataUnitsType dut = new DataUnitsType();
 
             Channel objChannel = LoggChannel[a_intChannel];

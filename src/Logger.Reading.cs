@@ -17,7 +17,7 @@ namespace DalleRex.PrimeLogControl {
                 cmdHostSurveyLocation.DMA = this.DMA;
                 cmdHostSurveyLocation.GridRefEast = this.GridRefEast;
                 cmdHostSurveyLocation.GridRefNorth = this.GridRefNorth;
-                if (communication.Set(cmdHostSurveyLocation) != RxTx.LoggerResponse.RESPONSE_OKAY)
+                if (communication.Set(cmdHostSurveyLocation) != RxTx.LoggerResponse.RESPONSE_OK)
                 {
                     eCommErr = enComms.COMMS_RDHOST_ERR;
                 }
@@ -34,7 +34,7 @@ namespace DalleRex.PrimeLogControl {
 
                 cmdHostSurveyTest.Node = this.Node;
                 cmdHostSurveyTest.TestName = this.TestName;
-                if (communication.Set(cmdHostSurveyTest) != RxTx.LoggerResponse.RESPONSE_OKAY)
+                if (communication.Set(cmdHostSurveyTest) != RxTx.LoggerResponse.RESPONSE_OK)
                 {
                     eCommErr = enComms.COMMS_RDHOST_ERR;
                 }
@@ -49,7 +49,7 @@ namespace DalleRex.PrimeLogControl {
                 cmdReadLogInfo = new CmdLogInfo();
                 enComms eCommErr = enComms.COMMS_NO_ERR;
 
-                if (communication.Read(cmdReadLogInfo) == RxTx.LoggerResponse.RESPONSE_OKAY)
+                if (communication.Read(cmdReadLogInfo) == RxTx.LoggerResponse.RESPONSE_OK)
                 {
                     // The addresses the logger reports are stored for later commands that read
                     // relative to them, so this must run before any such read.
@@ -80,14 +80,14 @@ namespace DalleRex.PrimeLogControl {
 					switch (cmdReadLogInfo.SWByte) {
 						case 0x12:
 							cmdRam.Update(0xFD2D);
-							if (communication.Set(cmdRam) != RxTx.LoggerResponse.RESPONSE_OKAY)
+							if (communication.Set(cmdRam) != RxTx.LoggerResponse.RESPONSE_OK)
 							{
 								return enComms.COMMS_RDRAM_ERR;
 							}
 							break;
 						case 0x24:
 							cmdRam.Update(0xFD2F);
-							if (communication.Set(cmdRam) != RxTx.LoggerResponse.RESPONSE_OKAY)
+							if (communication.Set(cmdRam) != RxTx.LoggerResponse.RESPONSE_OK)
 							{
 								return enComms.COMMS_RDRAM_ERR;
 							}
@@ -122,14 +122,14 @@ namespace DalleRex.PrimeLogControl {
             {
                 byte cvr = 0;
                 int  i = 0;
-                RxTx.LoggerResponse eErr = RxTx.LoggerResponse.RESPONSE_OKAY;
+                RxTx.LoggerResponse eErr = RxTx.LoggerResponse.RESPONSE_OK;
                 short sMin = 0, sLast = 0;
                 bool bFirst = false;
                 byte[] bitt = new byte[64];
                 CmdMemAllocation cmdMA = new CmdMemAllocation();
                 CmdRam cmdRam = new CmdRam();
 
-                if (communication.Read(cmdMA) == RxTx.LoggerResponse.RESPONSE_OKAY)
+                if (communication.Read(cmdMA) == RxTx.LoggerResponse.RESPONSE_OK)
                 {
                     // The loop bound is the number of 2044-byte blocks in logging memory plus the
                     // 4 leading records, so 20440 bytes gives max = 14 and bits 4 to 13 are
@@ -142,14 +142,14 @@ namespace DalleRex.PrimeLogControl {
                     {
                         cmdLogging.CVR = cvr;
 
-                        if ((eErr = communication.Read(cmdLogging, cmdLogging.ReadNext(communication.CommandAdd))) == RxTx.LoggerResponse.RESPONSE_OKAY) // May be an event only channel
+                        if ((eErr = communication.Read(cmdLogging, cmdLogging.ReadNext(communication.CommandAdd))) == RxTx.LoggerResponse.RESPONSE_OK) // May be an event only channel
                         {
                             // Each channel's 64-byte block bitmap sits 240 bytes apart in logger
                             // RAM, indexed by CVR - 1, so CVR 1 reads from 65578 and CVR 2 from
                             // 65818.
                             cmdRam.Address = Convert.ToUInt32(((cmdLogging.CVR - 1) * 240) + 65578);
                             cmdRam.Length = 64;
-                            if ((eErr = communication.Read(cmdRam)) == RxTx.LoggerResponse.RESPONSE_OKAY)
+                            if ((eErr = communication.Read(cmdRam)) == RxTx.LoggerResponse.RESPONSE_OK)
                             {
                                 for (i = 0; i < bitt.Length; i++)
                                 {
@@ -175,7 +175,7 @@ namespace DalleRex.PrimeLogControl {
                                         if (bFirst)
                                         {
                                             cmdRam.LoggingMemoryBlockLink(sLast, Convert.ToInt16(i));
-                                            if (communication.Set(cmdRam) != RxTx.LoggerResponse.RESPONSE_OKAY)
+                                            if (communication.Set(cmdRam) != RxTx.LoggerResponse.RESPONSE_OK)
                                             {
                                                 break;
                                             }
@@ -205,7 +205,7 @@ namespace DalleRex.PrimeLogControl {
                                 cvr += 1; // CVR's start at 0 for the first logging channel
                             }
                         }
-                    } while (eErr == RxTx.LoggerResponse.RESPONSE_OKAY);
+                    } while (eErr == RxTx.LoggerResponse.RESPONSE_OK);
                 }
             }
 
@@ -214,7 +214,7 @@ namespace DalleRex.PrimeLogControl {
                 CmdEventStatus cmdEventStatus = new CmdEventStatus();
                 CmdEventData cmdEventData = new CmdEventData();
                 enComms eCommErr = enComms.COMMS_NO_ERR;
-                if (communication.Read(cmdEventStatus) == RxTx.LoggerResponse.RESPONSE_OKAY)
+                if (communication.Read(cmdEventStatus) == RxTx.LoggerResponse.RESPONSE_OK)
                 {
                     // This counts the events still to read in the ring buffer. For example, with
                     // count 100, oldest 90 and current 10, the result is 10 + 100 - 90 = 20.
@@ -244,7 +244,7 @@ namespace DalleRex.PrimeLogControl {
                             cmdEventData.EventPosition = u;
                             cmdEventData.NumEvents = 0x0F;
 
-                            if (communication.Read(cmdEventData) != RxTx.LoggerResponse.RESPONSE_OKAY)
+                            if (communication.Read(cmdEventData) != RxTx.LoggerResponse.RESPONSE_OK)
                             {
                                 eCommErr = enComms.COMMS_RDEVENT_ERR;
                                 break;
@@ -315,7 +315,7 @@ namespace DalleRex.PrimeLogControl {
                 CmdReadLogData cmdReadLogData = new CmdReadLogData();
                 int            i = 0;
                 int            j = 0;
-                RxTx.LoggerResponse eErr = RxTx.LoggerResponse.RESPONSE_OKAY;
+                RxTx.LoggerResponse eErr = RxTx.LoggerResponse.RESPONSE_OK;
 
                 // This covers channel indices 0 up to CHANNEL_ANA1 within a slave. Each slave
                 // takes three channel slots, which explains the j + slave * 3 index.
@@ -338,7 +338,7 @@ namespace DalleRex.PrimeLogControl {
                                 cmdLogging = new DataLogging();
                                 cmdLogging.CVR = (byte)chan.GetLoggingFuncCVR(i);
 
-                                if ((eErr = communication.Read(cmdLogging)) == RxTx.LoggerResponse.RESPONSE_OKAY)
+                                if ((eErr = communication.Read(cmdLogging)) == RxTx.LoggerResponse.RESPONSE_OK)
                                 {
                                     if (dlgres == DialogResult.Yes)
                                     {
@@ -402,7 +402,7 @@ namespace DalleRex.PrimeLogControl {
                                             ProgressBarUpdate(this, new ProgressBarUpdateEventArgs(enProgressType.PROGRESS_SETMAX, strTmp));
                                         }
 
-                                        while ((eErr == RxTx.LoggerResponse.RESPONSE_OKAY) && (cmdReadLogData.ValuesToRead > 0))
+                                        while ((eErr == RxTx.LoggerResponse.RESPONSE_OK) && (cmdReadLogData.ValuesToRead > 0))
                                         {
                                             unchecked
                                             {
@@ -431,7 +431,7 @@ namespace DalleRex.PrimeLogControl {
                                                     cmdLogging.LoggedData.NumValues = (byte)(cmdLogging.CurPos - cmdLogging.LoggedData.Position);
                                                 }
 
-                                                if ((eErr = communication.Read(cmdLogging.LoggedData)) == RxTx.LoggerResponse.RESPONSE_OKAY)
+                                                if ((eErr = communication.Read(cmdLogging.LoggedData)) == RxTx.LoggerResponse.RESPONSE_OK)
                                                 {
                                                     tempData.AppendData(cmdLogging.LoggedData.Data, cmdLogging.LoggedData.NumValues,
                                                                         cmdLogging.LoggedData.ValueSize, Convert.ToUInt32(cmdLogging.LoggedData.DtTm));
@@ -455,7 +455,7 @@ namespace DalleRex.PrimeLogControl {
                                         }
 
 
-                                        if (eErr == RxTx.LoggerResponse.RESPONSE_OKAY)
+                                        if (eErr == RxTx.LoggerResponse.RESPONSE_OK)
                                         {
                                             // A zero-value read after the data is finished sets
                                             // the logger's read position. In wrapping mode,
@@ -472,7 +472,7 @@ namespace DalleRex.PrimeLogControl {
                                             eErr = communication.Read(cmdLogging.LoggedData);
                                         }
 
-                                        if (eErr != RxTx.LoggerResponse.RESPONSE_OKAY)
+                                        if (eErr != RxTx.LoggerResponse.RESPONSE_OK)
                                         {
                                             return enComms.COMMS_RDDATA_ERR;
                                         }
@@ -513,7 +513,7 @@ namespace DalleRex.PrimeLogControl {
 				int intDig = 0;
 				enComms eCommErr = enComms.COMMS_NO_ERR;
 
-				if (communication.Read(cmdDigitalInfo) == RxTx.LoggerResponse.RESPONSE_OKAY) 
+				if (communication.Read(cmdDigitalInfo) == RxTx.LoggerResponse.RESPONSE_OK) 
 				{
                     intDig = 0;
                     // intDig counts the logger's digital entries. A B channel at DIG1B or DIG2B
@@ -557,16 +557,16 @@ namespace DalleRex.PrimeLogControl {
 				int intBlock = 2;
 				enComms eCommErr = enComms.COMMS_NO_ERR;
 
-				// These models read the ANALOGUE_1 block. Other models keep the default index.
+				// These models read the HIBLOCK_ANALOGUESENSOR_1 block. Other models keep the default index.
 				if ((LoggerType == enLoggerType.PrimeLog_1P) || (LoggerType == enLoggerType.PrimeLog_1PM) ||
 					(LoggerType == enLoggerType.PrimeLog_1A)) 
 				{
-					cmdAnalogueInfo.Index = CmdHostInfo.enHostBlock.ANALOGUE_1;
+					cmdAnalogueInfo.Index = CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1;
 				}
 
 				cmdAnalogueInfo.BlockNumber = intBlock;
 
-				if (communication.Read(cmdAnalogueInfo) == RxTx.LoggerResponse.RESPONSE_OKAY) 
+				if (communication.Read(cmdAnalogueInfo) == RxTx.LoggerResponse.RESPONSE_OK) 
 				{
 					foreach (Channel anaChan in LoggChannel) 
 					{
@@ -631,7 +631,7 @@ namespace DalleRex.PrimeLogControl {
 					CmdPhoneNum cmdPhone = new CmdPhoneNum();
 					cmdPhone.Index = intIndex;
 
-					if (communication.Read(cmdPhone) != RxTx.LoggerResponse.RESPONSE_OKAY) 
+					if (communication.Read(cmdPhone) != RxTx.LoggerResponse.RESPONSE_OK) 
 					{
 						eCommErr = enComms.COMMS_RDPHONENUM_ERR;
 						break;
@@ -654,7 +654,7 @@ namespace DalleRex.PrimeLogControl {
 
 			private bool ReadHostBlock(Command command) 
 			{
-				return (communication.Read(command) == RxTx.LoggerResponse.RESPONSE_OKAY);
+				return (communication.Read(command) == RxTx.LoggerResponse.RESPONSE_OK);
 			}
 
 			private enComms ReadNewConfig() 
@@ -698,10 +698,10 @@ namespace DalleRex.PrimeLogControl {
 				{
 					bool include = true;
 
-					if (index == CmdHostInfo.enHostBlock.ANALOGUE_2)
+					if (index == CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2)
 					{
 						// The second analogue block is only read when the logger reports more than
-						// one analogue channel. The same rule applies to DIGITAL_3 and DIGITAL_4
+						// one analogue channel. The same rule applies to HIBLOCK_DIGITALSENSOR_3 and HIBLOCK_DIGITALSENSOR_4
 						// below.
 						include = (m_intNumAnalogueChannels > 1);
 					}
@@ -724,7 +724,7 @@ namespace DalleRex.PrimeLogControl {
 				{
 					bool include = true;
 
-					if ((index == CmdHostInfo.enHostBlock.DIGITAL_3) || (index == CmdHostInfo.enHostBlock.DIGITAL_4))
+					if ((index == CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_3) || (index == CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_4))
 					{
 						include = (m_intNumDigitalChannels > 1);
 					}
@@ -754,7 +754,7 @@ namespace DalleRex.PrimeLogControl {
 				CmdSensor cmdSensor = new CmdSensor();
 				enComms eCommErr = enComms.COMMS_NO_ERR;
 
-				if (communication.Read(cmdSensor) == RxTx.LoggerResponse.RESPONSE_OKAY) 
+				if (communication.Read(cmdSensor) == RxTx.LoggerResponse.RESPONSE_OK) 
 				{
 					if (LoggChannel[a_intChannel].ChannelAvailable) 
 					{
@@ -807,7 +807,7 @@ namespace DalleRex.PrimeLogControl {
                     {
                         cmdLogging.CVR = cvr;
 
-                        if ((eErr = communication.Read(cmdLogging, cmdLogging.ReadNext(communication.CommandAdd))) == RxTx.LoggerResponse.RESPONSE_OKAY) // May be an event only channel
+                        if ((eErr = communication.Read(cmdLogging, cmdLogging.ReadNext(communication.CommandAdd))) == RxTx.LoggerResponse.RESPONSE_OK) // May be an event only channel
                         {
                             // A channel with a zero interval ends the scan early with
                             // success, keeping the earliest read time found so far.
@@ -858,7 +858,7 @@ namespace DalleRex.PrimeLogControl {
                             eCommErr = enComms.COMMS_ABORTED;
                             break;
                         }
-                    } while (eErr == RxTx.LoggerResponse.RESPONSE_OKAY);
+                    } while (eErr == RxTx.LoggerResponse.RESPONSE_OK);
                 }
                 catch (System.Exception)
                 {
@@ -881,7 +881,7 @@ namespace DalleRex.PrimeLogControl {
 				{
 					cmdEventTrigger.CVR = Convert.ToByte(i);
 
-					if (communication.Read(cmdEventTrigger) == RxTx.LoggerResponse.RESPONSE_OKAY)
+					if (communication.Read(cmdEventTrigger) == RxTx.LoggerResponse.RESPONSE_OK)
 					{
 						if (cmdEventTrigger.EventTrigger != 0)
 						{
@@ -909,7 +909,7 @@ namespace DalleRex.PrimeLogControl {
 				{
 					cmdOutputTrigger.DigOut = Convert.ToByte(i);
 
-					if (communication.Read(cmdOutputTrigger) == RxTx.LoggerResponse.RESPONSE_OKAY)
+					if (communication.Read(cmdOutputTrigger) == RxTx.LoggerResponse.RESPONSE_OK)
 					{
 						if (cmdOutputTrigger.EventTrigger != 0)
 						{

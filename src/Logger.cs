@@ -941,7 +941,7 @@ namespace DalleRex.PrimeLogControl
 
         // Read the PC's local time
         // Read the logger's local time
-        if(communication.Read(objDateTimeCommand) != RxTx.LoggerResponse.RSP_SUCCESS)
+        if(communication.Read(objDateTimeCommand) != RxTx.LoggerResponse.RESPONSE_OK)
         {
           enReturn = enComms.COMMS_SETTIME_ERR;
           goto END;
@@ -979,7 +979,7 @@ namespace DalleRex.PrimeLogControl
             // The PC time is taken again just before the write, because the dialog may have stayed
             // open for a while since the first reading.
             objDateTimeCommand.PC = m_objJulianConversion.GetCurTimeLoggerFormat(0);
-            if(communication.Set(objDateTimeCommand) != RxTx.LoggerResponse.RSP_SUCCESS)
+            if(communication.Set(objDateTimeCommand) != RxTx.LoggerResponse.RESPONSE_OK)
             {
               enReturn = enComms.COMMS_SETTIME_ERR;
               goto END;
@@ -1141,12 +1141,12 @@ namespace DalleRex.PrimeLogControl
         // When channel 0 is a flow application whose sensor number does not map to a flow meter
         // type, channel 1 is marked unavailable. Channels 3 and 4 are handled the same way below
         // for the second slave.
-        if(this.LoggChannel[0].ChannelAvailable && this.LoggChannel[0].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.FLOW // if analogue && of type flow
+        if(this.LoggChannel[0].ChannelAvailable && this.LoggChannel[0].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER // if analogue && of type flow
           && PLUtility.Instance.SensorNumberToMeterType(((FlowMeter)this.LoggChannel[0].DigSensor.Application).SensorNumber) != (int)enMeterType.FLOW)// 4 : depth, 1-3 flow
           this.LoggChannel[1].ChannelAvailable = false ;
 
         if(this.LoggChannel[3].ChannelAvailable
-            && this.LoggChannel[3].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.FLOW // if analogue && of type flow
+            && this.LoggChannel[3].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER // if analogue && of type flow
           && PLUtility.Instance.SensorNumberToMeterType(((FlowMeter)this.LoggChannel[3].DigSensor.Application).SensorNumber) != (int)enMeterType.FLOW)// 4 : depth, 1-3 flow
           this.LoggChannel[4].ChannelAvailable = false ;
 
@@ -1192,7 +1192,7 @@ namespace DalleRex.PrimeLogControl
       {
         CmdHostSiteInfo objHostSiteInfo = new CmdHostSiteInfo();
         enComms enReturn = enComms.COMMS_NO_ERR;
-        if(this.communication.Read(objHostSiteInfo) == RxTx.LoggerResponse.RSP_SUCCESS)
+        if(this.communication.Read(objHostSiteInfo) == RxTx.LoggerResponse.RESPONSE_OK)
         {
           // The site name goes through the SiteName setter, so NUL padding from the logger is
           // removed.
@@ -1235,7 +1235,7 @@ namespace DalleRex.PrimeLogControl
         // Version is narrowed to short for the command. Values outside the short range do not
         // survive this cast.
         objHostSiteInfo.Version = (short)Version ;
-        if(this.communication.Set(objHostSiteInfo) != RxTx.LoggerResponse.RSP_SUCCESS)
+        if(this.communication.Set(objHostSiteInfo) != RxTx.LoggerResponse.RESPONSE_OK)
         {
           enReturn = enComms.COMMS_SITEINFO_ERR;
         }
@@ -1254,7 +1254,7 @@ namespace DalleRex.PrimeLogControl
         enComms enReturn = enComms.COMMS_NO_ERR;
         objCommand.Notes = Notes ;
 
-        if(this.communication.Set(objCommand) != RxTx.LoggerResponse.RSP_SUCCESS)
+        if(this.communication.Set(objCommand) != RxTx.LoggerResponse.RESPONSE_OK)
         {
           enReturn = enComms.COMMS_RDHOST_ERR;
         }

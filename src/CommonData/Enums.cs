@@ -36,13 +36,12 @@ namespace DalleRex.CommonData
 	}
 
 	/// <summary>
-	/// Measurement type of a channel, carried as a byte in the host blocks. None and AVERAGE are
-	/// one value, the "not chosen" start value.
+	/// Measurement type of a channel, carried as a byte in the host blocks; None is the "not
+	/// chosen" start value.
 	/// </summary>
 	public enum LoggingFunctionEnum
 	{
 		None = 0,
-		AVERAGE = None,
 		PressureType = 1,
 		FlowRateType = 2,
 		WaterDepthType = 3

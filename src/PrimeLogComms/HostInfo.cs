@@ -9,19 +9,19 @@ namespace DalleRex.PrimeLogComms
 	/// </summary>
 	public class CmdHostInfo : Command
 	{
-		/// <summary>Host block of each channel (the names of each row are one block).</summary>
+		/// <summary>Host block of each channel.</summary>
 		public enum enHostBlock
 		{
-			HOSTBLK_INFO1 = 4, HIBLOCK_DIGITALSENSOR_1 = 4, DIGITAL_1 = 4,
-			HOSTBLK_INFO2 = 5, HIBLOCK_DIGITALSENSOR_2 = 5, DIGITAL_2 = 5,
-			HOSTBLK_INFO3 = 6, HIBLOCK_ANALOGUESENSOR_1 = 6, ANALOGUE_1 = 6, AIP_TOE_1 = 6,
-			HOSTBLK_INFO4 = 7, HIBLOCK_DIGITALSENSOR_3 = 7, DIGITAL_3 = 7,
-			HOSTBLK_INFO5 = 8, HIBLOCK_DIGITALSENSOR_4 = 8, DIGITAL_4 = 8,
-			HOSTBLK_INFO6 = 9, HIBLOCK_ANALOGUESENSOR_2 = 9, ANALOGUE_2 = 9, AIP_TOE_2 = 9
+			HIBLOCK_DIGITALSENSOR_1 = 4,
+			HIBLOCK_DIGITALSENSOR_2 = 5,
+			HIBLOCK_ANALOGUESENSOR_1 = 6,
+			HIBLOCK_DIGITALSENSOR_3 = 7,
+			HIBLOCK_DIGITALSENSOR_4 = 8,
+			HIBLOCK_ANALOGUESENSOR_2 = 9
 		}
 
 		internal const int SIZE = 64;
-		private enHostBlock m_enIndex = enHostBlock.HOSTBLK_INFO1;
+		private enHostBlock m_enIndex = enHostBlock.HIBLOCK_DIGITALSENSOR_1;
 		protected byte m_bytBlock;
 
 		public CmdHostInfo() : base(CmdCode.HostInfo, SIZE) { }
@@ -29,13 +29,13 @@ namespace DalleRex.PrimeLogComms
 		/// <summary>The analogue channel blocks, in channel order.</summary>
 		public static IEnumerable<enHostBlock> AnalogueChannelIndices
 		{
-			get { return new enHostBlock[] { enHostBlock.ANALOGUE_1, enHostBlock.ANALOGUE_2 }; }
+			get { return new enHostBlock[] { enHostBlock.HIBLOCK_ANALOGUESENSOR_1, enHostBlock.HIBLOCK_ANALOGUESENSOR_2 }; }
 		}
 
 		/// <summary>The digital channel blocks, in channel order.</summary>
 		public static IEnumerable<enHostBlock> DigitalChannelIndices
 		{
-			get { return new enHostBlock[] { enHostBlock.DIGITAL_1, enHostBlock.DIGITAL_2, enHostBlock.DIGITAL_3, enHostBlock.DIGITAL_4 }; }
+			get { return new enHostBlock[] { enHostBlock.HIBLOCK_DIGITALSENSOR_1, enHostBlock.HIBLOCK_DIGITALSENSOR_2, enHostBlock.HIBLOCK_DIGITALSENSOR_3, enHostBlock.HIBLOCK_DIGITALSENSOR_4 }; }
 		}
 
 		public enHostBlock Index { get { return m_enIndex; } set { m_enIndex = value; } }
@@ -107,10 +107,10 @@ namespace DalleRex.PrimeLogComms
 		/// <summary>Digital application; 0-3 are also the wire byte and the name index.</summary>
 		public enum enDigApp
 		{
-			APP_FLOWMETER = 0, DIGAPP_FLOWMETER = 0, DIGAPP_FLOW = 0, DIG_APP_FLOW = 0, FLOW = 0, PULSE = 0,
-			APP_RAINGAUGE = 1, DIGAPP_RAINGAUGE = 1, DIGAPP_RAIN = 1, DIG_APP_RAIN_GAUGE = 1,
-			APP_PUMP = 2, DIGAPP_PUMP = 2,
-			APP_OVERFLOW = 3, DIGAPP_OVERFLOW = 3, DIGAPP_STORMTANK = 3,
+			APP_FLOWMETER = 0,
+			APP_RAINGAUGE = 1,
+			APP_PUMP = 2,
+			APP_OVERFLOW = 3,
 			DIG_APP_TOTAL, DIG_APP_OTHER, DIG_APP_BALANCING, DIG_APP_TIP_COUNT, STATUS, READING, DEBOUNCE
 		}
 

@@ -17,8 +17,8 @@ namespace DalleRex.PrimeLogComms
 	/// </summary>
 	public enum enCommsSettings
 	{
-		Serial = 0, SERIAL_PORT = 0,
-		Modem = 1, CommsSettingsModem = 1, GSM_MODEM = 1
+		Serial = 0,
+		Modem = 1
 	}
 
 	/// <summary>
@@ -67,11 +67,11 @@ namespace DalleRex.PrimeLogComms
 	public class RxTx
 	{
 		/// <summary>
-		/// Result of one exchange. Success is 0 under every name the code uses.
+		/// Result of one exchange; success is 0.
 		/// </summary>
 		public enum LoggerResponse
 		{
-			RSP_SUCCESS = 0, RESPONSE_OKAY = 0, LOGGER_NO_ERR = 0, LOGGER_OK = 0, Good = 0, RESPONSE_OK = 0,
+			RESPONSE_OK = 0,
 			/// <summary>The logger refused the command (NAK).</summary>
 			REFUSED,
 			/// <summary>The reply failed its checksum.</summary>
@@ -201,7 +201,7 @@ namespace DalleRex.PrimeLogComms
 				Array.Copy(bytReply, 3, bytPayload, 0, intLen);
 				a_objCommand.Load(bytPayload);
 			}
-			return LoggerResponse.RSP_SUCCESS;
+			return LoggerResponse.RESPONSE_OK;
 		}
 		#endregion
 	}

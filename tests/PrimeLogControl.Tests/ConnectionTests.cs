@@ -133,13 +133,13 @@ namespace PrimeLogControl.Tests
 			{
 				RxTx objLink = Link(Port());
 				CmdHostSiteInfo objSite = new CmdHostSiteInfo();
-				Assert.Equal(RxTx.LoggerResponse.RSP_SUCCESS, objLink.Read(objSite));
+				Assert.Equal(RxTx.LoggerResponse.RESPONSE_OK, objLink.Read(objSite));
 				DataLogging objFirst = new DataLogging();
 				RxTx.LoggerResponse enFunction = objLink.Read(objFirst, objFirst.ReadNext(objLink.CommandAdd));
 				objLink.Serial.Disconnect();
 				return Tuple.Create(objSite.SiteName, objSite.ProgrammedByPW, enFunction);
 			};
-			Assert.Equal(Tuple.Create(SITE, true, RxTx.LoggerResponse.RSP_SUCCESS), objProbe());
+			Assert.Equal(Tuple.Create(SITE, true, RxTx.LoggerResponse.RESPONSE_OK), objProbe());
 
 			Assert.Equal(enComms.COMMS_NO_ERR, new Logger(Port()).FactoryReset());
 			Assert.Equal(Tuple.Create("", false, RxTx.LoggerResponse.REFUSED), objProbe());
@@ -207,7 +207,7 @@ namespace PrimeLogControl.Tests
 			m_objDevice.ReadOnly = true;
 			Assert.Equal(RxTx.LoggerResponse.REFUSED, objLink.Set(new CmdHostSiteInfo { SiteName = SITE }));
 			CmdLogInfo objInfo = new CmdLogInfo();
-			Assert.Equal(RxTx.LoggerResponse.RSP_SUCCESS, objLink.Read(objInfo));
+			Assert.Equal(RxTx.LoggerResponse.RESPONSE_OK, objLink.Read(objInfo));
 			Assert.Equal(SERIAL, objInfo.SerialNo);
 
 			// A logger that does not answer.

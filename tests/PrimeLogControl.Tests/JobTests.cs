@@ -240,7 +240,7 @@ namespace PrimeLogControl.Tests
 				{
 					CmdRam objBit = new CmdRam();
 					objBit.Update(65578 + intByte);
-					Assert.Equal(RxTx.LoggerResponse.RSP_SUCCESS, objLink.Set(objBit));
+					Assert.Equal(RxTx.LoggerResponse.RESPONSE_OK, objLink.Set(objBit));
 				}
 				objLink.Serial.Disconnect();
 
@@ -254,7 +254,7 @@ namespace PrimeLogControl.Tests
 					CmdRam objRam = new CmdRam();
 					objRam.Address = (uint)(0x20000 + intBlock * 2046 + 2044);
 					objRam.Length = 2;
-					Assert.Equal(RxTx.LoggerResponse.RSP_SUCCESS, objLink.Read(objRam));
+					Assert.Equal(RxTx.LoggerResponse.RESPONSE_OK, objLink.Read(objRam));
 					return BitConverter.ToInt16(objRam.Data, 0);
 				};
 				Assert.Equal(new short[] { 16, 8, 32, 24 }, new[] { 8, 16, 24, 32 }.Select(objLinkOf));

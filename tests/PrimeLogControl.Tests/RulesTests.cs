@@ -152,8 +152,8 @@ namespace PrimeLogControl.Tests
 
 			Logger objTo = new Logger();
 			objTo.Version = 2;
-			objTo.UnPackData(CmdHostInfo.enHostBlock.HOSTBLK_INFO3, objFrom.PackData(CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1, new byte[64]));
-			objTo.UnPackData(CmdHostInfo.enHostBlock.HOSTBLK_INFO6, objFrom.PackData(CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2, new byte[64]));
+			objTo.UnPackData(CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1, objFrom.PackData(CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1, new byte[64]));
+			objTo.UnPackData(CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2, objFrom.PackData(CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2, new byte[64]));
 
 			Channel objChannel = objTo.LoggChannel[2];
 			Assert.Equal(6, objChannel.AnaSensor.SensorIndex);
@@ -211,9 +211,9 @@ namespace PrimeLogControl.Tests
 
 			Logger objTo = new Logger();
 			uint ulPacked = new JulianConversion().GetCurrentJulianTime();
-			objTo.UnPackData(CmdHostInfo.enHostBlock.HOSTBLK_INFO1, objFrom.PackData(CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1, new byte[64]));
-			objTo.UnPackData(CmdHostInfo.enHostBlock.HOSTBLK_INFO4, objFrom.PackData(CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_3, new byte[64]));
-			objTo.UnPackData(CmdHostInfo.enHostBlock.HOSTBLK_INFO5, objFrom.PackData(CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_4, new byte[64]));
+			objTo.UnPackData(CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1, objFrom.PackData(CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1, new byte[64]));
+			objTo.UnPackData(CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_3, objFrom.PackData(CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_3, new byte[64]));
+			objTo.UnPackData(CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_4, objFrom.PackData(CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_4, new byte[64]));
 
 			objChannel = objTo.LoggChannel[0];
 			Assert.Equal(LoggingFunctionEnum.FlowRateType, objChannel.MeasType);
