@@ -428,7 +428,7 @@ public partial class Logger
 			bytMask <<= 1;
 		}
 
-		m_intLoggerType = a_intType;
+		m_enLoggerType = a_intType;
 		return (a_intType);
 	}
 

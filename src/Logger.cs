@@ -98,7 +98,7 @@ namespace DalleRex.PrimeLogControl
     private bool m_blnAbortClicked;
     private int m_intAtoDCount;
 
-    private enLoggerType m_intLoggerType;
+    private enLoggerType m_enLoggerType;
     private enModemType m_enModemType;
     private double m_dblSoftwareVersion;
     private double m_dblHardwareVersion;
@@ -292,7 +292,7 @@ namespace DalleRex.PrimeLogControl
       // counts as having none.
       get 
       {
-        switch(m_intLoggerType) 
+        switch(m_enLoggerType) 
         {
           case enLoggerType.PrimeLog_1F :
           case enLoggerType.PrimeLog_1FM :
@@ -326,7 +326,7 @@ namespace DalleRex.PrimeLogControl
       // counts as having none.
       get 
       {
-        switch(m_intLoggerType) 
+        switch(m_enLoggerType) 
         {
           case enLoggerType.PrimeLog_1P :
           case enLoggerType.PrimeLog_1PM :
@@ -452,8 +452,8 @@ namespace DalleRex.PrimeLogControl
     /// </summary>
     public enLoggerType LoggerType 
     {
-      get {return m_intLoggerType;}
-      set {m_intLoggerType = value;}
+      get {return m_enLoggerType;}
+      set {m_enLoggerType = value;}
     }
 
     /// <summary>
