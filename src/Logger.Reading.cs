@@ -109,7 +109,7 @@ namespace DalleRex.PrimeLogControl {
 				} 
 				else 
 				{
-                    if (CheckCompatibility((CmdLogInfo)cmdReadLogInfo) != enComms.COMMS_NO_ERR)
+                    if (CheckCompatibility(cmdReadLogInfo) != enComms.COMMS_NO_ERR)
                     {
                         eCommErr = enComms.COMMS_INCOMPAT_ERR;
                     }
@@ -124,8 +124,8 @@ namespace DalleRex.PrimeLogControl {
                 int  i = 0;
                 RxTx.LoggerResponse eErr = RxTx.LoggerResponse.RESPONSE_OK;
                 short sMin = 0, sLast = 0;
-                bool bFirst = false;
-                byte[] bitt = new byte[64];
+                bool blnFoundFirst = false;
+                byte[] bytBlockBitmap = new byte[64];
                 CmdMemAllocation cmdMA = new CmdMemAllocation();
                 CmdRam cmdRam = new CmdRam();
 
@@ -151,13 +151,13 @@ namespace DalleRex.PrimeLogControl {
                             cmdRam.Length = 64;
                             if ((eErr = communication.Read(cmdRam)) == RxTx.LoggerResponse.RESPONSE_OK)
                             {
-                                for (i = 0; i < bitt.Length; i++)
+                                for (i = 0; i < bytBlockBitmap.Length; i++)
                                 {
-                                    bitt[i] = cmdRam.Data[i];
+                                    bytBlockBitmap[i] = cmdRam.Data[i];
                                 }
 
                                 // Each channel's chain starts afresh from its own first block.
-                                bFirst = false;
+                                blnFoundFirst = false;
 
                                 // Bits 0 to 3 are skipped because those records serve as block
                                 // points, so the first data block is bit 4. Each set bit marks a
@@ -166,13 +166,13 @@ namespace DalleRex.PrimeLogControl {
                                 {
                                     // Bit i lives in byte i / 8 at position i % 8, so block 10 is
                                     // bit 2 of byte 1.
-                                    if ((Convert.ToInt32(bitt[i / 8]) & 1 << i % 8) != 0)
+                                    if ((bytBlockBitmap[i / 8] & 1 << i % 8) != 0)
                                     {
                                         // The first owned block only records where the chain
                                         // starts. Each later one is linked from the block before
                                         // it, so owned blocks form a forward chain in ascending
                                         // order.
-                                        if (bFirst)
+                                        if (blnFoundFirst)
                                         {
                                             cmdRam.LoggingMemoryBlockLink(sLast, Convert.ToInt16(i));
                                             if (communication.Set(cmdRam) != RxTx.LoggerResponse.RESPONSE_OK)
@@ -182,7 +182,7 @@ namespace DalleRex.PrimeLogControl {
                                         }
                                         else
                                         {
-                                            bFirst = true;
+                                            blnFoundFirst = true;
                                             sMin = Convert.ToInt16(i);
                                         }
 
@@ -235,13 +235,13 @@ namespace DalleRex.PrimeLogControl {
 
                     if (cmdEventStatus.EventCount > 0)
                     {
-                        ulong u;
+                        ulong ulEventPos;
                         // The loop reads 15 events per request, and the position wraps modulo
                         // EventCount. It ends when the position lands exactly on CurrentEvent,
                         // or on an abort.
-                        for (u = cmdEventStatus.OldestEvent; u != cmdEventStatus.CurrentEvent && eCommErr != enComms.COMMS_ABORTED; u %= cmdEventStatus.EventCount)
+                        for (ulEventPos = cmdEventStatus.OldestEvent; ulEventPos != cmdEventStatus.CurrentEvent && eCommErr != enComms.COMMS_ABORTED; ulEventPos %= cmdEventStatus.EventCount)
                         {
-                            cmdEventData.EventPosition = u;
+                            cmdEventData.EventPosition = ulEventPos;
                             cmdEventData.NumEvents = 0x0F;
 
                             if (communication.Read(cmdEventData) != RxTx.LoggerResponse.RESPONSE_OK)
@@ -252,14 +252,14 @@ namespace DalleRex.PrimeLogControl {
 
                             for (int i = 0; i < cmdEventData.NumEvents; i++)
                             {
-                                byte[] b = new byte[8];
+                                byte[] bytEvent = new byte[8];
 
                                 for (int j = 0; j < 8; j++)
                                 {
-                                    b[j] = cmdEventData.EventData[i * 8 + j];
+                                    bytEvent[j] = cmdEventData.EventData[i * 8 + j];
                                 }
 
-                                EventLog.AppendData(Slave, this, ref b);
+                                EventLog.AppendData(Slave, this, ref bytEvent);
                                 if (!UpdateCommsProgress())
                                 {
                                     eCommErr = enComms.COMMS_ABORTED;
@@ -269,12 +269,12 @@ namespace DalleRex.PrimeLogControl {
 
                             // The advance uses the NumEvents value from the response, so a reply
                             // with fewer events moves the position by fewer places.
-                            u += cmdEventData.NumEvents;
+                            ulEventPos += cmdEventData.NumEvents;
                         }
 
                         // Ignore error here as it is merely a way to trigger updating the read pointer, is asynchronous and there is nothing we can / should do if the logger 
                         // resets it's memory at this point
-                        cmdEventData.EventPosition = (u + 1) % cmdEventStatus.EventCount;
+                        cmdEventData.EventPosition = (ulEventPos + 1) % cmdEventStatus.EventCount;
                         cmdEventData.NumEvents = 0;
                         communication.Read(cmdEventData);
                     }
@@ -302,7 +302,6 @@ namespace DalleRex.PrimeLogControl {
                             {
                                 EventLogEntry logEventProgramReadback = new EventLogEntry();
                                 logEventProgramReadback.PopulateProgramReadbackEvent(LoggChannel[i].ChannelNum, a_enSystemEventState);
-                                EventLogEntry logEventSystemState = new EventLogEntry();
                                 this.EventLog.EventLogEntries.Add(logEventProgramReadback);
                             }
                         }
@@ -310,7 +309,7 @@ namespace DalleRex.PrimeLogControl {
                 }
             }
 
-            private enComms ReadbackNewData(int a_intSlave, CmdDateTime cmdTime, DialogResult dlgres)
+            private enComms ReadbackNewData(int a_intSlave, CmdDateTime cmdTime, DialogResult a_enSetClock)
             {
                 CmdReadLogData cmdReadLogData = new CmdReadLogData();
                 int            i = 0;
@@ -340,20 +339,20 @@ namespace DalleRex.PrimeLogControl {
 
                                 if ((eErr = communication.Read(cmdLogging)) == RxTx.LoggerResponse.RESPONSE_OK)
                                 {
-                                    if (dlgres == DialogResult.Yes)
+                                    if (a_enSetClock == DialogResult.Yes)
                                     {
-                                        int intTmp = (int)PLUtility.Instance.IndexToMeasInt(Convert.ToInt32(cmdLogging.MeasureInt));
+                                        int intMeasIntSecs = (int)PLUtility.Instance.IndexToMeasInt(cmdLogging.MeasureInt);
                                         // The logger clock is only moved when the user agreed and
                                         // the clock is off by more than one measurement interval.
-                                        if ((intTmp > 0) && (Math.Abs(unchecked((int)(cmdLogging.CurDateTime - cmdTime.PC))) > intTmp))
+                                        if ((intMeasIntSecs > 0) && (Math.Abs(unchecked((int)(cmdLogging.CurDateTime - cmdTime.PC))) > intMeasIntSecs))
                                         {
                                             int timeDelta = unchecked((int)(cmdTime.PC - cmdLogging.CurDateTime));    // logger time is the earlier value before adjusting
                                             // The shift is cut to a whole number of intervals so
                                             // logged timestamps stay on the interval grid. With a
                                             // 900 s interval and a 2000 s difference, the clock
                                             // moves by 1800 s.
-                                            timeDelta = timeDelta / intTmp; // format this to eliminate fractions of an interval
-                                            timeDelta = timeDelta * intTmp;
+                                            timeDelta = timeDelta / intMeasIntSecs; // format this to eliminate fractions of an interval
+                                            timeDelta = timeDelta * intMeasIntSecs;
                                             int iTime = unchecked((int)cmdLogging.CurDateTime);
                                             iTime += timeDelta;
                                             cmdLogging.CurDateTime = unchecked((uint)iTime);
@@ -383,16 +382,16 @@ namespace DalleRex.PrimeLogControl {
                                             default: uiNumToRead = 30; break;
                                         }
                                         enChanType eChanType = chan.ChannelType;
-                                        int intSensorConfig;
+                                        int intApplication;
                                         if (eChanType == enChanType.CHANTYPE_DIGITAL)
                                         {
-                                            intSensorConfig = (int)chan.DigSensor.ApplicationInt;
+                                            intApplication = (int)chan.DigSensor.ApplicationInt;
                                         }
                                         else
                                         {
-                                            intSensorConfig = (int)chan.AnaSensor.ApplicationInt;
+                                            intApplication = (int)chan.AnaSensor.ApplicationInt;
                                         }
-                                        string strTmp = PLUtility.Instance.IndexToApplicationName(eChanType, intSensorConfig);
+                                        string strTmp = PLUtility.Instance.IndexToApplicationName(eChanType, intApplication);
 
                                         if (ProgressBarUpdate != null)
                                         {
@@ -419,7 +418,7 @@ namespace DalleRex.PrimeLogControl {
                                                 // wrapping buffer. Its reads stop at ValueCount and
                                                 // the position goes back to 0, while other modes
                                                 // stop at CurPos.
-                                                if ((lp & 0x07) == 0x03)
+                                                if ((lp & (int)enLogFuncMode.LOG_MODE_MASK) == (int)enLogFuncMode.LOG_CYCLIC)
                                                 {
                                                     if (cmdLogging.LoggedData.NumValues + cmdLogging.LoggedData.Position > cmdLogging.ValueCount)
                                                     {
@@ -434,11 +433,11 @@ namespace DalleRex.PrimeLogControl {
                                                 if ((eErr = communication.Read(cmdLogging.LoggedData)) == RxTx.LoggerResponse.RESPONSE_OK)
                                                 {
                                                     tempData.AppendData(cmdLogging.LoggedData.Data, cmdLogging.LoggedData.NumValues,
-                                                                        cmdLogging.LoggedData.ValueSize, Convert.ToUInt32(cmdLogging.LoggedData.DtTm));
+                                                                        cmdLogging.LoggedData.ValueSize, cmdLogging.LoggedData.DtTm);
 
                                                     cmdReadLogData.ValuesToRead -= cmdLogging.LoggedData.NumValues;
                                                     cmdLogging.LoggedData.Position += cmdLogging.LoggedData.NumValues;
-                                                    if (((Convert.ToInt32(cmdLogging.LogParam) & 0x07) == 0x03) &&
+                                                    if (((cmdLogging.LogParam & (int)enLogFuncMode.LOG_MODE_MASK) == (int)enLogFuncMode.LOG_CYCLIC) &&
                                                         (cmdLogging.LoggedData.Position >= cmdLogging.ValueCount))
                                                     {
                                                         cmdLogging.LoggedData.Position = 0;
@@ -463,7 +462,7 @@ namespace DalleRex.PrimeLogControl {
                                             // last slot instead.
                                             cmdLogging.LoggedData.NumValues = 0;
 
-                                            if (((Convert.ToInt32(cmdLogging.LogParam) & 0x07) == 0x03) &&
+                                            if (((cmdLogging.LogParam & (int)enLogFuncMode.LOG_MODE_MASK) == (int)enLogFuncMode.LOG_CYCLIC) &&
                                                 (cmdLogging.LoggedData.Position == 0) && (cmdLogging.OldestPos != 0))
                                             {
                                                 cmdLogging.LoggedData.Position = cmdLogging.ValueCount - 1;
@@ -526,7 +525,7 @@ namespace DalleRex.PrimeLogControl {
                             LoggChannel[i].DigSensor.SensorType = cmdDigitalInfo.Digital[intDig].Sensor;
                             ((FlowMeter)LoggChannel[i].DigSensor.Application).FCAL = cmdDigitalInfo.Digital[intDig].Calib;
                         }
-                        for (int j = 0; j < 4; j++)
+                        for (int j = 0; j <= (int)enLogFuncType.FUNC_TOTAL; j++)
                         {
                             // Intervals are cleared here so that only ReadLoggingFuncs fills them
                             // in.
@@ -587,7 +586,7 @@ namespace DalleRex.PrimeLogControl {
 								anaChan.AnaSensor.SetSensor(realIndex);
 								// When the scaled flag is set, the calibration is stored times
 								// 100, so 250 gives 2.5.
-								anaChan.AnaSensor.Sensor.PCAL = (Convert.ToBoolean(Convert.ToInt32(cmdAnalogueInfo.Scaled[intAna]))) ? cmdAnalogueInfo.Analogue[intAna].Calib / 100.0f : cmdAnalogueInfo.Analogue[intAna].Calib;
+								anaChan.AnaSensor.Sensor.PCAL = (Convert.ToBoolean(cmdAnalogueInfo.Scaled[intAna])) ? cmdAnalogueInfo.Analogue[intAna].Calib / 100.0f : cmdAnalogueInfo.Analogue[intAna].Calib;
 								anaChan.AnaSensor.Sensor.Range = cmdAnalogueInfo.Analogue[intAna].Range;
 								if ((intSensor == (int)enSens.SENS_PRESSURE) || (intSensor == (int)enSens.SENS_PRESSURE_LINE)) // Pressure range is stored in kPA
 								{
@@ -595,7 +594,7 @@ namespace DalleRex.PrimeLogControl {
 									// that unit, so 1000 becomes 1.0.
 									anaChan.AnaSensor.Sensor.Range /= 1000.0f;
 								}
-								anaChan.AnaSensor.Sensor.GroundLevel = (float)cmdAnalogueInfo.Analogue[intAna].GroundLevel / 100.0f;
+								anaChan.AnaSensor.Sensor.GroundLevel = cmdAnalogueInfo.Analogue[intAna].GroundLevel / 100.0f;
 								// intAna only advances for channels that are available, so it
 								// follows the logger's packed analogue list.
 								anaChan.AnaSensor.Sensor.Offset = cmdAnalogueInfo.Analogue[intAna++].ZeroReading;
@@ -624,7 +623,7 @@ namespace DalleRex.PrimeLogControl {
 			{
                 enComms eCommErr = enComms.COMMS_NO_ERR;
 				int intIndex = 0;
-				string str = "";
+				string strPhoneNumber = "";
 
 				for (intIndex = 0; intIndex < PhoneNumbersToDial.Length; intIndex++) 
 				{
@@ -637,16 +636,16 @@ namespace DalleRex.PrimeLogControl {
 						break;
 					}
 
-					str = "";
+					strPhoneNumber = "";
 
 					for (int j = 0; j < cmdPhone.PhoneNumber.Length; j++) 
 					{
-						str += ((char)Convert.ToChar(cmdPhone.PhoneNumber[j])).ToString();
+						strPhoneNumber += Convert.ToChar(cmdPhone.PhoneNumber[j]).ToString();
 					}
 
 					// Trailing 0xFF padding and line endings are removed. An unset slot comes out
 					// as an empty string.
-					PhoneNumbersToDial[intIndex] = str.TrimEnd(new char[] { '\xFF', '\r', '\n', '\xFF' });
+					PhoneNumbersToDial[intIndex] = strPhoneNumber.TrimEnd(new char[] { '\xFF', '\r', '\n', '\xFF' });
 				}
 
                 return eCommErr;
@@ -824,31 +823,30 @@ namespace DalleRex.PrimeLogControl {
                                 uiLastRead = uiTime;
                             }
 
-                            long lInt = cmdLogging.MeasureInt;
                             int intType = PLUtility.Instance.CVRToFuncType(cmdLogging.CVR);
                             // CVR function types above FUNC_TOTAL are treated as averages so the
                             // index stays within m_objLoggerData.
                             if (intType > Convert.ToInt32(enLogFuncType.FUNC_TOTAL))    intType = Convert.ToInt32(enLogFuncType.FUNC_AVERAGE);
 
                             int intChan = PLUtility.Instance.CVRToChannel(cmdLogging.CVR);
-                            LoggerData tempData = LoggChannel[intSlave * 3 + intChan].m_objLoggerData[intType];
-                            int intLogType = Convert.ToInt32(cmdLogging.LogParam) & 0x07;
+                            LoggerData objLoggerData = LoggChannel[intSlave * 3 + intChan].m_objLoggerData[intType];
+                            int intLogMode = cmdLogging.LogParam & (int)enLogFuncMode.LOG_MODE_MASK;
                             // When the phantom mode is cyclic, only the phantom interval is set,
                             // and the real interval and mode stay as they were.
-                            if (tempData.PhantomLoggingMode == enLogFuncMode.LOG_CYCLIC)
+                            if (objLoggerData.PhantomLoggingMode == enLogFuncMode.LOG_CYCLIC)
                             {
-                                tempData.PhantomMeasurementInterval = Convert.ToInt32(lInt);
+                                objLoggerData.PhantomMeasurementInterval = cmdLogging.MeasureInt;
                             }
                             else
                             {
-                                tempData.MeasurementInterval = Convert.ToInt32(lInt);
-                                tempData.LoggingMode = (enLogFuncMode)intLogType;
+                                objLoggerData.MeasurementInterval = cmdLogging.MeasureInt;
+                                objLoggerData.LoggingMode = (enLogFuncMode)intLogMode;
                             }
 
-                            if (tempData.LoggingMode == enLogFuncMode.LOG_STARTSTOP)
+                            if (objLoggerData.LoggingMode == enLogFuncMode.LOG_STARTSTOP)
                             {
-                                tempData.Start = (uint)m_objJulianConversion.LoggerTimeToJulian(cmdLogging.StartDateTime);
-                                tempData.End = (uint)m_objJulianConversion.LoggerTimeToJulian(cmdLogging.StopDateTime);
+                                objLoggerData.Start = (uint)m_objJulianConversion.LoggerTimeToJulian(cmdLogging.StartDateTime);
+                                objLoggerData.End = (uint)m_objJulianConversion.LoggerTimeToJulian(cmdLogging.StopDateTime);
                             }
                             ++cvr;
                         }

@@ -69,7 +69,7 @@ namespace DalleRex.PrimeLogControl
     private EventLog m_objEventLog;
 
     //To store last data read
-    private uint m_untLastRead;
+    private uint m_ulLastRead;
 
     private bool m_bolConfigValid = false;
 
@@ -107,14 +107,14 @@ namespace DalleRex.PrimeLogControl
     /// These instance fields start with the same values as the public CHLORINE constants, but they
     /// can be changed separately through the properties.
     /// </summary>
-    private double m_dblChlorineGain         = 0.3d ; /// Default
-    private double m_dblChlorineDefaultOffsetV  = 0.045d ;
-    private double m_dblChlorineDefaultOffsetMgL = 0.15d ;
-    private double m_dblChlorineSpanV = 2d ;
+    private double m_dblChlorineGain         = CHLORINE_GAIN ;
+    private double m_dblChlorineDefaultOffsetV  = CHLORINE_DEFAULT_DEFAULT_OFFSETV ;
+    private double m_dblChlorineDefaultOffsetMgL = CHLORINE_DEFAULT_OFFSET_MGL ;
+    private double m_dblChlorineSpanV = CHLORINE_SPAN_V ;
     private bool m_Is8BitTransducer ;
     private bool m_Is12BitTransducer = true ;
     /// <summary>
-    /// Does the discharge and depth sample on a reading from a flowmeter have to occur simultaneously?
+    /// Does the logger have an internal transducer (CmdLogInfo.IsInternal)?
     /// </summary>
     private bool m_IsInternal ;
 
@@ -243,7 +243,7 @@ namespace DalleRex.PrimeLogControl
     /// </summary>
     public event ProgressBarUpdateEventHandler ProgressBarUpdate;
     /// <summary>
-    /// Event raised inside ReadLoggingFunction has read a function.
+    /// Event raised each time a logging function has been read.
     /// </summary>
     public event LoggingFunctionReadHandler DataRead ;
     /// <summary>
@@ -554,8 +554,8 @@ namespace DalleRex.PrimeLogControl
     /// </summary>
     public uint LastRead 
     {
-      get {return m_untLastRead;}
-      set {m_untLastRead = value;}
+      get {return m_ulLastRead;}
+      set {m_ulLastRead = value;}
     }
 
     /// <summary>
@@ -820,11 +820,11 @@ namespace DalleRex.PrimeLogControl
 
       // These are the default modem strings in the order they are stored: initialisation, dial
       // prefix, answer, escape and hang-up.
-      m_strModemStrings[0] = "ATV0S0=1";
-      m_strModemStrings[1] = "ATDT" ;
-      m_strModemStrings[2] = "ATA" ;
-      m_strModemStrings[3] = "+++";
-      m_strModemStrings[4] = "ATH";
+      m_strModemStrings[(int)enModemStringOffsets.Init] = "ATV0S0=1";
+      m_strModemStrings[(int)enModemStringOffsets.Dial] = "ATDT" ;
+      m_strModemStrings[(int)enModemStringOffsets.Answer] = "ATA" ;
+      m_strModemStrings[(int)enModemStringOffsets.Offline] = "+++";
+      m_strModemStrings[(int)enModemStringOffsets.HangUp] = "ATH";
 
       //Select default logger
       SetLoggerType(enLoggerType.PrimeLog_4);
@@ -848,10 +848,10 @@ namespace DalleRex.PrimeLogControl
 
       // Device and address capabilities are filled in on each line before the lines are returned,
       // so callers see complete line data.
-      foreach(Line a_objLine in ModemPort.Lines)
+      foreach(Line objLine in ModemPort.Lines)
       {
-        a_objLine.GetDeviceCaps();
-        a_objLine.FillAddressCaps();
+        objLine.GetDeviceCaps();
+        objLine.FillAddressCaps();
       }
 
       return ModemPort.Lines;
@@ -970,8 +970,7 @@ namespace DalleRex.PrimeLogControl
             mrSetClock = ModelessMessageBox.Show(resourceManager.GetString("srloggertimeoutbymorethan1minute"),resourceManager.GetString("srLoggerTime"),MessageBoxButtons.YesNo,MessageBoxIcon.Question,MessageBoxDefaultButton.Button1);
           if(mrSetClock == DialogResult.Yes)
           {
-            // Logging block 1 is read before the time is written. Its state at that point is
-            // passed on through the shared cmdLogging command.
+            // Logging block 1 is read before the time is written.
             cmdLogging.CVR = 1 ;
 
             communication.Read(cmdLogging) ;
@@ -1040,9 +1039,6 @@ namespace DalleRex.PrimeLogControl
     public enComms ReadConfig(bool a_blnDisconnect,bool a_blnAutoDialOrAlarmInProgress)
     {
       m_blnAutoDialOrAlarmInProgress = a_blnAutoDialOrAlarmInProgress;
-      CmdSensor objSensorCommand = new CmdSensor();
-      CmdHostSiteInfo objHostSiteInfo = new CmdHostSiteInfo();
-      CmdLookupTable objLookupCommand = new CmdLookupTable();
 
       enComms enReturn = enComms.COMMS_NO_ERR;
       bool blnDisconnect = false;
@@ -1082,10 +1078,10 @@ namespace DalleRex.PrimeLogControl
 
         int intLoop ;
 
-        int iWhileLoopProgresses = this.Channels <= 3 ? 1 : 2 ;
+        int intNumSlaves = this.Channels <= 3 ? 1 : 2 ;
         // The progress maximum is the number of progress steps per slave times the slave count.
         // For example, with 4 channels this gives 37 * 2 = 74.
-        int intMaxSteps = (13 + 12 + 6 + 6) * iWhileLoopProgresses ;
+        int intMaxSteps = (13 + 12 + 6 + 6) * intNumSlaves ;
         if(this.ProgressBarUpdate != null) 
         {
           if(this.m_enCommsSetting == enCommsSettings.Modem)
@@ -1114,7 +1110,7 @@ namespace DalleRex.PrimeLogControl
           // after the loop, which adjusts channel availability, still runs before END.
           if(enReturn != enComms.COMMS_NO_ERR) break ;
 
-          /// This is where the the logging funciton information is read.
+          // This is where the logging function information is read.
           enReturn = ReadLoggingFuncs(intLoop);
           if(enReturn != enComms.COMMS_NO_ERR) break ;
 
@@ -1126,8 +1122,8 @@ namespace DalleRex.PrimeLogControl
           {
             // Only the first two channels of each slave's block are checked for a flow total. For
             // slave 1 these are channels 3 and 4.
-            Channel a_objChannel = this.LoggChannel[(intLoop * this.MaxPrimeLogChannels/2) + intLoop2];
-            if((enReturn = ReadFlowTotal(a_objChannel)) !=0)
+            Channel objChannel = this.LoggChannel[(intLoop * this.MaxPrimeLogChannels/2) + intLoop2];
+            if((enReturn = ReadFlowTotal(objChannel)) != enComms.COMMS_NO_ERR)
               break;
 
           }
@@ -1141,14 +1137,14 @@ namespace DalleRex.PrimeLogControl
         // When channel 0 is a flow application whose sensor number does not map to a flow meter
         // type, channel 1 is marked unavailable. Channels 3 and 4 are handled the same way below
         // for the second slave.
-        if(this.LoggChannel[0].ChannelAvailable && this.LoggChannel[0].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER // if analogue && of type flow
-          && PLUtility.Instance.SensorNumberToMeterType(((FlowMeter)this.LoggChannel[0].DigSensor.Application).SensorNumber) != (int)enMeterType.FLOW)// 4 : depth, 1-3 flow
-          this.LoggChannel[1].ChannelAvailable = false ;
+        if(this.LoggChannel[(int)enChanNum.CHANNEL_DIG1A].ChannelAvailable && this.LoggChannel[(int)enChanNum.CHANNEL_DIG1A].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER // if digital && of type flow
+          && PLUtility.Instance.SensorNumberToMeterType(((FlowMeter)this.LoggChannel[(int)enChanNum.CHANNEL_DIG1A].DigSensor.Application).SensorNumber) != (int)enMeterType.FLOW)// 4 : depth, 1-3 flow
+          this.LoggChannel[(int)enChanNum.CHANNEL_DIG1B].ChannelAvailable = false ;
 
-        if(this.LoggChannel[3].ChannelAvailable
-            && this.LoggChannel[3].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER // if analogue && of type flow
-          && PLUtility.Instance.SensorNumberToMeterType(((FlowMeter)this.LoggChannel[3].DigSensor.Application).SensorNumber) != (int)enMeterType.FLOW)// 4 : depth, 1-3 flow
-          this.LoggChannel[4].ChannelAvailable = false ;
+        if(this.LoggChannel[(int)enChanNum.CHANNEL_DIG2A].ChannelAvailable
+            && this.LoggChannel[(int)enChanNum.CHANNEL_DIG2A].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER // if digital && of type flow
+          && PLUtility.Instance.SensorNumberToMeterType(((FlowMeter)this.LoggChannel[(int)enChanNum.CHANNEL_DIG2A].DigSensor.Application).SensorNumber) != (int)enMeterType.FLOW)// 4 : depth, 1-3 flow
+          this.LoggChannel[(int)enChanNum.CHANNEL_DIG2B].ChannelAvailable = false ;
 
 
       }
@@ -1201,7 +1197,7 @@ namespace DalleRex.PrimeLogControl
           this.Version = objHostSiteInfo.Version;
           // The ProgrammedByPW flag decides which configuration layout is read, and NewConfig
           // records that choice for later use.
-          if(objHostSiteInfo.ProgrammedByPW == false) /// Bit o programming.
+          if(objHostSiteInfo.ProgrammedByPW == false) // Programming flag bit.
           {
             enReturn = ReadOldConfig();
             NewConfig = false ;
