@@ -23,8 +23,6 @@ namespace DalleRex.PrimeLogControl
         /// <returns></returns>
         private enComms ReadFlowTotal(Channel a_objChannel)
         {
-            enComms Ret = enComms.COMMS_NO_ERR;
-
             // See if channel is a digital channel with a flow meter connected
             if ((a_objChannel.ChannelType == enChanType.CHANTYPE_DIGITAL) && (a_objChannel.DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER))
             {
@@ -35,7 +33,7 @@ namespace DalleRex.PrimeLogControl
                 enChanNum ChanNum = enChanNum.CHANNEL_DIG1A;
                 // Channel numbers above 2 are folded down by 3, so the second slave's channels
                 // reuse the first slave's CVR numbering. For example, channel 4 maps to 1.
-                if (a_objChannel.ChannelNum > 2)
+                if (a_objChannel.ChannelNum > (int)enChanNum.CHANNEL_ANA1)
                     ChanNum = (enChanNum)a_objChannel.ChannelNum - 3;
                 else
                     ChanNum = (enChanNum)a_objChannel.ChannelNum;
@@ -49,16 +47,16 @@ namespace DalleRex.PrimeLogControl
                     return enComms.COMMS_ABORTED;
 
                 // Convert the value and store it
-                uint ret = (uint)(CommandCVR.Data[0] + (CommandCVR.Data[1] << 8) + (CommandCVR.Data[2] << 16) + (CommandCVR.Data[3] << 24));
+                uint ulRawValue = (uint)(CommandCVR.Data[0] + (CommandCVR.Data[1] << 8) + (CommandCVR.Data[2] << 16) + (CommandCVR.Data[3] << 24));
                 double FlowTotalIndex = 0;
                 // When the register holds 0x82828282, no calibration is done and the stored flow
                 // total stays at 0.
-                if (ret != 0x82828282u)
-                    FlowTotalIndex = a_objChannel.CalValue(ret, false, false, (eCVRNumber)CVRList[0]);
+                if (ulRawValue != BatteryLevel.LOGGER_NO_VALUE)
+                    FlowTotalIndex = a_objChannel.CalValue(ulRawValue, false, false, (eCVRNumber)CVRList[0]);
 
                 ((FlowMeter)a_objChannel.DigSensor.Application).FlowTotalIndex = FlowTotalIndex;
             }
-            return Ret;
+            return enComms.COMMS_NO_ERR;
         }
 
         /// <summary>
@@ -79,9 +77,9 @@ namespace DalleRex.PrimeLogControl
             )
         {
             uint StopJDay;
-            uint StartMosDay;
+            uint MeasIntervalSecs;
             uint NumValsBack;
-            uint VcntToRead;
+            uint ValuesHeld;
 
             bool bCalcValsToRead = false;
 
@@ -116,10 +114,10 @@ namespace DalleRex.PrimeLogControl
                     StopJDay = a_untStop;
                 }
 
-                StartMosDay = (uint)PLUtility.Instance.IndexToMeasInt(a_objCmdLogReadFunc.MeasureInt);
+                MeasIntervalSecs = (uint)PLUtility.Instance.IndexToMeasInt(a_objCmdLogReadFunc.MeasureInt);
 
                 //If the measurement interval is 0, we want to avoid a divison by 0
-                if (StartMosDay == 0)
+                if (MeasIntervalSecs == 0)
                 {
                     a_objReadData.ValuesToRead = 0;
                     NumValsBack = 0;
@@ -129,34 +127,34 @@ namespace DalleRex.PrimeLogControl
                     // This is an inclusive count of intervals between start and stop. For example,
                     // stop minus start of 3600 with a 900 interval gives 3600 / 900 + 1 = 5
                     // values. Start must not be after stop, or the unsigned subtraction wraps.
-                    a_objReadData.ValuesToRead = (StopJDay - a_untStart) / StartMosDay + 1;
+                    a_objReadData.ValuesToRead = (StopJDay - a_untStart) / MeasIntervalSecs + 1;
                     // This counts back from the logger's own current time, not from the stop date,
                     // so the read position lines up with CurPos.
-                    NumValsBack = ((uint)m_objJulianConversion.LoggerTimeToJulian(a_objCmdLogReadFunc.CurDateTime) - a_untStart) / StartMosDay + 1;
+                    NumValsBack = ((uint)m_objJulianConversion.LoggerTimeToJulian(a_objCmdLogReadFunc.CurDateTime) - a_untStart) / MeasIntervalSecs + 1;
                 }
 
                 if (a_objCmdLogReadFunc.CurPos >= a_objCmdLogReadFunc.OldestPos)
                 {
-                    VcntToRead = a_objCmdLogReadFunc.CurPos - a_objCmdLogReadFunc.OldestPos;
+                    ValuesHeld = a_objCmdLogReadFunc.CurPos - a_objCmdLogReadFunc.OldestPos;
                 }
                 else
                 {
                     // This is the wrapped case of the cyclic area. For example, CurPos 100,
                     // OldestPos 900 and ValueCount 1000 give 100 - 900 + 1000 = 200 values held.
                     // The unsigned arithmetic wraps in the middle but ends up correct.
-                    VcntToRead = a_objCmdLogReadFunc.CurPos - a_objCmdLogReadFunc.OldestPos + a_objCmdLogReadFunc.ValueCount;
+                    ValuesHeld = a_objCmdLogReadFunc.CurPos - a_objCmdLogReadFunc.OldestPos + a_objCmdLogReadFunc.ValueCount;
                 }
 
                 // The area cannot go back further than the values it actually holds, so the count
                 // is clamped to what is stored.
-                if (NumValsBack > VcntToRead)
+                if (NumValsBack > ValuesHeld)
                 {
-                    NumValsBack = VcntToRead;
+                    NumValsBack = ValuesHeld;
                 }
 
                 /*****************************************************
                  * Calculate our start position (Cyclic memory area) *
-                 * PosToRead is in values (int's, short's etc.)       *
+                 * StartPos is in values (int's, short's etc.)        *
                  *****************************************************/
                 if (NumValsBack > a_objCmdLogReadFunc.CurPos)
                 {
@@ -197,7 +195,7 @@ namespace DalleRex.PrimeLogControl
             uint MeasurementInterval = System.Convert.ToUInt32(PLUtility.Instance.IndexToMeasInt(a_objLogFunc.MeasureInt));
 
 
-            if (System.Convert.ToInt32(System.Convert.ToInt32(a_objLogFunc.LogParam) & (byte)enLogFuncMode.LOG_MODE_MASK) == (byte)enLogFuncMode.LOG_MODE_DAYLIGHT_SAVE)
+            if ((a_objLogFunc.LogParam & (byte)enLogFuncMode.LOG_MODE_MASK) == (byte)enLogFuncMode.LOG_MODE_DAYLIGHT_SAVE)
             {
                 // Daylight saving has changed, make sure that we read another reading past
                 // the daylight savings change so that this change is recorded
@@ -364,8 +362,8 @@ namespace DalleRex.PrimeLogControl
                         Result.DataUnits = new DataUnitsType(DataUnitsEnum.UnitsMetres);
                     }
 
-                    Result.ReadingsType = (ReadingsType)(ReadingsTypeEnum)FuncType;
-                    // The name ends in 2 for CHAN_3a and in 1 for CHAN_2a.
+                    Result.ReadingsType = (ReadingsType)FuncType;
+                    // The name ends in 2 for CHANNEL_ANA2 and in 1 for CHANNEL_ANA1.
                     Result.Name = String.Format("{0} {1}", Result.Type.ToString(), a_objChannel.ChannelNum == (int)enChanNum.CHANNEL_ANA2 ? 2 : 1);
 
                     ArrayList values = new ArrayList();
@@ -373,8 +371,8 @@ namespace DalleRex.PrimeLogControl
                     for (int y = 0; y < a_objData.Data.Count; y++)
                     {
 
-                        int peakVal = Convert.ToInt32(a_objData.Data[y]);
-                        double value = a_objChannel.CalPressureValue(peakVal, true, true);
+                        int intRawVal = Convert.ToInt32(a_objData.Data[y]);
+                        double value = a_objChannel.CalPressureValue(intRawVal, true, true);
                         // The logger's no-value marker is swapped for the library's NO_VALUE so
                         // that consumers see a single marker.
                         if (value == FLOAT_NO_VALUE)
@@ -398,7 +396,7 @@ namespace DalleRex.PrimeLogControl
         /// </summary>
         /// <param name="a_objChannel">The channel form which the log data is being read</param>
         /// <param name="a_intFuncType">The logging function type</param>
-        /// <param name="a_bytFrom">The ArraryList containing the raw log data bytes</param>
+        /// <param name="a_lstFrom">The ArrayList containing the raw logged values</param>
         /// <param name="a_intSize">The size of the data to read e.g. byte, short, float</param>
         /// <param name="a_dblTo">Array of doubles to contain the converted log data</param>
         /// <param name="a_shtTimeTo">Array of shorts to contain the time data</param>
@@ -407,7 +405,7 @@ namespace DalleRex.PrimeLogControl
         private bool ConvertToUnits(
             Channel a_objChannel,		// I - channel number etc
             int a_intFuncType,			// I - logging function type
-            ArrayList a_bytFrom,	    // I - buffer containing values to convert to units
+            ArrayList a_lstFrom,	    // I - buffer containing values to convert to units
             int a_intSize,				// I - size of values (bytes)
             ref double[] a_dblTo,			// O - buffer to contain results
             ref short[] a_shtTimeTo,		// O - array for shorts
@@ -416,38 +414,38 @@ namespace DalleRex.PrimeLogControl
         {
             int h;
             int j = 0;
-            double Val = 0.0;
+            double dblCalVal = 0.0;
             bool blnTimeData = false;
 
             int CVR = a_objChannel.GetLoggingFuncCVR(a_intFuncType);
             for (h = 0; h < a_intNValues; h++)
             {
-                // One entry of a_bytFrom is taken per value, whatever a_intSize is.
-                uint val = Convert.ToUInt32(a_bytFrom[j++]);
-                Val = CalibrateValue(ref blnTimeData, a_intSize, a_objChannel, h, CVR, val, a_intFuncType, ref a_shtTimeTo);
+                // One entry of a_lstFrom is taken per value, whatever a_intSize is.
+                uint ulRaw = Convert.ToUInt32(a_lstFrom[j++]);
+                dblCalVal = CalibrateValue(ref blnTimeData, a_intSize, a_objChannel, h, CVR, ulRaw, a_intFuncType, ref a_shtTimeTo);
 
                 // No-value, over-range and under-range results are all stored as NO_VALUE, so
                 // range information is not passed on.
-                if ((Val == FLOAT_NO_VALUE) || (Val == FLOAT_OVER_RANGE) || (Val == FLOAT_UNDER_RANGE))
+                if ((dblCalVal == FLOAT_NO_VALUE) || (dblCalVal == FLOAT_OVER_RANGE) || (dblCalVal == FLOAT_UNDER_RANGE))
                     a_dblTo[h] = LoggingFunction.NO_VALUE;
                 else
-                    a_dblTo[h] = Val;
+                    a_dblTo[h] = dblCalVal;
             }
 
             return blnTimeData;
         }
 
-        public double CalibrateValue(Channel a_objChannel, int a_intCVR, uint a_intFrom)
+        public double CalibrateValue(Channel a_objChannel, int a_intCVR, uint a_ulFrom)
         {
             short[] shtTimeTo = new short[2];
             bool blnTimeData = false;
             // A size of 1 means the value always goes through 16-bit sign extension. Index 1
             // writes into the two-element scratch array, which is then discarded.
-            return CalibrateValue(ref blnTimeData, 1, a_objChannel, 1, a_intCVR, a_intFrom, (int)enLogFuncType.FUNC_AVERAGE, ref shtTimeTo);
+            return CalibrateValue(ref blnTimeData, 1, a_objChannel, 1, a_intCVR, a_ulFrom, (int)enLogFuncType.FUNC_AVERAGE, ref shtTimeTo);
         }
 
         /// <summary>
-        /// Calibrate a value from a_dwFrom
+        /// Calibrate a value from a_ulFrom
         /// </summary>
         public double CalibrateValue(
                     ref bool a_blnTimeData,// O - set if time
@@ -455,12 +453,11 @@ namespace DalleRex.PrimeLogControl
                     Channel a_objChannel,				// I - containing signs for the channel we are calibrating for
                     int a_intIndex,						// I - index for containing the result
                     int a_intCVR,						// I - CurrentValueRegister index
-                    uint a_intFrom,						// I - the value to convert
+                    uint a_ulFrom,						// I - the value to convert
                     int a_intFuncType,					// I - function
-                    ref short[] a_shtTimeto)			// O - time value
+                    ref short[] a_shtTimeTo)			// O - time value
         {
             double CalVal = 0;
-            short shtTime = 0;
             uint ulFrom = 0;
 
             switch (a_intSize)
@@ -468,16 +465,16 @@ namespace DalleRex.PrimeLogControl
                 // Size 0 passes the value straight through, size 1 is sign-extended from 16 bits,
                 // and any larger size may carry time data in its top half.
                 case 0:
-                    CalVal = a_objChannel.CalValue(a_intFrom, true, true, (eCVRNumber)a_intCVR);
+                    CalVal = a_objChannel.CalValue(a_ulFrom, true, true, (eCVRNumber)a_intCVR);
                     break;
                 case 1:
                     // A 16-bit reading is sign-extended so that negative readings reach CalValue
                     // as negative 32-bit values.
-                    ulFrom = SignExtend(Convert.ToUInt16(a_intFrom));
+                    ulFrom = SignExtend(Convert.ToUInt16(a_ulFrom));
                     CalVal = a_objChannel.CalValue(ulFrom, true, true, (eCVRNumber)a_intCVR);
                     break;
                 default:
-                    ulFrom = a_intFrom;
+                    ulFrom = a_ulFrom;
                     // Check if time data and separate it out
                     if (a_intFuncType != (int)enLogFuncType.FUNC_TEMP)
                     {
@@ -485,9 +482,8 @@ namespace DalleRex.PrimeLogControl
                         // For example, 0x0003FFFE gives a time of 3 and a reading of 0xFFFE.
                         // Convert.ToInt16 throws OverflowException when the top half is above
                         // 0x7FFF, because it range-checks rather than reinterpreting bits.
-                        shtTime = (Convert.ToInt16(ulFrom >> 16));
-                        a_shtTimeto[a_intIndex] = shtTime;
-                        ulFrom = Convert.ToUInt32(ulFrom & 0xffffu);
+                        a_shtTimeTo[a_intIndex] = Convert.ToInt16(ulFrom >> 16);
+                        ulFrom = ulFrom & 0xffffu;
                         a_blnTimeData = true;
                     }
                     CalVal = a_objChannel.CalValue(ulFrom, true, true, (eCVRNumber)a_intCVR);
@@ -525,10 +521,7 @@ namespace DalleRex.PrimeLogControl
 
         /************************************************************************
          * Calculate the stop when full value (stop when memory area is filled) *
-         * for the selected logging function. If the StopWhenFull is already    *
-         * valid, it will not be recalculated, i.e. to override any recalc,     * 
-         * clear the StopWhenFull variable (update the LogFunc record - ADD)    *
-         * and call this method.                                                *
+         * for the selected logging function. It is always recalculated.        *
          ************************************************************************/
         public uint CalcStopWhenFullMemory(int a_intChannel, int a_intLoggingFunc, bool a_bForceCyclicTime)
         {
@@ -538,15 +531,15 @@ namespace DalleRex.PrimeLogControl
             uint ulStopWhenFull = 0;
             uint EventMemSize = 0;
             int intSlave = a_intChannel > (int)enChanNum.CHANNEL_ANA1 ? 1 : 0;
-            DataLogging[] a_lstLoggingFuncParams = new DataLogging[6];
-            for (int i = 0; i < a_lstLoggingFuncParams.Length; ++i)
-                a_lstLoggingFuncParams[i] = new DataLogging();
+            DataLogging[] lstLoggingFuncParams = new DataLogging[6];
+            for (int i = 0; i < lstLoggingFuncParams.Length; ++i)
+                lstLoggingFuncParams[i] = new DataLogging();
 
             // This starts from a fixed memory size and reserves 8 bytes of VCNT per 160 bytes. For
             // example, 120720 / 160 = 754 VCNTs, and 120720 - 754 * 8 = 114688 bytes left.
             m_ulMemAvailable = 120720u;
             uint VCntCount = m_ulMemAvailable / 160;
-            m_ulMemAvailable -= VCntCount * 8;
+            m_ulMemAvailable -= VCntCount * EIGHT_BYTE_BLOCK;
 
             // The available memory is replaced by the value CalcNumCyclicBytesPerDay returns
             // before the event memory is taken off. The order matters because CalcEventMemory
@@ -559,10 +552,10 @@ namespace DalleRex.PrimeLogControl
 
             // Only the first N entries filled by GetLoggingFuncSetParams are summed. There are at
             // most 6, the size of the array.
-            int noToCalcCyclicMemFor = Convert.ToInt32(LoggChannel[a_intChannel].GetLoggingFuncSetParams(a_intLoggingFunc, a_lstLoggingFuncParams));
+            int noToCalcCyclicMemFor = LoggChannel[a_intChannel].GetLoggingFuncSetParams(a_intLoggingFunc, lstLoggingFuncParams);
             for (int i = 0; i < noToCalcCyclicMemFor; i++)
             {
-                ulStopWhenFull += CalcStopWhenFullVcnt(intSlave, a_lstLoggingFuncParams[i], a_bForceCyclicTime);
+                ulStopWhenFull += CalcStopWhenFullVcnt(intSlave, lstLoggingFuncParams[i], a_bForceCyclicTime);
             }
 
             return ulStopWhenFull;
@@ -572,22 +565,22 @@ namespace DalleRex.PrimeLogControl
         {
             uint EventMemSize;
             // Each event count entry takes 8 bytes.
-            EventMemSize = a_ulEventCount * 8;
+            EventMemSize = a_ulEventCount * EIGHT_BYTE_BLOCK;
 
             // Now if we have some event functions then make some space for them
             if (NumEventFunctions > 0)
             {
                 // Don't resteal any free space from the logging function
-                // Work out the what proportion of physical log functions (NumLogFuncs) their are
-                // from the total number of Logging Functions (NumLogFuncs + NumEventFuncs + NumSingleRegFuncs)
+                // Work out what proportion of all the logging functions (TotalFunctions) are
+                // event functions (NumEventFunctions)
                 // and use this same proportion to steal a proportion of memory space for the event functions
 
-                a_ulEventCount = a_ulEventCount + ((uint)(((long)m_ulMemAvailable / TotalFunctions) * NumEventFunctions) / 8);
+                a_ulEventCount = a_ulEventCount + ((uint)(((long)m_ulMemAvailable / TotalFunctions) * NumEventFunctions) / EIGHT_BYTE_BLOCK);
 
                 // Final adjustment, make sure that this EventCount is a multiple of the memory chunk size
-                // Chop a couple of 8 byte VCNTs based on the  proportion of logging functions to event functions
-                a_ulEventCount = (a_ulEventCount * 8 - 2044u) / 8; // minus off one memory chunk
-                EventMemSize = (uint)(a_ulEventCount * 8);
+                // Take off one 2044 byte memory chunk, counted in 8 byte entries
+                a_ulEventCount = (a_ulEventCount * EIGHT_BYTE_BLOCK - 2044u) / EIGHT_BYTE_BLOCK; // minus off one memory chunk
+                EventMemSize = a_ulEventCount * EIGHT_BYTE_BLOCK;
             }
 
             return EventMemSize;
@@ -601,17 +594,17 @@ namespace DalleRex.PrimeLogControl
             // Any other mode returns 0.
             if ((a_objLoggingFuncParams.LogParam & 3) == (int)enLogFuncMode.LOG_CYCLIC || a_bForceCyclicTime)
             {
-                // Work out the number of samples per 24 hours
-                int intLoggingParams = PLUtility.Instance.CVRToDataSize(a_objLoggingFuncParams.CVR);
+                // Look up the size of each logged value
+                int intDataSizeIndex = PLUtility.Instance.CVRToDataSize(a_objLoggingFuncParams.CVR);
                 // This is bytes logged per day at this interval. For example, 2-byte data at a 900
                 // s interval gives 86400 * 2 / 900 = 192 bytes.
-                ulStopWhenFull = Convert.ToUInt32(86400L * DataTypeSize[intLoggingParams] / PLUtility.Instance.IndexToMeasInt(a_objLoggingFuncParams.MeasureInt));
+                ulStopWhenFull = Convert.ToUInt32(86400L * DataTypeSize[intDataSizeIndex] / PLUtility.Instance.IndexToMeasInt(a_objLoggingFuncParams.MeasureInt));
 
                 // This method calculates the amount of cyclic memory space that this Logging Function will steal
                 // based on the total number of cyclic bytes for a logger if this single Logging Function was recording
                 // for 24 hours
 
-                ulStopWhenFull = Convert.ToUInt32((float)m_ulMemAvailable * (float)ulStopWhenFull / (float)NumCyclicBytesPerDay[a_intSlave]);
+                ulStopWhenFull = Convert.ToUInt32((float)m_ulMemAvailable * ulStopWhenFull / NumCyclicBytesPerDay[a_intSlave]);
 
                 // Calculate the nearest multiple of the memory chunk size that will be stolen up by this logging function
                 // and remove it from the memory available. Also check that the LoggingFuncStopWhenFull
@@ -622,7 +615,7 @@ namespace DalleRex.PrimeLogControl
 
                 //Now work out the position in the array where this LoggingFunction is going to record to
                 //StopWhenFull is in values
-                ulStopWhenFull /= Convert.ToUInt32(DataTypeSize[intLoggingParams]);
+                ulStopWhenFull /= Convert.ToUInt32(DataTypeSize[intDataSizeIndex]);
             }
             return ulStopWhenFull;
         }
@@ -652,7 +645,7 @@ namespace DalleRex.PrimeLogControl
 
             if (ret == enComms.COMMS_NO_ERR)
             {
-                // CHAN_2a uses the first analogue host block. Every other channel uses the second.
+                // CHANNEL_ANA1 uses the first analogue host block. Every other channel uses the second.
                 CmdHostInfo.enHostBlock block = (a_intChannel == (int)enChanNum.CHANNEL_ANA1) ? CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1 : CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2;
                 ret = SetAnalogueHostInfo(block);
             }
@@ -664,38 +657,38 @@ namespace DalleRex.PrimeLogControl
             // the offset is written.
             if (!blnAutoZero && ret == enComms.COMMS_NO_ERR)
             {
-                LoggingFunctionEnum objMeasurement = LoggingFunctionEnum.None;
+                LoggingFunctionEnum enMeasurement = LoggingFunctionEnum.None;
                 DataUnitsType objUnits = new DataUnitsType();
                 double PrevOffsetValue;
                 Channel channel = a_objLogger.LoggChannel[a_intChannel];
-                channel.GetUserUnits(ref objMeasurement, ref objUnits);
+                channel.GetUserUnits(ref enMeasurement, ref objUnits);
 
                 PrevOffsetValue = channel.AnaSensor.Sensor.Offset;
 
                 // The offset is calibrated as an absolute count and its sign is put back
                 // afterwards, so CalValue only ever sees a non-negative count.
-                double dblOffsetAbs = channel.CalValue((int)Math.Abs(channel.AnaSensor.Sensor.Offset), false, false, eCVRNumber.cvr3);
+                double dblOffset = channel.CalValue((int)Math.Abs(channel.AnaSensor.Sensor.Offset), false, false, eCVRNumber.cvr3);
                 if (PrevOffsetValue < 0.0)
-                    dblOffsetAbs *= -1.0;
+                    dblOffset *= -1.0;
 
                 // The result is converted from the base units to the user's chosen units, so the
                 // message shows the offset as the user reads values.
-                dblOffsetAbs = DataUnitsType.ConvertUnits(
-                    dblOffsetAbs,
-                    (DataUnitsEnum)DataUnitsType.GetPrimeLogBaseUnits(objMeasurement),
-                    (DataUnitsEnum)objUnits
+                dblOffset = DataUnitsType.ConvertUnits(
+                    dblOffset,
+                    DataUnitsType.GetPrimeLogBaseUnits(enMeasurement),
+                    objUnits
                     );
 
-                String objMsg;
+                String strChannelName;
                 if (a_intChannel == (int)enChanNum.CHANNEL_ANA1)
-                    objMsg = resourceManager.GetString("srAnalogue1");
+                    strChannelName = resourceManager.GetString("srAnalogue1");
                 else
-                    objMsg = resourceManager.GetString("srAnalogue2");
+                    strChannelName = resourceManager.GetString("srAnalogue2");
 
                 ModelessMessageBox.Show(
-                    string.Format("{0} {1} {2} {3:F2}", objMsg,
+                    string.Format("{0} {1} {2} {3:F2}", strChannelName,
                     resourceManager.GetString("srAutoZeroSuccessful"),
-                    (float)dblOffsetAbs,
+                    (float)dblOffset,
                     objUnits.ShortDescription),
                     resourceManager.GetString("srAutoZeroSetting"),
                     MessageBoxButtons.OK,
@@ -712,7 +705,7 @@ namespace DalleRex.PrimeLogControl
             JulianConversion objConvert = new JulianConversion();
             for (int i = 0; i < (int)enChanNum.NUM_CHANNELS; i++)
             {
-                for (int j = 0; j <= (int)enLogFuncType.FUNC_TOTAL; j++)
+                for (int j = (int)enLogFuncType.FUNC_AVERAGE; j <= (int)enLogFuncType.FUNC_TOTAL; j++)
                 {
                     int interval = LoggChannel[i].m_objLoggerData[j].MeasurementInterval;
                     LoggingFunction Result = new LoggingFunction();
@@ -755,9 +748,9 @@ namespace DalleRex.PrimeLogControl
                     // letters a and b, and the third gets none. For example, index 4 gives "2b".
                     int channel = (i / 3) + 1;
                     string letter = "";
-                    if (i == 0 || i == 3)
+                    if (i == (int)enChanNum.CHANNEL_DIG1A || i == (int)enChanNum.CHANNEL_DIG2A)
                         letter = "a";
-                    else if (i == 1 || i == 4)
+                    else if (i == (int)enChanNum.CHANNEL_DIG1B || i == (int)enChanNum.CHANNEL_DIG2B)
                         letter = "b";
 
                     Result.Name = title + " " + channel.ToString() + letter;
@@ -879,11 +872,11 @@ namespace DalleRex.PrimeLogControl
                 ProgressBarUpdate(this, new ProgressBarUpdateEventArgs(enProgressType.PROGRESS_SETVALUE, "0"));
             }
 
-            for (int j = 0; j < intNumSlaves; ++j)
+            for (int intSlave = 0; intSlave < intNumSlaves; ++intSlave)
             {
-                // Commands are addressed to slave j, so channel indexes for this pass are offset
-                // by j * 3.
-                communication.CommandAdd.Slave = j;
+                // Commands are addressed to slave intSlave, so channel indexes for this pass are offset
+                // by intSlave * 3.
+                communication.CommandAdd.Slave = intSlave;
 
                 if (LoggerType != enLoggerType.PrimeLog_1F && LoggerType != enLoggerType.PrimeLog_1FM)
                 {
@@ -919,7 +912,7 @@ namespace DalleRex.PrimeLogControl
                     {
                         // Index 2 of each three-channel group holds the pressure reading. For
                         // example, slave 1 uses channel 5.
-                        int channel = j * 3 + 2;
+                        int channel = intSlave * 3 + (int)enChanNum.CHANNEL_ANA1;
 
 
                         // The sum of the ten readings is averaged, whatever its sign.
@@ -946,45 +939,45 @@ namespace DalleRex.PrimeLogControl
                     }
 
                     // Convert the value and store it
-                    uint ret = (uint)(commandCVR.Data[0] + (commandCVR.Data[1] << 8) + (commandCVR.Data[2] << 16) + (commandCVR.Data[3] << 24));
+                    uint ulRawValue = (uint)(commandCVR.Data[0] + (commandCVR.Data[1] << 8) + (commandCVR.Data[2] << 16) + (commandCVR.Data[3] << 24));
                     // The first entry in the list is read as a total and the second as a current
                     // value for the same slave.
-                    int channel = PLUtility.Instance.CVRToChannel(commandCVR.List[0]) + j * 3;
-                    LoggChannel[channel].CurrentTotal = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)(int)commandCVR.List[0]);
-                    ret = commandCVR.Data[4] + ((uint)commandCVR.Data[5] << 8) + ((uint)commandCVR.Data[6] << 16) + ((uint)commandCVR.Data[7] << 24);
-                    channel = PLUtility.Instance.CVRToChannel(commandCVR.List[1]) + j * 3;
+                    int channel = PLUtility.Instance.CVRToChannel(commandCVR.List[0]) + intSlave * 3;
+                    LoggChannel[channel].CurrentTotal = LoggChannel[channel].CalValue(ulRawValue, false, false, (eCVRNumber)commandCVR.List[0]);
+                    ulRawValue = commandCVR.Data[4] + ((uint)commandCVR.Data[5] << 8) + ((uint)commandCVR.Data[6] << 16) + ((uint)commandCVR.Data[7] << 24);
+                    channel = PLUtility.Instance.CVRToChannel(commandCVR.List[1]) + intSlave * 3;
                     // When the second register holds 0x82828282, the value is taken from the third
                     // register. Rain gauge and tip count channels read raw bytes 24 to 27 instead.
-                    if (ret != 0x82828282u)
+                    if (ulRawValue != BatteryLevel.LOGGER_NO_VALUE)
                     {
-                        LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[1]);
+                        LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ulRawValue, false, false, (eCVRNumber)commandCVR.List[1]);
                     }
                     else if (LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.APP_RAINGAUGE && LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.DIG_APP_TIP_COUNT)
                     {
-                        ret = (uint)(commandCVR.Data[8] + (commandCVR.Data[9] << 8) + (commandCVR.Data[10] << 16) + (commandCVR.Data[11] << 24));
-                        LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[2]);
+                        ulRawValue = (uint)(commandCVR.Data[8] + (commandCVR.Data[9] << 8) + (commandCVR.Data[10] << 16) + (commandCVR.Data[11] << 24));
+                        LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ulRawValue, false, false, (eCVRNumber)commandCVR.List[2]);
                     }
                     else
                         LoggChannel[channel].CurrentValue = System.BitConverter.ToUInt32(commandCVR.Data, 24);
 
-                    channel = PLUtility.Instance.CVRToChannel(commandCVR.List[3]) + j * 3;
+                    channel = PLUtility.Instance.CVRToChannel(commandCVR.List[3]) + intSlave * 3;
 
                     // The second group of registers is only decoded when that channel is present
                     // on the logger.
                     if (LoggChannel[channel].ChannelAvailable)
                     {
-                        ret = (uint)(commandCVR.Data[12] + (commandCVR.Data[13] << 8) + (commandCVR.Data[14] << 16) + (commandCVR.Data[15] << 24));
-                        LoggChannel[channel].CurrentTotal = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[3]);
-                        ret = commandCVR.Data[16] + ((uint)commandCVR.Data[17] << 8) + ((uint)commandCVR.Data[18] << 16) + ((uint)commandCVR.Data[19] << 24);
-                        channel = PLUtility.Instance.CVRToChannel(commandCVR.List[4]) + j * 3;
-                        if (ret != 0x82828282u)
+                        ulRawValue = (uint)(commandCVR.Data[12] + (commandCVR.Data[13] << 8) + (commandCVR.Data[14] << 16) + (commandCVR.Data[15] << 24));
+                        LoggChannel[channel].CurrentTotal = LoggChannel[channel].CalValue(ulRawValue, false, false, (eCVRNumber)commandCVR.List[3]);
+                        ulRawValue = commandCVR.Data[16] + ((uint)commandCVR.Data[17] << 8) + ((uint)commandCVR.Data[18] << 16) + ((uint)commandCVR.Data[19] << 24);
+                        channel = PLUtility.Instance.CVRToChannel(commandCVR.List[4]) + intSlave * 3;
+                        if (ulRawValue != BatteryLevel.LOGGER_NO_VALUE)
                         {
-                            LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[4]);
+                            LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ulRawValue, false, false, (eCVRNumber)commandCVR.List[4]);
                         }
                         else if (LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.APP_RAINGAUGE && LoggChannel[channel].DigSensor.ApplicationInt != CmdHostDigitalInfo.enDigApp.DIG_APP_TIP_COUNT)
                         {
-                            ret = (uint)(commandCVR.Data[20] + (commandCVR.Data[21] << 8) + (commandCVR.Data[22] << 16) + (commandCVR.Data[23] << 24));
-                            LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ret, false, false, (eCVRNumber)commandCVR.List[5]);
+                            ulRawValue = (uint)(commandCVR.Data[20] + (commandCVR.Data[21] << 8) + (commandCVR.Data[22] << 16) + (commandCVR.Data[23] << 24));
+                            LoggChannel[channel].CurrentValue = LoggChannel[channel].CalValue(ulRawValue, false, false, (eCVRNumber)commandCVR.List[5]);
                         }
                         else
                             LoggChannel[channel].CurrentValue = System.BitConverter.ToUInt32(commandCVR.Data, 28);

@@ -22,10 +22,10 @@ namespace DalleRex.PrimeLogControl
                 // The two bytes are read as a signed little-endian 16-bit value with 8 fractional
                 // bits. For example, 0x0180 gives 384 / 256 = 1.5, which is stored as 1.5 * 4096 =
                 // 6144.
-                double offset = (float)(BitConverter.ToInt16(a_objCmdNVR.Data, 0)) / 256;
-                decimal decOffset = (decimal)offset;
+                double dblNonLinear = (float)(BitConverter.ToInt16(a_objCmdNVR.Data, 0)) / 256;
+                decimal decNonLinear = (decimal)dblNonLinear;
                 // Correct rounding
-                decimal decRounded = decimal.Round(decOffset, 2);
+                decimal decRounded = decimal.Round(decNonLinear, 2);
                 ((TransducerSensor)a_objChannel.AnaSensor.Sensor).NonLinear = Decimal.ToSingle(decRounded) * 4096;
             }
             else
@@ -42,17 +42,17 @@ namespace DalleRex.PrimeLogControl
             return l_enState;
         }
 
-        private enComms ReadPCal(Channel a_objChannel, CmdNVR a_CmdLogNVR)
+        private enComms ReadPCal(Channel a_objChannel, CmdNVR a_objCmdNVR)
         {
             enComms l_enState = enComms.COMMS_NO_ERR;
 
-            a_CmdLogNVR.Address = 444;
-            a_CmdLogNVR.Length = 2;
-            if (communication.Read(a_CmdLogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
+            a_objCmdNVR.Address = 444;
+            a_objCmdNVR.Length = 2;
+            if (communication.Read(a_objCmdNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
                 // Little-endian unsigned 16-bit value divided by 2.56. For example, bytes 0x00
                 // 0x01 give 256 / 2.56 = 100.
-                a_objChannel.AnaSensor.Sensor.PCAL = (a_CmdLogNVR.Data[0] + (a_CmdLogNVR.Data[1] << 8)) / 2.56f;
+                a_objChannel.AnaSensor.Sensor.PCAL = (a_objCmdNVR.Data[0] + (a_objCmdNVR.Data[1] << 8)) / 2.56f;
             }
             else
             {
@@ -65,15 +65,15 @@ namespace DalleRex.PrimeLogControl
             return l_enState;
         }
 
-        private enComms ReadVoltageGain(Channel a_objChannel, CmdNVR a_LogNVR)
+        private enComms ReadVoltageGain(Channel a_objChannel, CmdNVR a_objCmdNVR)
         {
             enComms l_enState = enComms.COMMS_NO_ERR;
 
-            a_LogNVR.Address = 428;
-            a_LogNVR.Length = 2;
-            if (communication.Read(a_LogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
+            a_objCmdNVR.Address = 428;
+            a_objCmdNVR.Length = 2;
+            if (communication.Read(a_objCmdNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
-                ((VoltageSensor)a_objChannel.AnaSensor.Sensor).VoltGain = Convert.ToUInt32((a_LogNVR.Data[0] + (a_LogNVR.Data[1] << 8)));
+                ((VoltageSensor)a_objChannel.AnaSensor.Sensor).VoltGain = Convert.ToUInt32((a_objCmdNVR.Data[0] + (a_objCmdNVR.Data[1] << 8)));
             }
             else
             {
@@ -86,15 +86,15 @@ namespace DalleRex.PrimeLogControl
             return l_enState;
         }
 
-        private enComms ReadVoltageOffset(Channel a_objChannel, CmdNVR a_objLogNVR)
+        private enComms ReadVoltageOffset(Channel a_objChannel, CmdNVR a_objCmdNVR)
         {
             enComms l_enState = enComms.COMMS_NO_ERR;
 
-            a_objLogNVR.Address = 432;
-            a_objLogNVR.Length = 2;
-            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
+            a_objCmdNVR.Address = 432;
+            a_objCmdNVR.Length = 2;
+            if (communication.Read(a_objCmdNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
-                ((VoltageSensor)a_objChannel.AnaSensor.Sensor).VoltOffset = Convert.ToUInt32(a_objLogNVR.Data[0] + (a_objLogNVR.Data[1] << 8));
+                ((VoltageSensor)a_objChannel.AnaSensor.Sensor).VoltOffset = Convert.ToUInt32(a_objCmdNVR.Data[0] + (a_objCmdNVR.Data[1] << 8));
             }
             else
             {
@@ -107,15 +107,15 @@ namespace DalleRex.PrimeLogControl
             return l_enState;
         }
 
-        private enComms ReadVoltageImpedance(Channel a_objChannel, CmdNVR a_objLogNVR)
+        private enComms ReadVoltageImpedance(Channel a_objChannel, CmdNVR a_objCmdNVR)
         {
             enComms l_enState = enComms.COMMS_NO_ERR;
 
-            a_objLogNVR.Address = 430;
-            a_objLogNVR.Length = 2;
-            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
+            a_objCmdNVR.Address = 430;
+            a_objCmdNVR.Length = 2;
+            if (communication.Read(a_objCmdNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
-                ((VoltageSensor)a_objChannel.AnaSensor.Sensor).VoltImpendance = Convert.ToUInt32(a_objLogNVR.Data[0] + (a_objLogNVR.Data[1] << 8));
+                ((VoltageSensor)a_objChannel.AnaSensor.Sensor).VoltImpendance = Convert.ToUInt32(a_objCmdNVR.Data[0] + (a_objCmdNVR.Data[1] << 8));
             }
             else
             {
@@ -128,15 +128,15 @@ namespace DalleRex.PrimeLogControl
             return l_enState;
         }
 
-        private enComms ReadCurrentGain(Channel a_objChannel, CmdNVR a_objLogNVR)
+        private enComms ReadCurrentGain(Channel a_objChannel, CmdNVR a_objCmdNVR)
         {
             enComms l_enState = enComms.COMMS_NO_ERR;
 
-            a_objLogNVR.Address = 434;
-            a_objLogNVR.Length = 2;
-            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
+            a_objCmdNVR.Address = 434;
+            a_objCmdNVR.Length = 2;
+            if (communication.Read(a_objCmdNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
-                ((CurrentSensor)a_objChannel.AnaSensor.Sensor).CurrentGain = Convert.ToUInt32((a_objLogNVR.Data[0] + (a_objLogNVR.Data[1] << 8)));
+                ((CurrentSensor)a_objChannel.AnaSensor.Sensor).CurrentGain = Convert.ToUInt32((a_objCmdNVR.Data[0] + (a_objCmdNVR.Data[1] << 8)));
             }
             else
             {
@@ -149,15 +149,15 @@ namespace DalleRex.PrimeLogControl
             return l_enState;
         }
 
-        private enComms ReadCurrentOffset(Channel a_objChannel, CmdNVR a_objCmdNvr)
+        private enComms ReadCurrentOffset(Channel a_objChannel, CmdNVR a_objCmdNVR)
         {
             enComms l_enState = enComms.COMMS_NO_ERR;
 
-            a_objCmdNvr.Address = 438;
-            a_objCmdNvr.Length = 2;
-            if (communication.Read(a_objCmdNvr) == RxTx.LoggerResponse.RESPONSE_OK)
+            a_objCmdNVR.Address = 438;
+            a_objCmdNVR.Length = 2;
+            if (communication.Read(a_objCmdNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
-                ((CurrentSensor)a_objChannel.AnaSensor.Sensor).CurrentOffset = a_objCmdNvr.Data[0] + ((uint)a_objCmdNvr.Data[1] << 8);
+                ((CurrentSensor)a_objChannel.AnaSensor.Sensor).CurrentOffset = a_objCmdNVR.Data[0] + ((uint)a_objCmdNVR.Data[1] << 8);
             }
             else
             {
@@ -171,15 +171,15 @@ namespace DalleRex.PrimeLogControl
             return l_enState;
         }
 
-        private enComms ReadCurrentImpedance(Channel a_objChannel, CmdNVR a_objLogNVR)
+        private enComms ReadCurrentImpedance(Channel a_objChannel, CmdNVR a_objCmdNVR)
         {
             enComms l_enState = enComms.COMMS_NO_ERR;
 
-            a_objLogNVR.Address = 436;
-            a_objLogNVR.Length = 2;
-            if (communication.Read(a_objLogNVR) == RxTx.LoggerResponse.RESPONSE_OK)
+            a_objCmdNVR.Address = 436;
+            a_objCmdNVR.Length = 2;
+            if (communication.Read(a_objCmdNVR) == RxTx.LoggerResponse.RESPONSE_OK)
             {
-                ((CurrentSensor)a_objChannel.AnaSensor.Sensor).CurrentImpendence = Convert.ToUInt32((a_objLogNVR.Data[0] + (a_objLogNVR.Data[1] << 8)));
+                ((CurrentSensor)a_objChannel.AnaSensor.Sensor).CurrentImpendence = Convert.ToUInt32((a_objCmdNVR.Data[0] + (a_objCmdNVR.Data[1] << 8)));
             }
             else
             {
@@ -224,7 +224,7 @@ namespace DalleRex.PrimeLogControl
             // The clock is rewritten when a sync mode is requested or when the logger's time is
             // below 86400, one day on its own scale. Otherwise the logger's clock is left as it
             // is.
-            if (a_enUpdateClock != default(enSync) || cmdTM.Logger < 0x015180) // 60*60*24: January 2 2000
+            if (a_enUpdateClock != enSync.Sync_Never || cmdTM.Logger < 0x015180) // 60*60*24: January 2 2000
             {
                 cmdTM.PC = m_objJulianConversion.GetCurTimeLoggerFormat();
                 // A band of zero always forces the write. Otherwise the write happens only when PC
@@ -318,7 +318,7 @@ namespace DalleRex.PrimeLogControl
             {
                 // A function counts only if it has a real or phantom interval and either a logging
                 // mode or a derived use.
-                for (int FuncType = 0; FuncType <= (int)enLogFuncType.FUNC_TOTAL; FuncType++)
+                for (int FuncType = (int)enLogFuncType.FUNC_AVERAGE; FuncType <= (int)enLogFuncType.FUNC_TOTAL; FuncType++)
                 {
                     if (a_objChannel.m_objLoggerData[FuncType].MeasurementInterval != 0 || a_objChannel.m_objLoggerData[FuncType].PhantomMeasurementInterval != 0)
                     {
@@ -481,7 +481,7 @@ namespace DalleRex.PrimeLogControl
             {
                 if (CanLog(LoggChannel[(intSlave * 3) + intChannel]))
                 {
-                    for (int FuncType = 0; FuncType <= (int)enLogFuncType.FUNC_TOTAL; FuncType++)
+                    for (int FuncType = (int)enLogFuncType.FUNC_AVERAGE; FuncType <= (int)enLogFuncType.FUNC_TOTAL; FuncType++)
                     {
                         LoggerData l_objLogData = LoggChannel[(intSlave * 3) + intChannel].m_objLoggerData[FuncType];
                         // A start time already in the past is moved up to the next interval
@@ -492,19 +492,19 @@ namespace DalleRex.PrimeLogControl
                             {
                                 // Start time needs to be on a measurement interval boundary
                                 uint startTm = m_objJulianConversion.GetCurrentJulianTime();
-                                Int64 sparseness = (l_objLogData.MeasurementInterval > 0) ? PLUtility.Instance.IndexToMeasInt(l_objLogData.MeasurementInterval) :
+                                Int64 lngIntervalSecs = (l_objLogData.MeasurementInterval > 0) ? PLUtility.Instance.IndexToMeasInt(l_objLogData.MeasurementInterval) :
                                                                     PLUtility.Instance.IndexToMeasInt(l_objLogData.PhantomMeasurementInterval);
                                 // Rounds up to the next multiple of the interval, and a start
                                 // already on a boundary still moves a full interval on. For
-                                // example, with startTm 1000 and sparseness 300, this gives 1000 +
+                                // example, with startTm 1000 and lngIntervalSecs 300, this gives 1000 +
                                 // 300 - 100 = 1200.
-                                l_objLogData.Start = (uint)(startTm + sparseness - (startTm % sparseness));
+                                l_objLogData.Start = (uint)(startTm + lngIntervalSecs - (startTm % lngIntervalSecs));
                             }
                         }
 
-                        int NumFuncsToSet = Convert.ToInt32(LoggChannel
+                        int NumFuncsToSet = LoggChannel
                                     [intSlave * 3 + intChannel].GetLoggingFuncSetParams
-                                    (FuncType, cmdLogSetupParams));
+                                    (FuncType, cmdLogSetupParams);
 
                         // Set the function, may need to set up several CVRs for this function type
                         for (int i = 0; i < NumFuncsToSet; i++)
@@ -551,9 +551,9 @@ namespace DalleRex.PrimeLogControl
             uint cycInMemory = 0;
             int[] bytesPerValue = { 1, 2, 4 };
 
-            // Only functions with both low LogParam bits set get a value count sized from memory.
+            // Only cyclic functions get a value count sized from memory.
             // All other functions keep the count they already have.
-            if ((a_objLoggingFuncParams.LogParam & 3) == 3)
+            if ((a_objLoggingFuncParams.LogParam & 3) == (int)enLogFuncMode.LOG_CYCLIC)
             {
                 int nDataSizeIndex = PLUtility.Instance.CVRToDataSize(a_objLoggingFuncParams.CVR);
                 // Number of bytes this function logs in a 24 hr period
@@ -580,16 +580,16 @@ namespace DalleRex.PrimeLogControl
                 for (int FuncType = (int)enLogFuncType.FUNC_MINIMUM; FuncType <= (int)enLogFuncType.FUNC_TOTAL; FuncType++)
                 {
                     LoggerData lobjMinMaxData = objChannel.m_objLoggerData[FuncType];
-                    // A derived min/max function needs an average to derive from. When the channel
+                    // A derived min/max or total function needs an average to derive from. When the channel
                     // has neither a real nor a phantom average, a cyclic phantom average is added.
                     if (objChannel.Derived((enLogFuncType)FuncType) &&
                         objChannel.m_objLoggerData[(int)enLogFuncType.FUNC_AVERAGE].MeasurementInterval == 0 &&
                         objChannel.m_objLoggerData[(int)enLogFuncType.FUNC_AVERAGE].PhantomMeasurementInterval == 0)
                     {
                         LoggerData lobjMinMaxAverageData = objChannel.m_objLoggerData[(int)enLogFuncType.FUNC_AVERAGE];
-                        int intTemp = Convert.ToInt32(PLUtility.Instance.IndexToMeasInt(lobjMinMaxData.MeasurementInterval));
+                        int intMinMaxIntervalSecs = Convert.ToInt32(PLUtility.Instance.IndexToMeasInt(lobjMinMaxData.MeasurementInterval));
                         // Interval for this log set to 1/100 of interval for min/max
-                        lobjMinMaxAverageData.PhantomMeasurementInterval = PLUtility.Instance.ApproxMeasIntToIndex(intTemp / 100);
+                        lobjMinMaxAverageData.PhantomMeasurementInterval = PLUtility.Instance.ApproxMeasIntToIndex(intMinMaxIntervalSecs / 100);
 
                         if (lobjMinMaxAverageData.PhantomMeasurementInterval == 0)
                             lobjMinMaxAverageData.PhantomMeasurementInterval = 5;
@@ -612,11 +612,11 @@ namespace DalleRex.PrimeLogControl
 
             // Sensor indexes 24 and 25 take the one-point and two-point chlorine calibration paths
             // instead of the plain zero.
-            if (objChannel.AnaSensor.SensorIndex == 24)
+            if (objChannel.AnaSensor.SensorIndex == (int)enAnaSens.PRIMECENSE_CHLR1)
             {
                 return AutoCal1(ref objChannel);
             }
-            if (objChannel.AnaSensor.SensorIndex == 25)
+            if (objChannel.AnaSensor.SensorIndex == (int)enAnaSens.PRIMECENSE_CHLR2)
             {
                 return AutoCal2(ref objChannel);
             }
@@ -637,7 +637,7 @@ namespace DalleRex.PrimeLogControl
             dCalValue = DataUnitsType.ConvertUnits(dCalValue, DataUnitsType.GetPrimeLogBaseUnits(logFunc), dut);
 
             // Channel 2 is named Analogue 1, and every other channel is named Analogue 2.
-            String str = a_intChannel == 2 ? resourceManager.GetString("srAnalogue1") : resourceManager.GetString("srAnalogue2");
+            String str = a_intChannel == (int)enChanNum.CHANNEL_ANA1 ? resourceManager.GetString("srAnalogue1") : resourceManager.GetString("srAnalogue2");
             ModelessMessageBox.Show(String.Format("{0} {1} {2} {3:F2}", str, resourceManager.GetString("srAutoZeroSuccessful"), (float)dCalValue, dut.ShortDescription),
                                             resourceManager.GetString("srAutoZeroSetting"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.MessageBoxDefaultButton.Button1);
             return (l_enState);
@@ -678,14 +678,14 @@ namespace DalleRex.PrimeLogControl
             // The span is the entered value that reaches the span voltage: (spanV - offset) /
             // gain.
             double dblSpanValue = (m_dblChlorineSpanV - dblOffsetValue) / dblGain;
-            double nSetMinValue = 0;
+            double dblMinValue = 0;
 
-            ((VoltageSensor)a_objChannel.AnaSensor.Sensor).MinScale = (float)nSetMinValue;
+            ((VoltageSensor)a_objChannel.AnaSensor.Sensor).MinScale = (float)dblMinValue;
             ((VoltageSensor)a_objChannel.AnaSensor.Sensor).Offset = (float)dblOffsetValue;
             ((VoltageSensor)a_objChannel.AnaSensor.Sensor).FullScale = (float)dblSpanValue;
 
-            String str = a_objChannel.ChannelNum == 2 ? resourceManager.GetString("srAnalogue1") : resourceManager.GetString("srAnalogue2");
-            ModelessMessageBox.Show(String.Format("{0} {1} {2:F2}, {3} {4:F2}, {5} {6:F2}", str, resourceManager.GetString("srChlorineCalibrationSuccessful"), (float)nSetMinValue, resourceManager.GetString("srFullScale"), (float)dblSpanValue, resourceManager.GetString("srOffset"), (float)dblOffsetValue),
+            String str = a_objChannel.ChannelNum == (int)enChanNum.CHANNEL_ANA1 ? resourceManager.GetString("srAnalogue1") : resourceManager.GetString("srAnalogue2");
+            ModelessMessageBox.Show(String.Format("{0} {1} {2:F2}, {3} {4:F2}, {5} {6:F2}", str, resourceManager.GetString("srChlorineCalibrationSuccessful"), (float)dblMinValue, resourceManager.GetString("srFullScale"), (float)dblSpanValue, resourceManager.GetString("srOffset"), (float)dblOffsetValue),
                                            resourceManager.GetString("srChlorineCalibration"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.MessageBoxDefaultButton.Button1);
 
             return l_enState;
@@ -701,29 +701,29 @@ namespace DalleRex.PrimeLogControl
             objDoubleValue.Text = resourceManager.GetString("srChlorineCalibration");
             objDoubleValue.Prompt = resourceManager.GetString("srEntercurrentchlorinevalue");
             objDoubleValue.ShowDialog();
-            double dblCurValuea = objDoubleValue.Value;
+            double dblFirstValue = objDoubleValue.Value;
 
             int nAverageZero = 0;
             if ((l_enState = ReadAutoZero(a_objChannel.ChannelNum / 3, ref nAverageZero)) != enComms.COMMS_NO_ERR)
             {
                 return (l_enState);
             }
-            double dblAverageZerob = a_objChannel.CalValue(nAverageZero, false, false, eCVRNumber.cvr3);
+            double dblFirstReading = a_objChannel.CalValue(nAverageZero, false, false, eCVRNumber.cvr3);
 
             objDoubleValue.Prompt = resourceManager.GetString("srEnterSecondchlorinevalue");
             objDoubleValue.ShowDialog();
-            double dblCurValueb = objDoubleValue.Value;
+            double dblSecondValue = objDoubleValue.Value;
 
             if ((l_enState = ReadAutoZero(a_objChannel.ChannelNum / 3, ref nAverageZero)) != enComms.COMMS_NO_ERR)
             {
                 return (l_enState);
             }
-            double dblAverageZeroc = a_objChannel.CalValue(nAverageZero, false, false, eCVRNumber.cvr3);
+            double dblSecondReading = a_objChannel.CalValue(nAverageZero, false, false, eCVRNumber.cvr3);
 
             // Gain is the change in reading over the change in entered value between the two
             // points. Equal entered values give a division by zero here.
-            double dblGain = (dblAverageZeroc - dblAverageZerob) / (dblCurValueb - dblCurValuea);
-            double dblOffsetValue = (dblAverageZerob) - ((dblGain) * dblCurValuea);
+            double dblGain = (dblSecondReading - dblFirstReading) / (dblSecondValue - dblFirstValue);
+            double dblOffsetValue = (dblFirstReading) - ((dblGain) * dblFirstValue);
 
             // The calibration is applied only when the offset is non-negative and the gain is
             // positive. Otherwise the sensor keeps the 0..2 scale set above, and an auto-zero
@@ -733,14 +733,14 @@ namespace DalleRex.PrimeLogControl
                 // The span is the entered value that reaches 2 on this line. For example, an
                 // offset of 0.2 and a gain of 0.9 give (2 - 0.2) / 0.9 = 2.0.
                 double dblSpanValue = (2 - dblOffsetValue) / dblGain;
-                double nSetMinValue = 0;
+                double dblMinValue = 0;
 
-                ((VoltageSensor)a_objChannel.AnaSensor.Sensor).MinScale = (float)nSetMinValue;
+                ((VoltageSensor)a_objChannel.AnaSensor.Sensor).MinScale = (float)dblMinValue;
                 ((VoltageSensor)a_objChannel.AnaSensor.Sensor).Offset = (float)dblOffsetValue;
                 ((VoltageSensor)a_objChannel.AnaSensor.Sensor).FullScale = (float)dblSpanValue;
 
-                String str = a_objChannel.ChannelNum == 2 ? resourceManager.GetString("srAnalogue1") : resourceManager.GetString("srAnalogue2");
-                ModelessMessageBox.Show(String.Format("{0} {1} {2:F2} {3} {4:F2} {5} {6:F2}", str, resourceManager.GetString("srChlorineCalibrationSuccessful"), (float)nSetMinValue, resourceManager.GetString("srOffset"), (float)dblOffsetValue, resourceManager.GetString("srFullScale"), (float)dblSpanValue),
+                String str = a_objChannel.ChannelNum == (int)enChanNum.CHANNEL_ANA1 ? resourceManager.GetString("srAnalogue1") : resourceManager.GetString("srAnalogue2");
+                ModelessMessageBox.Show(String.Format("{0} {1} {2:F2} {3} {4:F2} {5} {6:F2}", str, resourceManager.GetString("srChlorineCalibrationSuccessful"), (float)dblMinValue, resourceManager.GetString("srOffset"), (float)dblOffsetValue, resourceManager.GetString("srFullScale"), (float)dblSpanValue),
                                                 resourceManager.GetString("srChlorineCalibration"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.MessageBoxDefaultButton.Button1);
             }
             else
