@@ -139,7 +139,7 @@ namespace DalleRex.PrimeLogControl
 		/// <param name="a_intSlave">Slave whose analogue channel is read.</param>
 		private enComms ReadInternalValues(int a_intSlave)
 		{
-			Channel objChannel = LoggChannel[(a_intSlave * 3) + 2];
+			Channel objChannel = LoggChannel[(a_intSlave * 3) + (int)enChanNum.CHANNEL_ANA1];
 			enComms enReturn = enComms.COMMS_NO_ERR;
 
 			if (!objChannel.ChannelAvailable)

@@ -46,7 +46,7 @@ public partial class Logger
 			// The same command object is reused for each reading. AnalogReading only holds the
 			// most recent one.
 			enCommsError = (enComms)communication.Read(objCmdZCor);
-			if (System.Convert.ToInt32(enCommsError) == System.Convert.ToInt32(enComms.COMMS_NO_ERR))
+			if (enCommsError == enComms.COMMS_NO_ERR)
 			{
 				intTotal += objCmdZCor.AnalogReading;
 			}
@@ -59,7 +59,7 @@ public partial class Logger
 			}
 		}
 
-		if (System.Convert.ToInt32(enCommsError) == System.Convert.ToInt32(enComms.COMMS_NO_ERR))
+		if (enCommsError == enComms.COMMS_NO_ERR)
 		{
 			if (intTotal > 0)
 			{
@@ -121,7 +121,7 @@ public partial class Logger
 			  (i != 15))
 			{
 				enCommsError = StopEvent(i, objCmdEventTrigger);
-				if (System.Convert.ToInt32(enCommsError) != System.Convert.ToInt32(enComms.COMMS_NO_ERR))
+				if (enCommsError != enComms.COMMS_NO_ERR)
 				{
 					if ((a_blnDisconnect) || (a_intSlave == 1))
 						communication.Serial.Disconnect();
@@ -134,7 +134,7 @@ public partial class Logger
 		for (i = 0; i < 2; i++)
 		{
 			enCommsError = StopOutput(i, objCmdOutputTrigger);
-			if (System.Convert.ToInt32(enCommsError) != System.Convert.ToInt32(enComms.COMMS_NO_ERR))
+			if (enCommsError != enComms.COMMS_NO_ERR)
 			{
 				if ((a_blnDisconnect) || (a_intSlave == 1))
 					communication.Serial.Disconnect();
@@ -148,12 +148,12 @@ public partial class Logger
 		{
 			// Each logger owns three consecutive channel slots, so slave 1 uses slots 3 to 5.
 			Channel objChannel = LoggChannel[a_intSlave * 3 + i];
-			for (int j = 0; (j < System.Convert.ToInt32(enLogFuncType.FUNC_CURRENT)) && (enCommsError == enComms.COMMS_NO_ERR); j++)
+			for (int j = 0; (j <= System.Convert.ToInt32(enLogFuncType.FUNC_TOTAL)) && (enCommsError == enComms.COMMS_NO_ERR); j++)
 			{
 				for (int k = 0; k < System.Convert.ToInt32(enEventNum.NUM_EVENTS); k++)
 				{
 					Event objEvent = objChannel.m_objLoggerData[j].mEvent[k];
-					if (System.Convert.ToInt32(objEvent.EventType) != System.Convert.ToInt32(enEventType.EVENT_NOTSET))
+					if (objEvent.EventType != enEventType.EVENT_NOTSET)
 					{
 						if ((objEvent.Output != -1))
 						{
@@ -228,13 +228,13 @@ public partial class Logger
 	/// Stop the output trigger on the PrimeLog.
 	/// </summary>
 	/// <param name="a_intOutput">The output trigger number.</param>
-	/// <param name="a_objCmdOuputTrigger">The command object to communicate with the PrimeLog.</param>
+	/// <param name="a_objCmdOutputTrigger">The command object to communicate with the PrimeLog.</param>
 	/// <returns>enComms</returns>
-	private enComms StopOutput(int a_intOutput, CmdOutputTrigger a_objCmdOuputTrigger)
+	private enComms StopOutput(int a_intOutput, CmdOutputTrigger a_objCmdOutputTrigger)
 	{
-		a_objCmdOuputTrigger.Init(3, a_intOutput);
+		a_objCmdOutputTrigger.Init(3, a_intOutput);
 
-		if (communication.Set(a_objCmdOuputTrigger) != RxTx.LoggerResponse.RESPONSE_OK)
+		if (communication.Set(a_objCmdOutputTrigger) != RxTx.LoggerResponse.RESPONSE_OK)
 		{
 			return (enComms.COMMS_SETEVENT_ERR);
 		}
@@ -358,24 +358,24 @@ public partial class Logger
 	/// <summary>
 	/// Configure the object for a specific PrimeLog type.
 	/// </summary>
-	/// <param name="a_intType">PrimeLog type to configure for.</param>
+	/// <param name="a_enLoggerType">PrimeLog type to configure for.</param>
 	/// <returns>enLoggerType</returns>
-	public enLoggerType SetLoggerType(enLoggerType a_intType)
+	public enLoggerType SetLoggerType(enLoggerType a_enLoggerType)
 	{
 		byte bytChannelConfig =
-		  (PLUtility.Instance.LoggerType[System.Convert.ToInt32(a_intType)].ChannelConfig);
+		  (PLUtility.Instance.LoggerType[System.Convert.ToInt32(a_enLoggerType)].ChannelConfig);
 		byte bytOutputConfig =
-		  (PLUtility.Instance.LoggerType[System.Convert.ToInt32(a_intType)].OutputConfig);
+		  (PLUtility.Instance.LoggerType[System.Convert.ToInt32(a_enLoggerType)].OutputConfig);
 		byte bytMask = 0x01;
 
 		m_intChannels = 0;
 
 		// Work out which channels are available.
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < MAX_PRIMELOG_CHANNELS; i++)
 		{
 			// Bit i of the channel config marks channel i as present. For example, 0x2D (binary
 			// 101101) enables channels 0, 2, 3 and 5.
-			if (System.Convert.ToBoolean((long)(bytChannelConfig & bytMask)))
+			if (System.Convert.ToBoolean(bytChannelConfig & bytMask))
 			{
 				m_objChannel[i].ChannelAvailable = true;
 				m_intChannels += 1;
@@ -387,8 +387,8 @@ public partial class Logger
 
 			// Channels 2 and 5 are marked internal before the switch below. The switch then clears
 			// the flag for the analogue channels of some logger types, so this order must stay.
-			if ((i == 2)
-			  || (i == 5))
+			if ((i == (int)enChanNum.CHANNEL_ANA1)
+			  || (i == (int)enChanNum.CHANNEL_ANA2))
 			{
 				m_objChannel[i].AnaSensor.SensorInternal = true;
 			}
@@ -396,7 +396,7 @@ public partial class Logger
 			bytMask <<= 1;
 		}
 
-		switch (a_intType)
+		switch (a_enLoggerType)
 		{
 			case enLoggerType.PrimeLog_1A:
 				m_objChannel[System.Convert.ToInt32(enChanNum.CHANNEL_ANA1)].AnaSensor.SensorInternal = false;
@@ -424,12 +424,12 @@ public partial class Logger
 		// Work out which outputs are available.
 		for (int i = 0; i < System.Convert.ToInt32(enDigOut.NUM_DIGOUTS); i++)
 		{
-			m_objDigitalOutput[i].OutputAvailable = (System.Convert.ToBoolean((long)(bytOutputConfig & bytMask)));
+			m_objDigitalOutput[i].OutputAvailable = (System.Convert.ToBoolean(bytOutputConfig & bytMask));
 			bytMask <<= 1;
 		}
 
-		m_enLoggerType = a_intType;
-		return (a_intType);
+		m_enLoggerType = a_enLoggerType;
+		return (a_enLoggerType);
 	}
 
 	/// <summary>
@@ -438,9 +438,9 @@ public partial class Logger
 	public void ClearAllData()
 	{
 		// This covers all six slots and four functions, so both loggers are cleared.
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < MAX_PRIMELOG_CHANNELS; i++)
 		{
-			for (int j = 0; j < 4; j++)
+			for (int j = 0; j <= (int)enLogFuncType.FUNC_TOTAL; j++)
 			{
 				m_objChannel[i].m_objLoggerData[j].ClearAllData();
 			}
@@ -503,7 +503,7 @@ public partial class Logger
 					if (m_objChannel[intChannelIndex].Derived((enLogFuncType)j))
 					{
 						// Do not take into account storing data if a function is derived.
-						if (j == 0)
+						if (j == (int)enLogFuncType.FUNC_AVERAGE)
 						{
 							NumEventFunctions++;
 							TotalFunctions++;
@@ -562,8 +562,7 @@ public partial class Logger
 	/// <returns>LoggerData</returns>
 	private LoggerData GetLoggerData(int a_intChannel, enLogFuncType a_enuLogType)
 	{
-		int intLogType = System.Convert.ToInt32(a_enuLogType);
-		return (GetLoggerData(a_intChannel, intLogType));
+		return (GetLoggerData(a_intChannel, System.Convert.ToInt32(a_enuLogType)));
 	}
 
 	/// <summary>
@@ -587,7 +586,7 @@ public partial class Logger
 	/// <remarks>Parameter is of type CmdHostInfo.enHostBlock.</remarks>
 	public void UnPackData(CmdHostInfo.enHostBlock a_enIndex, byte[] a_bytSource)
 	{
-		int Channel;
+		int intChannel;
 		switch (a_enIndex)
 		{
 			case CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1:
@@ -596,16 +595,15 @@ public partial class Logger
 			case CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_4:
 				// The channel is the block's offset from the first digital block. Digital blocks map
 				// to channels 0, 1, 3 and 4.
-				Channel = (int)a_enIndex - (int)CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1;
-				UnPackDataDigital(a_enIndex, a_bytSource, Channel);
+				intChannel = (int)a_enIndex - (int)CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1;
+				UnPackDataDigital(a_enIndex, a_bytSource, intChannel);
 				break;
 			case CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1:
 			case CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2:
 				// Analogue 1 maps to channel 2 and analogue 2 to channel 5. These are the channels marked
 				// internal in SetLoggerType.
-				Channel = (int)a_enIndex - (int)CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1;
-				AnalogueSensor objAnalogueSensor = GetAnaSensor(Channel);
-				UnpackDataAnalogueSensor(a_bytSource, objAnalogueSensor, a_enIndex);
+				intChannel = (int)a_enIndex - (int)CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1;
+				UnpackDataAnalogueSensor(a_bytSource, GetAnaSensor(intChannel), a_enIndex);
 				break;
 		}
 	}
@@ -615,35 +613,35 @@ public partial class Logger
 	/// </summary>
 	/// <param name="a_enIndex">CPU block to read.</param>
 	/// <param name="a_bytSource">Store of bytes.</param>
-	/// <param name="Channel">Channel to interrogate.</param>
-	private void UnPackDataDigital(CmdHostInfo.enHostBlock a_enIndex, byte[] a_bytSource, int Channel)
+	/// <param name="a_intChannel">Channel to interrogate.</param>
+	private void UnPackDataDigital(CmdHostInfo.enHostBlock a_enIndex, byte[] a_bytSource, int a_intChannel)
 	{
 		LoggerData objLoggerData = null;
 		// Standard Info.
-		m_objChannel[Channel].SetMeasType((LoggingFunctionEnum)a_bytSource[m_intMeasType]);
+		m_objChannel[a_intChannel].SetMeasType((LoggingFunctionEnum)a_bytSource[m_intMeasType]);
 
-		DigitalSensor objDigitalSensor = GetDigSensor(Channel);
+		DigitalSensor objDigitalSensor = GetDigSensor(a_intChannel);
 		objDigitalSensor.SetApplication((CmdHostDigitalInfo.enDigApp)a_bytSource[m_intApplication]);
 
-		objLoggerData = GetLoggerData(Channel, enLogFuncType.FUNC_AVERAGE);
+		objLoggerData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_AVERAGE);
 		// 0xff in the first function's interval byte means phantom cyclic logging. In that case
 		// the real interval is stored as 0.
 		objLoggerData.PhantomLoggingMode = (a_bytSource[m_intLoggingFunc1MI] == 0xff) ? enLogFuncMode.LOG_CYCLIC : enLogFuncMode.LOG_NOTHING;
-		objLoggerData.MeasurementInterval = (objLoggerData.PhantomLoggingMode == enLogFuncMode.LOG_CYCLIC) ? 0 : System.Convert.ToInt32(a_bytSource[m_intLoggingFunc1MI]);
-		objLoggerData.MeasurementType = m_objChannel[Channel].MeasType;
-		objLoggerData.MeasurementUnits = DataUnitsType.FindPrimeLogDataUnit(objLoggerData.MeasurementType, (int)a_bytSource[m_intLoggingFunc1Unit]);
+		objLoggerData.MeasurementInterval = (objLoggerData.PhantomLoggingMode == enLogFuncMode.LOG_CYCLIC) ? 0 : a_bytSource[m_intLoggingFunc1MI];
+		objLoggerData.MeasurementType = m_objChannel[a_intChannel].MeasType;
+		objLoggerData.MeasurementUnits = DataUnitsType.FindPrimeLogDataUnit(objLoggerData.MeasurementType, a_bytSource[m_intLoggingFunc1Unit]);
 
-		objLoggerData = GetLoggerData(Channel, enLogFuncType.FUNC_MINIMUM);
+		objLoggerData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_MINIMUM);
 		objLoggerData.MeasurementInterval = a_bytSource[m_intLoggingFunc2MI];
-		objLoggerData.MeasurementType = m_objChannel[Channel].MeasType;
+		objLoggerData.MeasurementType = m_objChannel[a_intChannel].MeasType;
 
-		objLoggerData = GetLoggerData(Channel, enLogFuncType.FUNC_MAXIMUM);
+		objLoggerData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_MAXIMUM);
 		objLoggerData.MeasurementInterval = a_bytSource[m_intLoggingFunc3MI];
-		objLoggerData.MeasurementType = m_objChannel[Channel].MeasType;
+		objLoggerData.MeasurementType = m_objChannel[a_intChannel].MeasType;
 
-		objLoggerData = GetLoggerData(Channel, enLogFuncType.FUNC_TOTAL);
+		objLoggerData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_TOTAL);
 		objLoggerData.MeasurementInterval = a_bytSource[m_intLoggingFunc4MI];
-		objLoggerData.MeasurementUnits = DataUnitsType.FindPrimeLogDataUnit(objLoggerData.MeasurementType, (int)a_bytSource[m_intLoggingFunc4Unit]);
+		objLoggerData.MeasurementUnits = DataUnitsType.FindPrimeLogDataUnit(objLoggerData.MeasurementType, a_bytSource[m_intLoggingFunc4Unit]);
 
 		// Sensor specific.
 		bool blnSensorFound;
@@ -679,11 +677,11 @@ public partial class Logger
 
 				if (!blnSensorFound)
 				{
-					int intI = 8;
+					int intSensorIndexOffset = 8;
 					try
 					{
-						// Cast the sensor number we are expecting as an unsigned short.
-						short shSensorIndex = BitConverter.ToInt16(new byte[] { a_bytSource[intI], 0x00 }, 0);
+						// The single byte is read as a table index into FlowMeter.
+						short shSensorIndex = BitConverter.ToInt16(new byte[] { a_bytSource[intSensorIndexOffset], 0x00 }, 0);
 						if (shSensorIndex < PLUtility.Instance.FlowMeter.Length)
 						{
 							((FlowMeter)objDigitalSensor.Application).SensorNumber = PLUtility.Instance.FlowMeter[shSensorIndex].SensorNumber;
@@ -699,16 +697,16 @@ public partial class Logger
 				objDigitalSensor.Application = new RainGauge();
 				((RainGauge)objDigitalSensor.Application).HeightPerTip = BitConverter.ToSingle(a_bytSource, m_intHeightPerTip);
 
-				objLoggerData = GetLoggerData(Channel, enLogFuncType.FUNC_AVERAGE);
+				objLoggerData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_AVERAGE);
 				objLoggerData.mEvent[0].EventType = enEventType.EVENT_DIGLOW;
-				// Channel % 3 turns the slot number into the channel number within one logger.
-				objLoggerData.mEvent[0].cvr = (byte)PLUtility.Instance.ChannelToCVR((enChanNum)(Channel % 3), enLogFuncType.FUNC_STATE);
+				// a_intChannel % 3 turns the slot number into the channel number within one logger.
+				objLoggerData.mEvent[0].cvr = (byte)PLUtility.Instance.ChannelToCVR((enChanNum)(a_intChannel % 3), enLogFuncType.FUNC_STATE);
 				intStart = BitConverter.ToInt32(a_bytSource, m_intPeriodStart);
 				if (intStart != 0)
 				{
-					for (int intLogIndex = 0; intLogIndex <= 3; intLogIndex++)
+					for (int intLogIndex = 0; intLogIndex <= (int)enLogFuncType.FUNC_TOTAL; intLogIndex++)
 					{
-						objLoggerData = GetLoggerData(Channel, (enLogFuncType)intLogIndex);
+						objLoggerData = GetLoggerData(a_intChannel, (enLogFuncType)intLogIndex);
 						// A set measurement interval takes priority over the phantom one. If both
 						// index to zero, the Start of this function is left unchanged.
 						long lngMeasInterval = (objLoggerData.MeasurementInterval > 0) ?
@@ -731,15 +729,15 @@ public partial class Logger
 				((Pump)objDigitalSensor.Application).FlowRate = BitConverter.ToSingle(a_bytSource, m_intFlowRate);
 
 				// Flow rates in Litres/s
-				objLoggerData = GetLoggerData(Channel, enLogFuncType.FUNC_AVERAGE);
+				objLoggerData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_AVERAGE);
 				objLoggerData.mEvent[0].EventType = enEventType.EVENT_DIGBOTH;
-				objLoggerData.mEvent[0].cvr = (byte)PLUtility.Instance.ChannelToCVR((enChanNum)(Channel % 3), enLogFuncType.FUNC_STATE);
+				objLoggerData.mEvent[0].cvr = (byte)PLUtility.Instance.ChannelToCVR((enChanNum)(a_intChannel % 3), enLogFuncType.FUNC_STATE);
 				intStart = BitConverter.ToInt32(a_bytSource, m_intPeriodStart);
 				if (intStart != 0)
 				{
-					for (int intLogIndex = 0; intLogIndex <= 3; intLogIndex++)
+					for (int intLogIndex = 0; intLogIndex <= (int)enLogFuncType.FUNC_TOTAL; intLogIndex++)
 					{
-						objLoggerData = GetLoggerData(Channel, (enLogFuncType)intLogIndex);
+						objLoggerData = GetLoggerData(a_intChannel, (enLogFuncType)intLogIndex);
 						long lngMeasInterval = (objLoggerData.MeasurementInterval > 0) ?
 												PLUtility.Instance.IndexToMeasInt(objLoggerData.MeasurementInterval) :
 												PLUtility.Instance.IndexToMeasInt(objLoggerData.PhantomMeasurementInterval);
@@ -754,15 +752,15 @@ public partial class Logger
 				objDigitalSensor.Application = new OverflowSensor();
 				((OverflowSensor)objDigitalSensor.Application).ActiveHigh = (a_bytSource[m_intActiveHigh] == 0x01);
 
-				objLoggerData = GetLoggerData(Channel, enLogFuncType.FUNC_AVERAGE);
+				objLoggerData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_AVERAGE);
 				objLoggerData.mEvent[0].EventType = enEventType.EVENT_DIGBOTH;
-				objLoggerData.mEvent[0].cvr = (byte)PLUtility.Instance.ChannelToCVR((enChanNum)(Channel % 3), enLogFuncType.FUNC_STATE);
+				objLoggerData.mEvent[0].cvr = (byte)PLUtility.Instance.ChannelToCVR((enChanNum)(a_intChannel % 3), enLogFuncType.FUNC_STATE);
 				intStart = BitConverter.ToInt32(a_bytSource, m_intPeriodStart);
 				if (intStart != 0)
 				{
-					for (int intLogIndex = 0; intLogIndex <= 3; intLogIndex++)
+					for (int intLogIndex = 0; intLogIndex <= (int)enLogFuncType.FUNC_TOTAL; intLogIndex++)
 					{
-						objLoggerData = GetLoggerData(Channel, (enLogFuncType)intLogIndex);
+						objLoggerData = GetLoggerData(a_intChannel, (enLogFuncType)intLogIndex);
 						long lngMeasInterval = (objLoggerData.MeasurementInterval > 0) ?
 							PLUtility.Instance.IndexToMeasInt(objLoggerData.MeasurementInterval) :
 							PLUtility.Instance.IndexToMeasInt(objLoggerData.PhantomMeasurementInterval);
@@ -801,13 +799,12 @@ public partial class Logger
   AnalogueSensor sensor, CmdHostInfo.enHostBlock hostBlock)
 	{
 		// Get the actual index of the sensor. If the firmware is a new version, this is sent.
-		// If not, the sensor type is sent. The Model Number is used to calculate the actual
-		// number if using the new software package with old firmware.
-		int sensorIndexType = 2;
-		// INFO3 uses sensor index type 1. All other analogue blocks use type 2.
+		// If not, GetRealSensorIndex works it out from the analogue number.
+		int intAnalogueNumber = 2;
+		// Analogue block 1 is analogue 1. All other analogue blocks are analogue 2.
 		if (hostBlock == CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1)
 		{
-			sensorIndexType = 1;
+			intAnalogueNumber = 1;
 		}
 
 		int intSensorIndex = -1;
@@ -823,7 +820,7 @@ public partial class Logger
 			}
 			else
 			{
-				intSensorIndex = GetRealSensorIndex(sensorIndexType);
+				intSensorIndex = GetRealSensorIndex(intAnalogueNumber);
 			}
 		}
 		catch (Exception e)
@@ -880,7 +877,7 @@ public partial class Logger
 		objLoggerData.MeasurementInterval = (objLoggerData.PhantomLoggingMode == enLogFuncMode.LOG_CYCLIC) ? 0 : a_bytSource[m_intLoggingFunc1MI2];
 		objLoggerData.MeasurementType = ch.MeasType;
 		objLoggerData.MeasurementUnits = DataUnitsType.FindPrimeLogDataUnit(objLoggerData.MeasurementType,
-		  (int)a_bytSource[m_intLoggingFunc1Unit2]);
+		  a_bytSource[m_intLoggingFunc1Unit2]);
 
 		objLoggerData = GetLoggerData(channelIndex, enLogFuncType.FUNC_MINIMUM);
 		objLoggerData.MeasurementInterval = a_bytSource[m_intLoggingFunc2MI2];
@@ -892,7 +889,7 @@ public partial class Logger
 
 		objLoggerData = GetLoggerData(channelIndex, enLogFuncType.FUNC_TOTAL);
 		objLoggerData.MeasurementInterval = a_bytSource[m_intLoggingFunc4MI2];
-		objLoggerData.MeasurementUnits = DataUnitsType.FindPrimeLogDataUnit(objLoggerData.MeasurementType, (int)a_bytSource[m_intLoggingFunc4Unit2]);
+		objLoggerData.MeasurementUnits = DataUnitsType.FindPrimeLogDataUnit(objLoggerData.MeasurementType, a_bytSource[m_intLoggingFunc4Unit2]);
 
 		// Setup application.
 		switch (sensor.ApplicationInt)

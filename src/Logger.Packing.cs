@@ -43,34 +43,32 @@ namespace DalleRex.PrimeLogControl
 			int nSensorIndex = -1;
 
 			// get the sensor index in the logger (is it a transducer or MVT?)
-			CmdSensor _cmdSensorA = new CmdSensor();
-			communication.Read(_cmdSensorA);
+			CmdSensor _cmdSensorType = new CmdSensor();
+			communication.Read(_cmdSensorType);
 
 			// then read the analogue sensor
-			CmdHostInfo.enHostBlock _sensor;
+			CmdHostInfo.enHostBlock _enHostBlock;
 
 			// Any channel other than 1 reads analogue block 2.
 			if (channel == 1)
 			{
-				_sensor = CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1;
+				_enHostBlock = CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1;
 			}
 			else
 			{
-				_sensor = CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2;
+				_enHostBlock = CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2;
 			}
 
 			// create the command to read the host from the logger
-			CmdHostAnalogueInfo _cmdSensor = new CmdHostAnalogueInfo();
-			_cmdSensor.Index = _sensor;
-			communication.Read(_cmdSensor);
+			CmdHostAnalogueInfo _cmdHostInfo = new CmdHostAnalogueInfo();
+			_cmdHostInfo.Index = _enHostBlock;
+			communication.Read(_cmdHostInfo);
 
-			CmdSensor.enSensorType sensorType = _cmdSensorA.SensorType;
-
-			switch (sensorType)
+			switch (_cmdSensorType.SensorType)
 			{
 				case CmdSensor.enSensorType.SENSTYPE_TRANSDUCER:
 				case CmdSensor.enSensorType.SENSTYPE_CURRENT:
-					nSensorIndex = GetRealTransducerSensorIndex(_cmdSensor); //this is A+ style transducer analogue sensor
+					nSensorIndex = GetRealTransducerSensorIndex(_cmdHostInfo); //this is A+ style transducer analogue sensor
 					break;
 				case CmdSensor.enSensorType.SENSTYPE_VOLTAGE:
 					break;
@@ -82,8 +80,7 @@ namespace DalleRex.PrimeLogControl
 			// display index is returned.
 			if (nSensorIndex == -1)
 			{
-				int displayNum = DisplayAnalogueSensors(channel);
-				return displayNum;
+				return DisplayAnalogueSensors(channel);
 			}
 
 			return nSensorIndex;
@@ -93,19 +90,16 @@ namespace DalleRex.PrimeLogControl
 		private int GetRealTransducerSensorIndex(CmdHostAnalogueInfo cmd)
 		{
 			int sensornumberInEEprom = 0; // this is A+ style sensor number existing in eeprom
-			#region the physical sensor number stored in a-21eeprom.  
+			#region the sensor number stored in NVR
 			// address 443 is a byte variable
-			CmdNVR rpCommand = new CmdNVR();
+			CmdNVR objCmdNVR = new CmdNVR();
 			// This is a single byte, so stored sensor numbers are limited to 1-255.
-			rpCommand.Address = 443;
-			rpCommand.Length = 1;
-			RxTx.LoggerResponse responseCode;
+			objCmdNVR.Address = 443;
+			objCmdNVR.Length = 1;
 
-			responseCode = communication.Read(rpCommand);
-
-			if (responseCode == RxTx.LoggerResponse.RESPONSE_OK)
+			if (communication.Read(objCmdNVR) == RxTx.LoggerResponse.RESPONSE_OK)
 			{
-				sensornumberInEEprom = rpCommand.Data[0];
+				sensornumberInEEprom = objCmdNVR.Data[0];
 			}
 			#endregion
 
@@ -116,13 +110,13 @@ namespace DalleRex.PrimeLogControl
 				return PLUtility.Instance.SensorNumberToIndex(sensornumberInEEprom, true);
 			}
 
-			#region get the sensor source of the spill detector by the sensor range  
+			#region match the transducer by its range
 
 			// Range is read from the host block at the same m_intRange offset that
 			// PackDataAnalogueSensor writes it to, so the two must stay in step.
 			Single sensorRange = BitConverter.ToSingle(cmd.Data, this.m_intRange);
 
-			// search in the pulse library file to find a device with the same range number of data existing in the host block
+			// search the PLUtility analogue sensor list for a transducer with the range held in the host block
 			foreach (sAnalogueSensor sens in PLUtility.Instance.AnalogueSensor)
 			{
 				// The comparison is exact float equality and the first transducer with that range
@@ -145,13 +139,13 @@ namespace DalleRex.PrimeLogControl
 		/// </summary>
 		public byte[] PackData(CmdHostInfo.enHostBlock a_enIndex, byte[] a_bytSource)
 		{
-			int intCount;
+			int intChannel;
 			LoggerData _lgdData = null;
 			JulianConversion _jlcConv = new JulianConversion();
 
 			switch (a_enIndex)
 			{
-				// The channel is the block's enum value less 4, so renumbering enHostBlock changes
+				// The channel is the block's enum value less the first digital block, so renumbering enHostBlock changes
 				// which LoggChannel entry and sensor get packed.
 				case CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1:
 				case CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_2:
@@ -159,79 +153,75 @@ namespace DalleRex.PrimeLogControl
 				case CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_4:
 					{
 						// work out channel
-						intCount = (Convert.ToInt32(a_enIndex) - 4);
+						intChannel = (Convert.ToInt32(a_enIndex) - (int)CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1);
 
 						// get digital sensor for channel
-						DigitalSensor _snsSensor = GetDigSensor(intCount);
+						DigitalSensor _snsSensor = GetDigSensor(intChannel);
 
-						// comms type
-						a_bytSource[m_intMeasType] = (Convert.ToByte(LoggChannel[intCount].MeasType));
+						// measurement type
+						a_bytSource[m_intMeasType] = (Convert.ToByte(LoggChannel[intChannel].MeasType));
 
 						// Digital sensor application
 						a_bytSource[m_intApplication] = Convert.ToByte(Convert.ToInt32(_snsSensor.ApplicationInt));
 
-						// logging function function data type
-						_lgdData = GetLoggerData(intCount, enLogFuncType.FUNC_AVERAGE);
+						// logging function data type
+						_lgdData = GetLoggerData(intChannel, enLogFuncType.FUNC_AVERAGE);
 						// A nonzero PhantomMeasurementInterval sends 255 in place of the average
 						// interval; only the average function gets this marker. Convert.ToByte
 						// throws OverflowException for an interval outside 0-255.
 						a_bytSource[m_intLoggingFunc1MI] = _lgdData.PhantomMeasurementInterval != 0 ? Convert.ToByte(255) : Convert.ToByte(_lgdData.MeasurementInterval);
 						a_bytSource[m_intLoggingFunc1Unit] = Convert.ToByte(_lgdData.MeasurementUnits.GetPrimeLogdataUnitIndex(_lgdData.MeasurementType));
 
-						// logging function function data type
-						_lgdData = GetLoggerData(intCount, enLogFuncType.FUNC_MINIMUM);
+						// logging function data type
+						_lgdData = GetLoggerData(intChannel, enLogFuncType.FUNC_MINIMUM);
 						a_bytSource[m_intLoggingFunc2MI] = Convert.ToByte(_lgdData.MeasurementInterval);
 
 
-						// logging function function data type
-						_lgdData = GetLoggerData(intCount, enLogFuncType.FUNC_MAXIMUM);
+						// logging function data type
+						_lgdData = GetLoggerData(intChannel, enLogFuncType.FUNC_MAXIMUM);
 						a_bytSource[m_intLoggingFunc3MI] = Convert.ToByte(_lgdData.MeasurementInterval);
 
-						// logging function function data type
-						_lgdData = GetLoggerData(intCount, enLogFuncType.FUNC_TOTAL);
+						// logging function data type
+						_lgdData = GetLoggerData(intChannel, enLogFuncType.FUNC_TOTAL);
 						a_bytSource[m_intLoggingFunc4MI] = Convert.ToByte(_lgdData.MeasurementInterval);
 						a_bytSource[m_intLoggingFunc4Unit] = Convert.ToByte(_lgdData.MeasurementUnits.GetPrimeLogdataUnitIndex(_lgdData.MeasurementType));
 
-						// down load devices higher channels data (3 and 4)
-						if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER)
+						// application data for the digital sensor
+						if (LoggChannel[intChannel].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_FLOWMETER)
 						{
 							// digital sensor for channel
-							DigitalSensor _dgsSns = _snsSensor;
-							FlowMeter _flmMeter = (FlowMeter)_dgsSns.Application;
+							FlowMeter _flmMeter = (FlowMeter)_snsSensor.Application;
 
-							// generic stuff for all sensors
+							// flow meter data
 							FloatToByteArray(ref a_bytSource, _flmMeter.FCAL, m_intFCAL);
-							UInt16ToByteArray(ref a_bytSource, _dgsSns.Application.m_usM1, m_intM1);
-							UInt16ToByteArray(ref a_bytSource, _dgsSns.Application.m_usC1, m_intC1);
+							UInt16ToByteArray(ref a_bytSource, _snsSensor.Application.m_usM1, m_intM1);
+							UInt16ToByteArray(ref a_bytSource, _snsSensor.Application.m_usC1, m_intC1);
 							IntToByteArray(ref a_bytSource, (int)_flmMeter.SamplePeriod, m_intSamplePeriod);
 							a_bytSource[m_intLowFlows] = (byte)(_flmMeter.LowFlows ? 1 : 0);
 						}
-						else if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_RAINGAUGE)
+						else if (LoggChannel[intChannel].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_RAINGAUGE)
 						{
 							// digital sensor for channel
-							DigitalSensor _dgsSns = _snsSensor;
-							RainGauge _rgRain = (RainGauge)_dgsSns.Application;
+							RainGauge _rgRain = (RainGauge)_snsSensor.Application;
 
 							FloatToByteArray(ref a_bytSource, _rgRain.HeightPerTip, m_intHeightPerTip);
 						}
-						else if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_PUMP)
+						else if (LoggChannel[intChannel].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_PUMP)
 						{
 							// digital sensor for channel
-							DigitalSensor _dgsSns = _snsSensor;
-							Pump _pmpRain = (Pump)_dgsSns.Application;
+							Pump _pmpPump = (Pump)_snsSensor.Application;
 
 							// Pump and overflow both use m_intActiveHigh, with 1 for active high
 							// and 0 for active low.
-							a_bytSource[m_intActiveHigh] = _pmpRain.ActiveHigh ? Convert.ToByte(1) : Convert.ToByte(0);
-							FloatToByteArray(ref a_bytSource, _pmpRain.FlowRate, m_intFlowRate);
+							a_bytSource[m_intActiveHigh] = _pmpPump.ActiveHigh ? Convert.ToByte(1) : Convert.ToByte(0);
+							FloatToByteArray(ref a_bytSource, _pmpPump.FlowRate, m_intFlowRate);
 						}
-						else if (LoggChannel[intCount].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_OVERFLOW)
+						else if (LoggChannel[intChannel].DigSensor.ApplicationInt == CmdHostDigitalInfo.enDigApp.APP_OVERFLOW)
 						{
 							// digital sensor for channel
-							DigitalSensor _dgsSns = _snsSensor;
-							OverflowSensor _ofsRain = (OverflowSensor)_dgsSns.Application;
+							OverflowSensor _ofsOverflow = (OverflowSensor)_snsSensor.Application;
 
-							a_bytSource[m_intActiveHigh] = _ofsRain.ActiveHigh ? Convert.ToByte(1) : Convert.ToByte(0);
+							a_bytSource[m_intActiveHigh] = _ofsOverflow.ActiveHigh ? Convert.ToByte(1) : Convert.ToByte(0);
 						}
 
 						// Casting to int drops the fractional part of the Julian time.
@@ -251,19 +241,19 @@ namespace DalleRex.PrimeLogControl
 
 
 
-				// The analogue blocks use the same minus-4 mapping: analogue 1 and 2 are blocks 6
+				// The analogue blocks use the same mapping, less the first digital block: analogue 1 and 2 are blocks 6
 				// and 9, channels 2 and 5, between the digital ones.
 				case CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_1:
 				case CmdHostInfo.enHostBlock.HIBLOCK_ANALOGUESENSOR_2:
 					{
 						// work out channel
-						intCount = (Convert.ToInt32(a_enIndex) - 4);
+						intChannel = (Convert.ToInt32(a_enIndex) - (int)CmdHostInfo.enHostBlock.HIBLOCK_DIGITALSENSOR_1);
 
 						// get analogue sensor for channel
-						AnalogueSensor _snsSensor = GetAnaSensor(intCount);
+						AnalogueSensor _snsSensor = GetAnaSensor(intChannel);
 
 						// set data in log record
-						PackDataAnalogueSensor(a_bytSource, _snsSensor, intCount);
+						PackDataAnalogueSensor(a_bytSource, _snsSensor, intChannel);
 
 						break;
 					}
@@ -278,13 +268,13 @@ namespace DalleRex.PrimeLogControl
 		/// Writes at the analogue offsets, which carry the "2" suffix where names clash, but the
 		/// sensor number goes to the same m_intSensorNumber as the digital block.
 		/// </summary>
-		private void PackDataAnalogueSensor(byte[] a_bytSource, AnalogueSensor sensor, int Channel)
+		private void PackDataAnalogueSensor(byte[] a_bytSource, AnalogueSensor sensor, int a_intChannel)
 		{
 			LoggerData _lgdData = null;
 			a_bytSource[m_intSensor] = Convert.ToByte(sensor.SensorIndex);
 
-			// comms type
-			a_bytSource[m_intMeasType2] = (Convert.ToByte(LoggChannel[Channel].MeasType));
+			// measurement type
+			a_bytSource[m_intMeasType2] = (Convert.ToByte(LoggChannel[a_intChannel].MeasType));
 
 			a_bytSource[m_intApplication2] = Convert.ToByte(Convert.ToInt32(sensor.ApplicationInt));
 
@@ -321,21 +311,21 @@ namespace DalleRex.PrimeLogControl
 					}
 			}
 
-			// logging function function data type
-			_lgdData = GetLoggerData(Channel, enLogFuncType.FUNC_AVERAGE);
+			// logging function data type
+			_lgdData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_AVERAGE);
 			a_bytSource[m_intLoggingFunc1MI2] = _lgdData.PhantomMeasurementInterval != 0 ? Convert.ToByte(255) : Convert.ToByte(_lgdData.MeasurementInterval);
 			a_bytSource[m_intLoggingFunc1Unit2] = Convert.ToByte(_lgdData.MeasurementUnits.GetPrimeLogdataUnitIndex(_lgdData.MeasurementType));
 
-			// logging function function data type
-			_lgdData = GetLoggerData(Channel, enLogFuncType.FUNC_MINIMUM);
+			// logging function data type
+			_lgdData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_MINIMUM);
 			a_bytSource[m_intLoggingFunc2MI2] = Convert.ToByte(_lgdData.MeasurementInterval);
 
-			// logging function function data type
-			_lgdData = GetLoggerData(Channel, enLogFuncType.FUNC_MAXIMUM);
+			// logging function data type
+			_lgdData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_MAXIMUM);
 			a_bytSource[m_intLoggingFunc3MI2] = Convert.ToByte(_lgdData.MeasurementInterval);
 
-			// logging function function data type
-			_lgdData = GetLoggerData(Channel, enLogFuncType.FUNC_TOTAL);
+			// logging function data type
+			_lgdData = GetLoggerData(a_intChannel, enLogFuncType.FUNC_TOTAL);
 			a_bytSource[m_intLoggingFunc4MI2] = Convert.ToByte(_lgdData.MeasurementInterval);
 			a_bytSource[m_intLoggingFunc4Unit2] = Convert.ToByte(_lgdData.MeasurementUnits.GetPrimeLogdataUnitIndex(_lgdData.MeasurementType));
 
@@ -442,9 +432,9 @@ namespace DalleRex.PrimeLogControl
 		/// <summary>
 		/// Writes 2 bytes in machine order.
 		/// </summary>
-		private void UInt16ToByteArray(ref byte[] a_bytDest, UInt16 a_untSource, int a_intStartIndex)
+		private void UInt16ToByteArray(ref byte[] a_bytDest, UInt16 a_usSource, int a_intStartIndex)
 		{
-			byte[] _bytArray = BitConverter.GetBytes(a_untSource);
+			byte[] _bytArray = BitConverter.GetBytes(a_usSource);
 			for (int intCount = 0; intCount < _bytArray.Length; intCount++)
 			{
 				a_bytDest[a_intStartIndex++] = _bytArray[intCount];
