@@ -139,7 +139,7 @@ namespace DalleRex.PrimeLogControl
 	};
 
 	/// <summary>
-	/// This type is only used when extracting text from a structure but the value is ignored.
+	/// The type of a logger channel: digital or analogue.
 	/// </summary>
 	public enum enChanType
 	{

@@ -27,7 +27,7 @@ namespace DalleRex.PrimeLogControl
 		/// Static initializers run in textual order before any instance fields.
 		/// </summary>
 		private static ResourceManager 			resourceManager	= new ResourceManager("PrimeLogControl.Language",Assembly.GetExecutingAssembly());
-		private static LanguageConversion		lc							= new LanguageConversion();
+		private static LanguageConversion		languageConversion							= new LanguageConversion();
 
 		private string[]						m_strChannelName		= new string[] {resourceManager.GetString("srDigital1a"),
 																			            resourceManager.GetString("srDigital1b"),
@@ -36,8 +36,8 @@ namespace DalleRex.PrimeLogControl
 																			            resourceManager.GetString("srDigital2b"),
 																			            resourceManager.GetString("srAnalogue2")
 																					   };
-		private double[]						m_dLoggerMeterFCal	= new double[] {0.1,0.5,1,5,10,50,100,1000,10000};
-		private string[]						m_strLoggFunctionName = new string[] {resourceManager.GetString("srAverage"),
+		private double[]						m_dblLoggerMeterFCal	= new double[] {0.1,0.5,1,5,10,50,100,1000,10000};
+		private string[]						m_strLoggingFunctionName = new string[] {resourceManager.GetString("srAverage"),
 																					resourceManager.GetString("srMinimum"),
 																					resourceManager.GetString("srMaximum"),
 																					resourceManager.GetString("srTotal")
@@ -149,17 +149,17 @@ namespace DalleRex.PrimeLogControl
 		{
 			set
 			{
-				m_dLoggerMeterFCal = value ;
+				m_dblLoggerMeterFCal = value ;
 			}
-			get {return m_dLoggerMeterFCal;}
+			get {return m_dblLoggerMeterFCal;}
 		}
 		public string[] LoggFunctionName
 		{
 			set
 			{
-				m_strLoggFunctionName = value ;
+				m_strLoggingFunctionName = value ;
 			}
-			get {return m_strLoggFunctionName;}
+			get {return m_strLoggingFunctionName;}
 		}
 		public string[] DigitalOutput
 		{
@@ -249,8 +249,8 @@ namespace DalleRex.PrimeLogControl
 			// Sensor position i in the analogue sensor array is paired with DEPTH_75MBAR plus i.
 			// Reordering either that array or the enum changes which pressure rating a sensor
 			// resolves to.
-			enAnaSens	intSens = enAnaSens.DEPTH_75MBAR;
-			int			intResult = 0;
+			enAnaSens	enSensorIndex = enAnaSens.DEPTH_75MBAR;
+			int			intRatingIndex = 0;
 
 			// The first sensor with the given number whose paired enum value appears in the rating
 			// table decides the result. With no such sensor the result is 0, the same as the first
@@ -259,16 +259,16 @@ namespace DalleRex.PrimeLogControl
 			{
 				if (objSensor.SensorNumber == a_intSensNum)
 				{
-					intResult = 0;
+					intRatingIndex = 0;
 					foreach (sPressureRating objPressRating in m_objPressureRating)
 					{
-						if (objPressRating.SenseIndex == intSens)
-							return intResult;
+						if (objPressRating.SenseIndex == enSensorIndex)
+							return intRatingIndex;
 
-						intResult ++;
+						intRatingIndex ++;
 					}
 				}
-				intSens ++;
+				enSensorIndex ++;
 			}
 			return 0;
 		}
@@ -287,11 +287,11 @@ namespace DalleRex.PrimeLogControl
 		/// <summary>
 		/// Convert sensor number to pressure rating string
 		/// </summary>
-		/// <param name="a_intSensor">Sensor number</param>
+		/// <param name="a_intSensNum">Sensor number</param>
 		/// <returns>Pressure rating string</returns>
-		public string SensorToPresRatingString(int a_intSensor)
+		public string SensorToPresRatingString(int a_intSensNum)
 		{
-			return m_objPressureRating[SensorToPresRating(a_intSensor)].RatingDescription;
+			return m_objPressureRating[SensorToPresRating(a_intSensNum)].RatingDescription;
 		}
 		/// <summary>
 		/// Convert sensor name to index
@@ -376,9 +376,9 @@ namespace DalleRex.PrimeLogControl
 
 		public int FlowMeterNameToSensorNumber(string a_strName)
 		{
-		  foreach(sFlowMeter intMeters in m_objFlowMeter)
-			if(intMeters.SensorDescription == a_strName)
-			  return intMeters.SensorNumber;
+		  foreach(sFlowMeter objMeter in m_objFlowMeter)
+			if(objMeter.SensorDescription == a_strName)
+			  return objMeter.SensorNumber;
 		 // 0 is returned when no meter has the given description.
 		 return(0);
 		}
@@ -391,20 +391,20 @@ namespace DalleRex.PrimeLogControl
 		public int IndexToMeterType(int a_intIndex)
 		{
 		  // Only the upper bound is checked, so a negative index throws IndexOutOfRangeException
-		  // instead of returning the fallback type 1.
+		  // instead of returning the fallback type enMeterType.FLOW.
 		  if (a_intIndex < m_objFlowMeter.Length)
 			return SensorNumberToMeterType(m_objFlowMeter[a_intIndex].SensorNumber);
 		  else
-			return 1;
+			return (int)enMeterType.FLOW;
 		}
 
-		public int SensorNumberToMeterType(int a_intIndex)
+		public int SensorNumberToMeterType(int a_intSensNum)
 		{
-		  sFlowMeter	objCurrentMeter = FlowMeterUsingSensorNumber(a_intIndex);
+		  sFlowMeter	objCurrentMeter = FlowMeterUsingSensorNumber(a_intSensNum);
 		  if(objCurrentMeter != null)
 			return objCurrentMeter.MeterConfig >> 3;
 		  else
-			return 1;
+			return (int)enMeterType.FLOW;
 		}
 
 		/// <summary>
@@ -420,8 +420,8 @@ namespace DalleRex.PrimeLogControl
 		public int FCALToIndex(string a_strFCAL)
 		{
 			int intCounter = 0;
-			double dblFCAL = double.Parse(a_strFCAL,lc.NumberFormat);
-			foreach (double dblValue in m_dLoggerMeterFCal)
+			double dblFCAL = double.Parse(a_strFCAL,languageConversion.NumberFormat);
+			foreach (double dblValue in m_dblLoggerMeterFCal)
 			{
 				// Multiplying the difference by 100 does not widen the test, so this is still an
 				// exact comparison. 0.5 matches only 0.5, and an unlisted value gives index 0.
@@ -437,8 +437,8 @@ namespace DalleRex.PrimeLogControl
 		public int DefFCalToIndex(string a_strFCal)
 		{
 			int intCounter = 0;
-			double dblFCal = double.Parse(a_strFCal,lc.NumberFormat);
-			foreach(double dblValue in m_dLoggerMeterFCal)
+			double dblFCal = double.Parse(a_strFCal,languageConversion.NumberFormat);
+			foreach(double dblValue in m_dblLoggerMeterFCal)
 			{
 				if(((dblValue - dblFCal) *100)== 0)
 					return intCounter;
@@ -450,12 +450,12 @@ namespace DalleRex.PrimeLogControl
 
 		public int DefFCalToIndex(float a_fltFCal)
 		{
-			for(int i=0; i < m_dLoggerMeterFCal.Length; i++)
+			for(int i=0; i < m_dblLoggerMeterFCal.Length; i++)
 			{
 				// The float widens to double before the subtraction, and 0.1f becomes
 				// 0.100000001490116. It never equals the table's 0.1, so it falls through to the
 				// default 0, which happens to be 0.1's own index.
-				if(((m_dLoggerMeterFCal[i] - a_fltFCal)*100) == 0)
+				if(((m_dblLoggerMeterFCal[i] - a_fltFCal)*100) == 0)
 					return i;
 			}
 
@@ -518,15 +518,15 @@ namespace DalleRex.PrimeLogControl
 		/// <summary>
 		/// Convert Sampling period to Sampling period index
 		/// </summary>
-		/// <param name="a_lngMeasInt">Sampling period</param>
+		/// <param name="a_lngSampleSeconds">Sampling period</param>
 		/// <returns>Sampling period index</returns>
-		public int SampPerToIndex(long a_lngMeasInt)
+		public int SampPerToIndex(long a_lngSampleSeconds)
 		{
 			int intCounter=0;
 
-			foreach (long intMeasInt in m_lngSampleSeconds)
+			foreach (long lngSampleSeconds in m_lngSampleSeconds)
 			{
-				if (intMeasInt == a_lngMeasInt)
+				if (lngSampleSeconds == a_lngSampleSeconds)
 					return intCounter;
 				intCounter ++;
 			}
@@ -541,11 +541,11 @@ namespace DalleRex.PrimeLogControl
 		{
 			int intCounter = 0;
 
-			foreach (long intMeasInt in m_lngSampleSeconds)
+			foreach (long lngSampleSeconds in m_lngSampleSeconds)
 			{
 				// The interval index must be valid for m_objMeasureInterval or this throws. When
 				// its seconds value is not in m_lngSampleSeconds, 0 is returned.
-				if (m_objMeasureInterval[a_intIndex].MeasureSeconds == intMeasInt)
+				if (m_objMeasureInterval[a_intIndex].MeasureSeconds == lngSampleSeconds)
 					return intCounter;
 				intCounter ++;
 			}
@@ -561,7 +561,7 @@ namespace DalleRex.PrimeLogControl
 		{
 			int intCounter = 0;
 
-			foreach (string strFunction in m_strLoggFunctionName)
+			foreach (string strFunction in m_strLoggingFunctionName)
 			{
 				if (strFunction == a_strFunction)
 					return intCounter;
@@ -631,19 +631,19 @@ namespace DalleRex.PrimeLogControl
 		/// <summary>
 		/// Convert channel and logged function type to a CVR number
 		/// </summary>
-		/// <param name="a_intChannel">Logging Channel</param>
-		/// <param name="a_intFuncType">Logged function type</param>
+		/// <param name="a_enChannel">Logging Channel</param>
+		/// <param name="a_enFuncType">Logged function type</param>
 		/// <returns>CVR number</returns>
-		public int ChannelToCVR(enChanNum a_intChannel, enLogFuncType a_intFuncType)
+		public int ChannelToCVR(enChanNum a_enChannel, enLogFuncType a_enFuncType)
 		{
 			// The channel is folded modulo 3 before the search, so a channel value of 4 is looked
 			// up as 1. Channels in the second input group therefore resolve to the same CVR
 			// numbers as the first. With no matching channel and type pair the result is 0.
-			a_intChannel = (enChanNum)((int)a_intChannel % 3);
+			a_enChannel = (enChanNum)((int)a_enChannel % 3);
 
 			foreach(sCVRFunction objFunction in m_objCVRFunction)
 			{
-				if ((objFunction.Channel == a_intChannel) && (objFunction.Type == a_intFuncType))
+				if ((objFunction.Channel == a_enChannel) && (objFunction.Type == a_enFuncType))
 					return objFunction.CVR;
 			}
 			return 0;
@@ -685,14 +685,14 @@ namespace DalleRex.PrimeLogControl
 		/// <summary>
 		/// Convert application name to index
 		/// </summary>
-		/// <param name="a_intChanType">Channel Type</param>
+		/// <param name="a_enChanType">Channel Type</param>
 		/// <param name="a_strName">application name</param>
 		/// <returns>Application index</returns>
-		public int ApplicationNameToIndex(enChanType a_intChanType, string a_strName)
+		public int ApplicationNameToIndex(enChanType a_enChanType, string a_strName)
 		{
 			int intCounter=0;
 
-			if (a_intChanType == enChanType.CHANTYPE_DIGITAL)
+			if (a_enChanType == enChanType.CHANTYPE_DIGITAL)
 			{
 				foreach (string strName in m_strDigitalApp)
 				{
@@ -801,12 +801,12 @@ namespace DalleRex.PrimeLogControl
 		/// <summary>
 		/// Convert application index into application name string based on channel type
 		/// </summary>
-		/// <param name="a_intChanType">Channel Type</param>
+		/// <param name="a_enChanType">Channel Type</param>
 		/// <param name="a_intIndex">Application index</param>
 		/// <returns>application string name</returns>
-		public string IndexToApplicationName(enChanType a_intChanType, int a_intIndex)
+		public string IndexToApplicationName(enChanType a_enChanType, int a_intIndex)
 		{
-			if (a_intChanType == enChanType.CHANTYPE_DIGITAL)
+			if (a_enChanType == enChanType.CHANTYPE_DIGITAL)
 				return m_strDigitalApp[a_intIndex];
 			else
 				return m_strAnalogueApp[a_intIndex];
@@ -851,24 +851,24 @@ namespace DalleRex.PrimeLogControl
 				if ((a_uiOpts & 0x017F) ==objLoggerType.LoggerType)
 					return objLoggerType.ChannelConfig;
 
-			return Convert.ToByte(0);
+			return 0;
 		}
 		/// <summary>
 		/// Get number of Logging functions based on application type
 		/// </summary>
-		/// <param name="a_intMeasType">Logging function</param>
+		/// <param name="a_enFuncType">Logging function</param>
 		/// <returns>Number of logging functions</returns>
-		public int GetMaxLoggingFunction(enLogFuncType a_intMeasType)
+		public int GetMaxLoggingFunction(enLogFuncType a_enFuncType)
 		{
-			switch (a_intMeasType)
+			switch (a_enFuncType)
 			{
 				case enLogFuncType.FUNC_CURRENT    :
 				case enLogFuncType.FUNC_STATE      :
-					return m_strLoggFunctionName.Length;
+					return m_strLoggingFunctionName.Length;
 				default             :
-					// Total is the last entry of m_strLoggFunctionName. Subtracting one drops it
+					// Total is the last entry of m_strLoggingFunctionName. Subtracting one drops it
 					// for every type except current and state.
-					return m_strLoggFunctionName.Length - 1;
+					return m_strLoggingFunctionName.Length - 1;
 			}
 		}
 

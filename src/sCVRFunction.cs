@@ -33,13 +33,13 @@ namespace DalleRex.PrimeLogControl
 		#endregion
 
 		/// <summary>
-		/// The number of fixed data cvrs in the logger.
+		/// The CVR number of the logged function.
 		/// </summary>
 		private int				m_intCVR;
 		/// <summary>
 		/// The channel the logged function relates to.
 		/// </summary>
-		private enChanNum		m_intChannel;
+		private enChanNum		m_enChannel;
 		/// <summary>
 		/// Textual description of the logged function.
 		/// </summary>
@@ -51,28 +51,28 @@ namespace DalleRex.PrimeLogControl
 		/// <summary>
 		/// Stores the logged function type
 		/// </summary>
-		private enLogFuncType	m_intType;
+		private enLogFuncType	m_enType;
 
 		private eCVRNumber  m_eCVRNumber = eCVRNumber.cvr1;
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		/// <param name="a_intCVR">The number of fixed data cvrs in the logger.</param>
-		/// <param name="a_intChannel">The channel the logged function relates to.</param>
+		/// <param name="a_intCVR">The CVR number of the logged function.</param>
+		/// <param name="a_enChannel">The channel the logged function relates to.</param>
 		/// <param name="a_strFuncDesc">Textual description of the logged function.</param>
 		/// <param name="a_intSize">The number of bytes in the logged function.</param>
-		/// <param name="a_intType">The logged function type</param>
-		public sCVRFunction(int a_intCVR, enChanNum a_intChannel, string a_strFuncDesc, int a_intSize, enLogFuncType a_intType)
+		/// <param name="a_enType">The logged function type</param>
+		public sCVRFunction(int a_intCVR, enChanNum a_enChannel, string a_strFuncDesc, int a_intSize, enLogFuncType a_enType)
 		{
 			m_intCVR = a_intCVR;
 			m_eCVRNumber = (eCVRNumber)a_intCVR;
-			m_intChannel = a_intChannel;
+			m_enChannel = a_enChannel;
 			m_strFuncDesc = a_strFuncDesc;
 			m_intSize = a_intSize;
-			m_intType = a_intType;
+			m_enType = a_enType;
 		}
 		/// <summary>
-		/// Gets or sets The number of fixed data cvrs in the logger.
+		/// Gets or sets the CVR number of the logged function.
 		/// </summary>
 		public int CVR
 		{
@@ -90,8 +90,8 @@ namespace DalleRex.PrimeLogControl
 		/// </summary>
 		public enChanNum Channel
 		{
-			set{m_intChannel = value;}
-			get{return m_intChannel;}
+			set{m_enChannel = value;}
+			get{return m_enChannel;}
 		}
 		/// <summary>
 		/// Gets or sets Textual description of the logged function.
@@ -114,12 +114,12 @@ namespace DalleRex.PrimeLogControl
 		/// </summary>
 		public enLogFuncType Type
 		{
-			set{m_intType = value;}
-			get{return m_intType;}
+			set{m_enType = value;}
+			get{return m_enType;}
 		}
 
 		/// <summary>
-		/// Gets or sets The number of fixed data cvrs in the logger.
+		/// Gets or sets the CVR number of the logged function.
 		/// </summary>
 		public eCVRNumber CVRNumber
 		{

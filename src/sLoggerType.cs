@@ -43,9 +43,9 @@ namespace DalleRex.PrimeLogControl
 		/// </summary>
 		private byte	m_bytOutputConfig;
 		/// <summary>
-		/// A configurable byte describing what type of logger.
+		/// A ushort code describing what type of logger.
 		/// </summary>
-		private ushort  m_untLoggerType;
+		private ushort  m_usLoggerType;
 		#endregion
 		
 		/// <summary>
@@ -54,13 +54,13 @@ namespace DalleRex.PrimeLogControl
 		/// <param name="a_strLoggerDescription">A textual description to the logger type.</param>
 		/// <param name="a_bytChannelConfig">A configurable byte describing what input channels are available.</param>
 		/// <param name="a_bytOutputConfig">A configurable byte describing what output channels are available.</param>
-		/// <param name="a_untLoggerType">A configurable byte describing what type of logger.</param>
-		public sLoggerType(string a_strLoggerDescription, byte a_bytChannelConfig, byte a_bytOutputConfig, ushort a_untLoggerType)
+		/// <param name="a_usLoggerType">A ushort code describing what type of logger.</param>
+		public sLoggerType(string a_strLoggerDescription, byte a_bytChannelConfig, byte a_bytOutputConfig, ushort a_usLoggerType)
 		{
 			m_strLoggerDescription = a_strLoggerDescription;
 			m_bytChannelConfig = a_bytChannelConfig;
 			m_bytOutputConfig = a_bytOutputConfig;
-			m_untLoggerType = a_untLoggerType;
+			m_usLoggerType = a_usLoggerType;
 		}
 		/// <summary>
 		/// Gets or sets a textual description to the logger type.
@@ -96,15 +96,15 @@ namespace DalleRex.PrimeLogControl
 			get {return m_bytOutputConfig;}
 		}
 		/// <summary>
-		/// Gets or sets a configurable byte describing what type of logger.
+		/// Gets or sets a ushort code describing what type of logger.
 		/// </summary>
 		public ushort LoggerType
 		{
 			set
 			{
-				m_untLoggerType = value;
+				m_usLoggerType = value;
 			}
-			get {return m_untLoggerType;}
+			get {return m_usLoggerType;}
 		}
 		/// <summary>
 		/// Gets an array of arrays representing the available
@@ -119,18 +119,18 @@ namespace DalleRex.PrimeLogControl
 				// options word. Within each family the 0x010 and 0x100 bits distinguish the
 				// variants, so codes must remain unique under that mask for lookups to be
 				// unambiguous. A fresh array is built on each read.
-				return(new sLoggerType[]{new sLoggerType(resourceManager.GetString("srPrimeLog1P"),	(byte) (CHANNEL2_ANA), (byte)0,								0x101),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog1PM"),	(byte) (CHANNEL2_ANA), (byte)0,								0x111),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog1A"),	(byte) (CHANNEL2_ANA), (byte)(DIGITAL_OUT1|DIGITAL_OUT2),	0x001),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog1F"),	(byte) (CHANNEL1_DIGA|CHANNEL1_DIGB), (byte)(DIGITAL_OUT1|DIGITAL_OUT2),	0x000),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog1FM"),	(byte) (CHANNEL1_DIGA|CHANNEL1_DIGB), (byte)(DIGITAL_OUT1|DIGITAL_OUT2),	0x010),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog2"),	(byte) (CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA), (byte)(DIGITAL_OUT1|DIGITAL_OUT2),  0x002),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog2MCM"),(byte) (CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA), (byte)(DIGITAL_OUT1|DIGITAL_OUT2),  0x012),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog2i"),	(byte) (CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA), (byte)(DIGITAL_OUT1|DIGITAL_OUT2),  0x0102),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog2iM"),	(byte) (CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA), (byte)(DIGITAL_OUT1|DIGITAL_OUT2),  0x0112),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog4"),	(byte) (CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA|CHANNEL3_DIGA|CHANNEL3_DIGB|CHANNEL4_ANA), (byte)(DIGITAL_OUT1|DIGITAL_OUT2|DIGITAL_OUT3|DIGITAL_OUT4),	0x003),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog4MCM"),(byte) (CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA|CHANNEL3_DIGA|CHANNEL3_DIGB|CHANNEL4_ANA), (byte)(DIGITAL_OUT1|DIGITAL_OUT2|DIGITAL_OUT3|DIGITAL_OUT4),	0x013),
-											 new sLoggerType(resourceManager.GetString("srPrimeLog4i"),	(byte) (CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA|CHANNEL3_DIGA|CHANNEL3_DIGB|CHANNEL4_ANA), (byte)(DIGITAL_OUT1|DIGITAL_OUT2|DIGITAL_OUT3|DIGITAL_OUT4),	0x0103)});
+				return(new sLoggerType[]{new sLoggerType(resourceManager.GetString("srPrimeLog1P"),	(CHANNEL2_ANA), 0,								0x101),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog1PM"),	(CHANNEL2_ANA), 0,								0x111),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog1A"),	(CHANNEL2_ANA), (DIGITAL_OUT1|DIGITAL_OUT2),	0x001),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog1F"),	(CHANNEL1_DIGA|CHANNEL1_DIGB), (DIGITAL_OUT1|DIGITAL_OUT2),	0x000),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog1FM"),	(CHANNEL1_DIGA|CHANNEL1_DIGB), (DIGITAL_OUT1|DIGITAL_OUT2),	0x010),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog2"),	(CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA), (DIGITAL_OUT1|DIGITAL_OUT2),  0x002),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog2MCM"),(CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA), (DIGITAL_OUT1|DIGITAL_OUT2),  0x012),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog2i"),	(CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA), (DIGITAL_OUT1|DIGITAL_OUT2),  0x0102),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog2iM"),	(CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA), (DIGITAL_OUT1|DIGITAL_OUT2),  0x0112),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog4"),	(CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA|CHANNEL3_DIGA|CHANNEL3_DIGB|CHANNEL4_ANA), (DIGITAL_OUT1|DIGITAL_OUT2|DIGITAL_OUT3|DIGITAL_OUT4),	0x003),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog4MCM"),(CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA|CHANNEL3_DIGA|CHANNEL3_DIGB|CHANNEL4_ANA), (DIGITAL_OUT1|DIGITAL_OUT2|DIGITAL_OUT3|DIGITAL_OUT4),	0x013),
+											 new sLoggerType(resourceManager.GetString("srPrimeLog4i"),	(CHANNEL1_DIGA|CHANNEL1_DIGB|CHANNEL2_ANA|CHANNEL3_DIGA|CHANNEL3_DIGB|CHANNEL4_ANA), (DIGITAL_OUT1|DIGITAL_OUT2|DIGITAL_OUT3|DIGITAL_OUT4),	0x0103)});
 			}
 		}
 	}

@@ -3,26 +3,26 @@ using System.Reflection;
 
 namespace DalleRex.PrimeLogControl.Measure
 {
-	#region "s structures" aka Value types aka Datatypes aka records
+	#region "s classes" aka Datatypes aka records
 	/// <summary>
 	/// This structure has the Measure interval information.
 	/// </summary>
 	public class sMeasureInterval
 	{
 		private long m_lngMeasSeconds;
-		private string m_strString;
+		private string m_strText;
 		private int m_intAnaSampPer;
 
 		/// <summary>
 		/// The Constructor. It needs to be passed every item because there is no empty constructor.
 		/// </summary>
 		/// <param name="a_lngMeasSeconds">In seconds</param>
-		/// <param name="a_strString">In the specified language</param>
+		/// <param name="a_strText">In the specified language</param>
 		/// <param name="a_intAnaSampPer">How many analogue samples to take e.g. 10%</param>
-		public sMeasureInterval(long a_lngMeasSeconds, string a_strString, int a_intAnaSampPer)
+		public sMeasureInterval(long a_lngMeasSeconds, string a_strText, int a_intAnaSampPer)
 		{
 			m_lngMeasSeconds	= a_lngMeasSeconds;
-			m_strString			= a_strString;
+			m_strText			= a_strText;
 			m_intAnaSampPer		= a_intAnaSampPer;
 		}
 		public long MeasureSeconds
@@ -32,8 +32,8 @@ namespace DalleRex.PrimeLogControl.Measure
 		}
 		public string Text
 		{
-			get{return m_strString;}
-			set{m_strString=value;}
+			get{return m_strText;}
+			set{m_strText=value;}
 		}
 		public int AnalogueSamplePercentage
 		{

@@ -3,24 +3,24 @@ using System.Reflection;
 
 namespace DalleRex.PrimeLogControl.Measure
 {
-	#region "s structures" aka Value types aka Datatypes aka records
+	#region "s classes" aka Datatypes aka records
 	/// <summary>
 	/// This structure has the pressure rating information.
 	/// </summary>
 	public class sPressureRating
 	{
 		private string		m_strRatingDesc;
-		private enAnaSens	m_intSenseIndex;
+		private enAnaSens	m_enSenseIndex;
 
 		/// <summary>
 		/// The Constructor. It needs to be passed every item because there is no empty constructor.
 		/// </summary>
 		/// <param name="a_strRatingDesc">In the specified language</param>
-		/// <param name="a_intSenseIndex">Index in array</param>
-		public sPressureRating(string a_strRatingDesc, enAnaSens a_intSenseIndex)
+		/// <param name="a_enSenseIndex">Index in array</param>
+		public sPressureRating(string a_strRatingDesc, enAnaSens a_enSenseIndex)
 		{
 			m_strRatingDesc = a_strRatingDesc;
-			m_intSenseIndex = a_intSenseIndex;
+			m_enSenseIndex = a_enSenseIndex;
 		}
 		public string RatingDescription
 		{
@@ -29,8 +29,8 @@ namespace DalleRex.PrimeLogControl.Measure
 		}
 		public enAnaSens SenseIndex
 		{
-			get{return m_intSenseIndex;}
-			set{m_intSenseIndex=value;}
+			get{return m_enSenseIndex;}
+			set{m_enSenseIndex=value;}
 		}
 		/// <summary>
 		/// A fresh array is built on each read, and its positions are not enAnaSens values:
@@ -93,11 +93,11 @@ namespace DalleRex.PrimeLogControl.Measure
 			}
 		}
 
-		private static string CreateADSDescription(double dBarValue, System.Resources.ResourceManager resourceManager)
+		private static string CreateADSDescription(double a_dblBarValue, System.Resources.ResourceManager resourceManager)
 		{
 			// The value goes through ConvertUnits from BAR to DS_PSI and is shown with two
 			// decimals, followed by the srPSI resource text.
-			return string.Format("{0:F2} {1}", DalleRex.CommonData.DataUnitsType.ConvertUnits(dBarValue, DalleRex.CommonData.DataUnitsEnum.BAR, DalleRex.CommonData.DataUnitsEnum.DS_PSI), resourceManager.GetString("srPSI"));
+			return string.Format("{0:F2} {1}", DalleRex.CommonData.DataUnitsType.ConvertUnits(a_dblBarValue, DalleRex.CommonData.DataUnitsEnum.BAR, DalleRex.CommonData.DataUnitsEnum.DS_PSI), resourceManager.GetString("srPSI"));
 		}
 	}
 	#endregion

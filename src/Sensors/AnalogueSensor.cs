@@ -50,7 +50,7 @@ namespace DalleRex.PrimeLogControl.Sensors
 				m_intSensorNumber = value;
 				}
 			}
-         private byte m_ucSensorConfig;
+         private byte m_bytSensorConfig;
         /// <summary>
         /// The sensor config of the sensor, to determine the type Int or Ext sensor 
         /// If external is it Volt Amps,..
@@ -59,11 +59,11 @@ namespace DalleRex.PrimeLogControl.Sensors
         {
             get
             {
-                return m_ucSensorConfig;
+                return m_bytSensorConfig;
             }
             set
             {
-                m_ucSensorConfig = value;
+                m_bytSensorConfig = value;
             }
         }
         private int m_intSensorIndex;
@@ -84,7 +84,7 @@ namespace DalleRex.PrimeLogControl.Sensors
                 SensorNumber = PLUtility.Instance.IndexToSensorNumber(value, true);
             }
         }
-        private enAnaSensType m_intSensorType;
+        private enAnaSensType m_enSensorType;
         /// <summary>
         /// The sensor type, Trans,Volt or Amp.
         /// </summary>
@@ -92,11 +92,11 @@ namespace DalleRex.PrimeLogControl.Sensors
         {
             get
             {
-                return this.m_intSensorType;
+                return this.m_enSensorType;
             }
             set
             {
-                m_intSensorType = value;
+                m_enSensorType = value;
             }
         }
         private AnalogueSensorType m_objSensorType;
@@ -130,7 +130,7 @@ namespace DalleRex.PrimeLogControl.Sensors
                 m_objApplication = value;
             }
         }
-        private enAnaApp m_intApplication = enAnaApp.APP_FLOW;
+        private enAnaApp m_enApplication = enAnaApp.APP_FLOW;
         /// <summary>
         /// the anlogue application number
         /// </summary>
@@ -138,11 +138,11 @@ namespace DalleRex.PrimeLogControl.Sensors
         {
             get
             {
-                return this.m_intApplication;
+                return this.m_enApplication;
             }
             set
             {
-                m_intApplication = value;
+                m_enApplication = value;
             }
         }
 
@@ -152,13 +152,13 @@ namespace DalleRex.PrimeLogControl.Sensors
             // -1 marks "no index yet". SetSensor(int) uses it to skip reading AmpGain from a
             // sensor object that does not exist yet.
             m_intSensorIndex = -1;
-            // The default sensor is index 11 in the PLUtility analogue sensor table.
-            SetSensor(11);
+            // The default sensor is index DEFAULT_ANASENS (11) in the PLUtility analogue sensor table.
+            SetSensor(PLUtility.DEFAULT_ANASENS);
         }
-        public AnalogueSensor(int a_intSensType)
+        public AnalogueSensor(int a_intSensorIndex)
         {
             m_intSensorIndex = -1;
-            SetSensor(a_intSensType);
+            SetSensor(a_intSensorIndex);
         }
 
         /// <summary>
@@ -205,17 +205,16 @@ namespace DalleRex.PrimeLogControl.Sensors
                 // survives a change of sensor. The first call gets the default of 100.
                 if (m_intSensorIndex != -1)
                 {
-                    fltAmpGain = (float)m_objSensorType.AmpGain;
+                    fltAmpGain = m_objSensorType.AmpGain;
                 }
                 m_intSensorIndex = a_intSensorIndex;
-                m_intSensorType = (enAnaSensType)PLUtility.Instance.AnalogueSensor[a_intSensorIndex].SensorType;
+                m_enSensorType = (enAnaSensType)PLUtility.Instance.AnalogueSensor[a_intSensorIndex].SensorType;
                 m_intSensorNumber = PLUtility.Instance.AnalogueSensor[m_intSensorIndex].SensorNumber;
-                int intSensorNumber = PLUtility.Instance.IndexToSensorNumber(a_intSensorIndex, true);
                 // Mask 225 (binary 11100001) clears bits 1 to 4, and the sensor type is written
                 // into them shifted left by one. For example, config 0xFF with type 3 gives 0xE1 |
                 // 0x06 = 0xE7.
-                SensorConfig = (byte)((SensorConfig & 225) | (int)m_intSensorType << 1);
-                switch (this.m_intSensorType)
+                SensorConfig = (byte)((SensorConfig & 225) | (int)m_enSensorType << 1);
+                switch (this.m_enSensorType)
                 {
 
                     case enAnaSensType.SENSTYPE_TRANSDUCER:
@@ -236,7 +235,7 @@ namespace DalleRex.PrimeLogControl.Sensors
                         {
                             m_objSensorType.PCAL = 10000;
                         }
-                        m_objSensorType.Range = PLUtility.Instance.SensorNumberToRange(intSensorNumber);
+                        m_objSensorType.Range = PLUtility.Instance.SensorNumberToRange(m_intSensorNumber);
                         break;
 
                     case enAnaSensType.SENSTYPE_VOLTAGE:
@@ -244,7 +243,7 @@ namespace DalleRex.PrimeLogControl.Sensors
                         {
                             m_objSensorType = new VoltageSensor();
                         }
-                        m_objSensorType.Range = PLUtility.Instance.SensorNumberToRange(intSensorNumber);
+                        m_objSensorType.Range = PLUtility.Instance.SensorNumberToRange(m_intSensorNumber);
                         break;
 
                     case enAnaSensType.SENSTYPE_CURRENT:
@@ -259,7 +258,7 @@ namespace DalleRex.PrimeLogControl.Sensors
                         {
                             m_objSensorType.Offset = 400;
                         }
-                        m_objSensorType.Range = PLUtility.Instance.SensorNumberToRange(intSensorNumber);
+                        m_objSensorType.Range = PLUtility.Instance.SensorNumberToRange(m_intSensorNumber);
                         break;
                     // For any other type, the previous sensor object is kept as it is. It stays
                     // null only if none was ever created, and then the AmpGain assignment below
@@ -276,12 +275,12 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// Returns true only when the application actually changed. A value with no case updates
         /// ApplicationInt but leaves the old application object in place.
         /// </summary>
-        public bool SetApplication(enAnaApp a_intApplication)
+        public bool SetApplication(enAnaApp a_enApplication)
         {
-            if (m_intApplication != a_intApplication)
+            if (m_enApplication != a_enApplication)
             {
-                m_intApplication = a_intApplication;
-                switch (a_intApplication)
+                m_enApplication = a_enApplication;
+                switch (a_enApplication)
                 {
                     case enAnaApp.APP_PRESSURE:
                         m_objApplication = new PressureApplication();
@@ -343,7 +342,7 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// Calibrates the fed in value returning the engineering 
         /// parameter and unit it is measrued in
         /// </summary>
-        /// <param name="a_intValue">
+        /// <param name="a_uiValue">
         /// A uint of the value to be calibrated
         /// </param>
         /// <param name="a_bolUseOffset">
@@ -352,11 +351,11 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// <returns>
         /// a double of the calibrated value
         /// </returns>
-        public double CalAnalogueValue(UInt32 a_intValue, bool a_bolUseOffset, bool a_bolGrndLevel)
+        public double CalAnalogueValue(UInt32 a_uiValue, bool a_bolUseOffset, bool a_bolGrndLevel)
         {
             // The sensor object converts the raw reading into an electrical value, and the
             // application object below turns that into the engineering unit.
-            double dblRetValue = m_objSensorType.CalPressureValue(a_intValue, a_bolUseOffset, a_bolGrndLevel);
+            double dblRetValue = m_objSensorType.CalPressureValue(a_uiValue, a_bolUseOffset, a_bolGrndLevel);
             // No Value read or ignore offsets return value
             if ((dblRetValue == Logger.FLOAT_NO_VALUE) || (!a_bolUseOffset)) 
             {
@@ -364,15 +363,15 @@ namespace DalleRex.PrimeLogControl.Sensors
             }
             // Depth applications take the value as it is. Every other application on sensor
             // indexes 0 to 4 gets it divided by 1000, for example 12000 becomes 12.
-            if (m_intApplication != enAnaApp.APP_DEPTH)
+            if (m_enApplication != enAnaApp.APP_DEPTH)
             {
-                if ((SensorIndex == 0) ||
-                    (SensorIndex == 1) ||
-                    (SensorIndex == 2) ||
-                   (SensorIndex == 4) ||
-                   (SensorIndex == 3)) // milli amp applications
+                if ((SensorIndex == Convert.ToInt32(enAnaSens.DEPTH_75MBAR)) ||
+                    (SensorIndex == Convert.ToInt32(enAnaSens.DEPTH_150MBAR)) ||
+                    (SensorIndex == Convert.ToInt32(enAnaSens.DEPTH_350MBAR)) ||
+                   (SensorIndex == Convert.ToInt32(enAnaSens.DEPTH_1BAR)) ||
+                   (SensorIndex == Convert.ToInt32(enAnaSens.DEPTH_700MBAR)))
                 {
-                    dblRetValue /= 1000;   // convert </mAnp> to <Amps>
+                    dblRetValue /= 1000;
                 }
             }
             return m_objApplication.CalAppValue(dblRetValue); // switch between depth, pressure, flow 
@@ -382,7 +381,7 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// returning SCAL.
         /// </summary>
         /// <param name="a_dblValue">
-        /// A uint of the value to be calibrated
+        /// A double of the value to be calibrated
         /// </param>
         /// <param name="a_bolUseOffset">
         /// Do we require to use the ground level and depth offset
@@ -393,8 +392,8 @@ namespace DalleRex.PrimeLogControl.Sensors
         public int UnCalAnalogueValue(double a_dblValue, bool a_bolUseOffset, bool a_bolGrndLevel)
         {
             // The application reversal gives the electrical value, which the sensor reverses.
-            double dblTemp = m_objApplication.UnCalAppValue(a_dblValue); 
-            return m_objSensorType.UnCalPressureValue(dblTemp, a_bolUseOffset, a_bolGrndLevel);
+            double dblElectrical = m_objApplication.UnCalAppValue(a_dblValue); 
+            return m_objSensorType.UnCalPressureValue(dblElectrical, a_bolUseOffset, a_bolGrndLevel);
         }
     }
 }

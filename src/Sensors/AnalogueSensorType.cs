@@ -15,7 +15,7 @@ namespace DalleRex.PrimeLogControl.Sensors
 		private float m_fltPCAL = 10000;
 		private float m_fltRange = 100;
 		/// <summary>
-		/// The range of the Pressure Sensor, used to calculate the 4-20mA range.
+		/// The calibration factor of the Pressure Sensor, scaled by 10000.
 		/// </summary>
 		public float PCAL
 			{
@@ -198,27 +198,27 @@ namespace DalleRex.PrimeLogControl.Sensors
 			{
 			// Channel numbers are folded into 0 to 2 before the CVR lookup, so channels 0, 3 and 6
 			// map to the same CVR.
-			int intCVRIndex = (Convert.ToInt32(a_objLoggerData.ChannelNumber) % 3);
+			int intGroupChannel = (a_objLoggerData.ChannelNumber % 3);
 			int intCVR;
 			// Both branches make the same call when the type is FUNC_CURRENT, so the result
 			// depends only on the folded channel and the function type.
 			if (a_objLoggerData.MeasurementInterval == 1 &&
 				a_objLoggerData.LoggingFunctionType == enLogFuncType.FUNC_CURRENT)
-				intCVR = Convert.ToInt32(PLUtility.Instance.ChannelToCVR((enChanNum)intCVRIndex, enLogFuncType.FUNC_CURRENT));
+				intCVR = PLUtility.Instance.ChannelToCVR((enChanNum)intGroupChannel, enLogFuncType.FUNC_CURRENT);
 			else
-				intCVR = Convert.ToInt32(PLUtility.Instance.ChannelToCVR((enChanNum)intCVRIndex, a_objLoggerData.LoggingFunctionType));
+				intCVR = PLUtility.Instance.ChannelToCVR((enChanNum)intGroupChannel, a_objLoggerData.LoggingFunctionType);
 			return intCVR;
 			}
 		/// <summary>
 		/// calibrate the Pressure Sensor into an Int representing mBar
 		/// </summary>
-        /// <param name="a_intValue">The value read from the Logger to be calibrated</param>
+        /// <param name="a_uiValue">The value read from the Logger to be calibrated</param>
         /// <param name="a_bolUseOffset">apply the ground level offset in calibration</param>
         /// <param name="a_bolUseGrndLevel"></param>
         /// <returns>The double value of the Pressure Sensor in mBar</returns>
-		public virtual double CalPressureValue(UInt32 a_intValue, bool a_bolUseOffset, bool a_bolUseGrndLevel)
+		public virtual double CalPressureValue(UInt32 a_uiValue, bool a_bolUseOffset, bool a_bolUseGrndLevel)
 			{
-			return (Convert.ToDouble(a_intValue));
+			return a_uiValue;
 			}
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace DalleRex.PrimeLogControl.Sensors
     /// <summary>
     ///The current sensor has the following 
     ///Full is the currents range, usually 4->20 mA, 
-    /// also has 400/100 offset for 0-20 mA loops
+    /// also has 400/100 offset for 4-20 mA loops
     /// </summary>
     public class CurrentSensor:AnalogueSensorType
     {
@@ -132,33 +132,33 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// Checks the low 16 bits for the logger's marker codes before converting. Any other value
         /// is scaled from raw counts to mA and then onto MinScale..FullScale.
         /// </summary>
-        public override double CalPressureValue(UInt32 a_intValue, bool a_bolUseOffset, bool a_bolGrndLevel)
+        public override double CalPressureValue(UInt32 a_uiValue, bool a_bolUseOffset, bool a_bolGrndLevel)
         {
             double dblCurr;
             double dblOffset;
             double dblRetVal;
-            UInt32 ui = (UInt32)(a_intValue & 0x0000FFFF);
+            UInt32 uiLowWord = a_uiValue & 0x0000FFFF;
             // 0x8282 (33410)
-            if (ui == 0x8282)
+            if (uiLowWord == 0x8282)
             { // value of 'undefined' Return Nullstr
                 return Logger.FLOAT_NO_VALUE;
             }
             // 0x8181 (33153)
-            if (ui == 0x8181)
+            if (uiLowWord == 0x8181)
                 {	// value of 0x8181 is 'under range'
 				return Logger.FLOAT_UNDER_RANGE;
 				}
             // 0x7F7F (32639)
-            if (ui == 0x7F7F)
+            if (uiLowWord == 0x7F7F)
 				{	// value of 0x7F7F is 'over range'
 				return Logger.FLOAT_OVER_RANGE;
 				}
             // The internal offset and gain are in sixteenths, and the gain is scaled to 20 mA.
             // With the default gain 16 and offset 0, raw 10 gives 10/1*20 = 200.
-            dblCurr = (Convert.ToDouble(base.ConvertValue(Convert.ToUInt32(a_intValue))) - m_uiCurrOffset / 16.0) / (m_uiCurrGain / 16.0) * 20.0;
+            dblCurr = (base.ConvertValue(a_uiValue) - m_uiCurrOffset / 16.0) / (m_uiCurrGain / 16.0) * 20.0;
             // Offset is in hundredths, so 400 gives 4 and the conversion maps 4..Range onto
             // MinScale..FullScale. If Range equals Offset/100, the division is by zero.
-            dblOffset = Offset / 100; // Ex 4, 2 , or 0. Offset is 400 for 0-20mA loops
+            dblOffset = Offset / 100; // Ex 4, 2 , or 0. Offset is 400 for 4-20mA loops
             dblRetVal = ((dblCurr - dblOffset) * (FullScale - MinScale) / (Range - dblOffset)) + MinScale;
             
             return dblRetVal;

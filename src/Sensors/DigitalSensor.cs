@@ -14,7 +14,7 @@ namespace DalleRex.PrimeLogControl.Sensors
         #region Member Vars
         private int m_intSensorType;
         private Byte m_bytSensorConfig;
-        private DalleRex.PrimeLogComms.CmdHostDigitalInfo.enDigApp m_intApplication = DalleRex.PrimeLogComms.CmdHostDigitalInfo.enDigApp.APP_FLOWMETER;
+        private DalleRex.PrimeLogComms.CmdHostDigitalInfo.enDigApp m_enApplication = DalleRex.PrimeLogComms.CmdHostDigitalInfo.enDigApp.APP_FLOWMETER;
         public int SensorType
             {
             get
@@ -28,9 +28,7 @@ namespace DalleRex.PrimeLogControl.Sensors
             }
         // Applications
         /// <summary>
-        /// Flag used to decide which bit in the ConfigByte to use( 128 or 8 )
-        /// 4 is 128
-        /// 1 is 8
+        /// Rain gauge bit (0x04) of the config byte: a flow meter clears it, other applications set it with 8.
         /// </summary>
         private static int RAIN_GAUGE = 4;
 
@@ -61,11 +59,11 @@ namespace DalleRex.PrimeLogControl.Sensors
             {
             get
                 {
-                return this.m_intApplication;
+                return this.m_enApplication;
                 }
             set
                 {
-                m_intApplication = value;
+                m_enApplication = value;
                 }
             }
 
@@ -101,16 +99,16 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// <summary>
         /// Sets the digital sensor application based on the input. The CMD 0x73, Byte 1
         /// </summary>
-        /// <param name="a_intApplication"></param>
+        /// <param name="a_enApplication"></param>
         /// <returns></returns>
-        public bool SetApplication(DalleRex.PrimeLogComms.CmdHostDigitalInfo.enDigApp a_intApplication)
+        public bool SetApplication(DalleRex.PrimeLogComms.CmdHostDigitalInfo.enDigApp a_enApplication)
             {
             // Returns true only when the application changed. A value with no case updates
             // ApplicationInt but keeps the previous object.
-            if (m_intApplication != a_intApplication)
+            if (m_enApplication != a_enApplication)
                 {
-                this.m_intApplication = a_intApplication;
-                switch (a_intApplication)
+                this.m_enApplication = a_enApplication;
+                switch (a_enApplication)
                     {
                     case DalleRex.PrimeLogComms.CmdHostDigitalInfo.enDigApp.APP_FLOWMETER:
                         // Build a flow meter
@@ -146,9 +144,9 @@ namespace DalleRex.PrimeLogControl.Sensors
             return false;
             }
 
-        public double CalDigitalValue(UInt32 a_intValue, eCVRNumber a_eCVRNumber)
+        public double CalDigitalValue(UInt32 a_uiValue, eCVRNumber a_eCVRNumber)
             {
-            return m_objDigitalApplication.CalDigitalValue(a_intValue, a_eCVRNumber);
+            return m_objDigitalApplication.CalDigitalValue(a_uiValue, a_eCVRNumber);
             }
 
         public int UnCalDigitalValue(double a_dblValue, eCVRNumber a_eCVRNumber)

@@ -75,57 +75,57 @@ namespace DalleRex.PrimeLogControl.Sensors
 		/// The three raw codes are checked on the low 16 bits only, before any scaling, so they
 		/// come back as marker values and are never converted.
 		/// </summary>
-		public override double CalPressureValue(uint a_intValue, bool a_bolUseOffset, bool a_bolGrndLevel)
+		public override double CalPressureValue(uint a_uiValue, bool a_bolUseOffset, bool a_bolGrndLevel)
 		{
-			double dblPressure;
+			double dblVoltage;
 
 			// deal with special values first
-			if((a_intValue & 0xFFFF) == 0x8262)		// FFF8 on 32 bit version
+			if((a_uiValue & 0xFFFF) == 0x8262)		// FFF8 on 32 bit version
 				return Logger.FLOAT_NO_VALUE;
 
-			if((a_intValue & 0xFFFF) == 0x8161)		// FFF7 on 32 bit version
+			if((a_uiValue & 0xFFFF) == 0x8161)		// FFF7 on 32 bit version
 				return Logger.FLOAT_UNDER_RANGE;
       
-			if((a_intValue & 0xFFFF) == 0x7F7F)		// FFF9 on 32 bit version
+			if((a_uiValue & 0xFFFF) == 0x7F7F)		// FFF9 on 32 bit version
 				return Logger.FLOAT_OVER_RANGE;
 			
 			// first of all convert to volts
-			dblPressure  = System.Convert.ToDouble(ConvertValue(System.Convert.ToUInt32(a_intValue)));
+			dblVoltage  = ConvertValue(a_uiValue);
 			// The multiply by 2 turns raw counts into volts on a 4096 count, 2 V scale, and the
 			// divide undoes gain, where 16 means unity, so gain 32 halves the result.
-			dblPressure *= 2;	// 1 / (4096 / 2)
-			dblPressure /= (m_uiVoltGain / 16.0);
+			dblVoltage *= 2;	// 1 / (4096 / 2)
+			dblVoltage /= (m_uiVoltGain / 16.0);
 
 			// adjust for volt offset
-			dblPressure -= ((m_uiVoltOffset / 16.0) * (2.0 / (m_uiVoltGain/16.0)));
+			dblVoltage -= ((m_uiVoltOffset / 16.0) * (2.0 / (m_uiVoltGain/16.0)));
 
 			// adjust for current offset, if range is 1V no adjustment
 			if(Range != 1.0f)
-				dblPressure *= (1 + ((Range * 1000.0) / m_uiVoltImp));
+				dblVoltage *= (1 + ((Range * 1000.0) / m_uiVoltImp));
 
 			// offset as a percentage
 			double dblOffset = Offset / 100.0f;
 
 			// deal with voltage offset
-			dblPressure -= dblOffset;
+			dblVoltage -= dblOffset;
 
 			// re-base it so lowest is 0
-			dblPressure *= (FullScale - MinScale);
+			dblVoltage *= (FullScale - MinScale);
 
 			// scale it up to correct range (0-10/2/5 V)
 			switch((int)(Range * 10.0))
 			{
 				// Each divide is skipped when its divisor is zero, so that offset leaves the value
 				// unscaled rather than failing.
-				case 10:	if((2 - dblOffset) != 0) dblPressure /= (2 - dblOffset);	break;
-				case  698:	if((5 - dblOffset) != 0) dblPressure /= (5 - dblOffset);	break;
-				case 1870:	if((10 - dblOffset) != 0) dblPressure /= (10 - dblOffset);	break;
+				case 10:	if((2 - dblOffset) != 0) dblVoltage /= (2 - dblOffset);	break;
+				case  698:	if((5 - dblOffset) != 0) dblVoltage /= (5 - dblOffset);	break;
+				case 1870:	if((10 - dblOffset) != 0) dblVoltage /= (10 - dblOffset);	break;
 			}
  
 			// offset to full scale
-			dblPressure += MinScale;
+			dblVoltage += MinScale;
 
-			return dblPressure;
+			return dblVoltage;
 		}
 		/// <summary>
 		/// This runs the steps of CalPressureValue in reverse order with each operation inverted; a

@@ -17,7 +17,7 @@ namespace DalleRex.PrimeLogControl.Sensors
         #region Member Variables
 
         private int m_intSensorNumber;
-        private enSens m_intSensorType;
+        private enSens m_enSensorType;
         private string m_strSensorDescription;
         private float m_fltRange;
         private sAppGroup.enAppGroup m_enAppGroup;
@@ -29,15 +29,15 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// Constructor
         /// </summary>
         /// <param name="a_intSensorNumber">The sensor number on the PrimeLog.</param>
-        /// <param name="a_intSensorType">The PrimeLog sensor type being used.</param>
+        /// <param name="a_enSensorType">The PrimeLog sensor type being used.</param>
         /// <param name="a_strSensorDescription">Description of the sensor.</param>
         /// <param name="a_fltRange">mBar range of the sensor.</param>
         /// <param name="a_enAppGroup">The required sensor app group (if sensor is a transducer).</param>
-        public sAnalogueSensor(int a_intSensorNumber, enSens a_intSensorType, string a_strSensorDescription, 
+        public sAnalogueSensor(int a_intSensorNumber, enSens a_enSensorType, string a_strSensorDescription, 
             float a_fltRange, sAppGroup.enAppGroup a_enAppGroup)
         {
             m_intSensorNumber = a_intSensorNumber;
-            m_intSensorType = a_intSensorType;
+            m_enSensorType = a_enSensorType;
             m_strSensorDescription = a_strSensorDescription;
             m_fltRange = a_fltRange;
             m_enAppGroup = a_enAppGroup;
@@ -72,8 +72,8 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// </summary>
         public enSens SensorType
         {
-            get { return m_intSensorType; }
-            set { m_intSensorType = value; }
+            get { return m_enSensorType; }
+            set { m_enSensorType = value; }
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace DalleRex.PrimeLogControl.Sensors
 
                 // The ADS branch builds each transducer description from the converted range in
                 // bar, shown with two decimals. The other branch uses fixed localised names and
-                // stores its ranges in mBar.
+                // stores its depth ranges in mBar.
                 if (Valmebex.Utilities.ADSUtilities.IsADSVersion())
                 {
                     #region ADS Sensors.
@@ -323,14 +323,14 @@ namespace DalleRex.PrimeLogControl.Sensors
 
         private string m_strSensDesc;
         private float m_fltDefFCAL;
-        private ushort m_untM1;
-        private ushort m_untC1;
+        private ushort m_usM1;
+        private ushort m_usC1;
         private byte m_bytMeterConfig;
         /// <summary>
         /// The sensor number is set only by the constructor, since the SensorNumber property has no
         /// setter.
         /// </summary>
-        private int m_SensorNumber;
+        private int m_intSensorNumber;
 
         #endregion
         #region Constructors
@@ -338,20 +338,20 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="sensorNumber">Number from PrimeLog.</param>
-        /// <param name="a_strSensDec">Description.</param>
+        /// <param name="a_intSensorNumber">Number from PrimeLog.</param>
+        /// <param name="a_strSensDesc">Description.</param>
         /// <param name="a_fltDefFCAL">Default value for litres per pulse.</param>
-        /// <param name="a_untM1">Default value for m1.</param>
-        /// <param name="a_untC1">Default value for c1.</param>
+        /// <param name="a_usM1">Default value for m1.</param>
+        /// <param name="a_usC1">Default value for c1.</param>
         /// <param name="a_bytMeterConfig">Flow meter configuration.</param>
-        public sFlowMeter(int sensorNumber, string a_strSensDec, float a_fltDefFCAL, ushort a_untM1, ushort a_untC1, byte a_bytMeterConfig)
+        public sFlowMeter(int a_intSensorNumber, string a_strSensDesc, float a_fltDefFCAL, ushort a_usM1, ushort a_usC1, byte a_bytMeterConfig)
         {
-            m_strSensDesc = a_strSensDec;
+            m_strSensDesc = a_strSensDesc;
             m_fltDefFCAL = a_fltDefFCAL;
-            m_untM1 = a_untM1;
-            m_untC1 = a_untC1;
+            m_usM1 = a_usM1;
+            m_usC1 = a_usC1;
             m_bytMeterConfig = a_bytMeterConfig;
-            m_SensorNumber = sensorNumber;
+            m_intSensorNumber = a_intSensorNumber;
         }
 
         #endregion
@@ -374,14 +374,14 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// </summary>
         public ushort m
         {
-            get { return m_untM1; }
-            set { m_untM1 = value; }
+            get { return m_usM1; }
+            set { m_usM1 = value; }
         }
 
         public ushort c
         {
-            get { return m_untC1; }
-            set { m_untC1 = value; }
+            get { return m_usC1; }
+            set { m_usC1 = value; }
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace DalleRex.PrimeLogControl.Sensors
 
         public int SensorNumber
         {
-            get { return m_SensorNumber; }
+            get { return m_intSensorNumber; }
         }
 
         #endregion
@@ -495,9 +495,7 @@ namespace DalleRex.PrimeLogControl.Sensors
         #region Constructor
 
         /// <summary>
-        /// Leaves PCAL, gain, offset, range and ground level at the defaults of the base class. A
-        /// sensor built this way must have them set before conversion, or the divisions by PCAL and
-        /// AmpGain give infinity or NaN.
+        /// Leaves PCAL, gain, offset, range and ground level at the defaults of the base class.
         /// </summary>
         public TransducerSensor()
             : base(enAnaSensType.SENSTYPE_TRANSDUCER)
@@ -527,28 +525,28 @@ namespace DalleRex.PrimeLogControl.Sensors
         /// <summary>
         /// Calculates the pressure based on the values passed in.
         /// </summary>
-        /// <param name="a_intValue">The raw value from the sensor.</param>
+        /// <param name="a_uiValue">The raw value from the sensor.</param>
         /// <param name="a_bolUseOffset">True/False based on whether this function should do figures
         /// using the offset.</param>
         /// <param name="a_bolUseGrndLevel">True/False based on whether this function should do figures
         /// using the ground level.</param>
         /// <returns>Double containing the converted value, or Logger.FLOAT_NO_VALUE</returns>
-        public override double CalPressureValue(uint a_intValue, bool a_bolUseOffset, bool a_bolUseGrndLevel)
+        public override double CalPressureValue(uint a_uiValue, bool a_bolUseOffset, bool a_bolUseGrndLevel)
         {
             // Check for No Value.
-            if ((a_intValue & 0xFFFF) == 33410)
+            if ((a_uiValue & 0xFFFF) == 33410)
                 return (Logger.FLOAT_NO_VALUE);
 
             // Check for underrange.
-            if ((a_intValue & 0xFFFF) == 33153)
+            if ((a_uiValue & 0xFFFF) == 33153)
                 return (Logger.FLOAT_UNDER_RANGE);
 
             // Check for overrange.
-            if ((a_intValue & 0xFFFF) == 32639)
+            if ((a_uiValue & 0xFFFF) == 32639)
                 return (Logger.FLOAT_OVER_RANGE);
 
             // All other values...
-            double dblPresComp = Convert.ToDouble(this.ConvertValue(Convert.ToUInt32(a_intValue)));
+            double dblPresComp = this.ConvertValue(a_uiValue);
 
             // The offset is removed before scaling, so it is expressed in converted raw counts and
             // not in pressure units.
@@ -562,7 +560,7 @@ namespace DalleRex.PrimeLogControl.Sensors
                 // PCAL is stored scaled by 10000. For example, a PCAL of 10000 gives a factor of
                 // 1.0. Example: a converted value of 2000, zero offset, PCAL 10000, AmpGain 2 and
                 // Range 10 gives 2000 / 1 / 2 * 10 = 10000.
-                float fltPCAL = this.PCAL / (float)10000;
+                float fltPCAL = this.PCAL / 10000;
                 dblPresComp /= fltPCAL;
                 dblPresComp /= this.AmpGain;
 
@@ -574,23 +572,23 @@ namespace DalleRex.PrimeLogControl.Sensors
                 {
                     // Devide by 100 old buggy sensors will have the non-linear
                     // value defined as a percentage.
-                    dblNonLin /= (float)4096;
-                    dblNonLin /= Convert.ToSingle(100);
-                    dblNonLin *= Convert.ToSingle(-8.0);
+                    dblNonLin /= 4096;
+                    dblNonLin /= 100;
+                    dblNonLin *= -8.0;
                     dblNonLin *= (this.PCAL / (double)10000);
                     dblNonLin *= this.AmpGain;
                     dblNonLin *= dblPresComp;
                     dblNonLin *= (dblPresComp - 1);
 
-                    // The corrected value is rebuilt from the a_intValue parameter, not from the
+                    // The corrected value is rebuilt from the a_uiValue parameter, not from the
                     // ConvertValue result. After that it is normalised again by PCAL and gain.
                     if (a_bolUseOffset == true)
-                        dblPresComp = Convert.ToDouble((a_intValue - this.Offset) + dblNonLin);
+                        dblPresComp = (a_uiValue - this.Offset) + dblNonLin;
                     else
-                        dblPresComp = Convert.ToDouble(a_intValue + dblNonLin);
+                        dblPresComp = a_uiValue + dblNonLin;
 
                     // Recalc, as before...
-                    dblPresComp /= ((double)this.PCAL / (double)10000);
+                    dblPresComp /= ((double)this.PCAL / 10000);
                     dblPresComp /= this.AmpGain;
                 }
 
@@ -641,9 +639,9 @@ namespace DalleRex.PrimeLogControl.Sensors
             // CalPressureValue, so the two methods stay roughly inverse.
             if (dblNonLin != 0)
             {
-                dblNonLin /= (float)4096;
-                dblNonLin /= (float)100;
-                dblNonLin *= (float)-8.0;
+                dblNonLin /= 4096;
+                dblNonLin /= 100;
+                dblNonLin *= -8.0;
                 dblNonLin *= (this.PCAL / (double)10000);
                 dblNonLin *= this.AmpGain;
                 dblNonLin *= dblValue;
