@@ -19,20 +19,20 @@ namespace DalleRex.PrimeLogControl
 		}
 		//*****************************************************************************
 		
-		public virtual double CalAppValue(double m_dblValue)
+		public virtual double CalAppValue(double a_dblValue)
 		{
-			return m_dblValue;
+			return a_dblValue;
 		}
 
-		public virtual double UnCalAppValue(double m_dblValue)
+		public virtual double UnCalAppValue(double a_dblValue)
 		{
-			return m_dblValue;
+			return a_dblValue;
 		}
 
 		
 		//*****************************************************************************
 		
-		public virtual bool Derived(enLogFuncType a_intLoggingFunc)
+		public virtual bool Derived(enLogFuncType a_enFuncType)
 		{
 			return false;
 		}
@@ -90,10 +90,10 @@ namespace DalleRex.PrimeLogControl
 								// belongs to the bucket whose end is at or after that time.
 								while ((start <= endtime) && (i < a_objAverage.Readings))
 								{
-									double flDatum =  a_objAverage.Data[i];
-									if (flDatum != LoggingFunction.NO_VALUE && minValue > flDatum)
+									double dblDatum =  a_objAverage.Data[i];
+									if (dblDatum != LoggingFunction.NO_VALUE && minValue > dblDatum)
 									{
-										minValue = flDatum;
+										minValue = dblDatum;
 									}
 
 									i++;
@@ -129,10 +129,10 @@ namespace DalleRex.PrimeLogControl
 								double maxValue = -Logger.FLT_MAX;
 								while ((start <= endtime) && (i < a_objAverage.Readings))
 								{
-									double flDatum = a_objAverage.Data[i];
-									if (flDatum != LoggingFunction.NO_VALUE && maxValue < flDatum)
+									double dblDatum = a_objAverage.Data[i];
+									if (dblDatum != LoggingFunction.NO_VALUE && maxValue < dblDatum)
 									{
-										maxValue = flDatum;
+										maxValue = dblDatum;
 									}
 									i++;
 									start = (uint)(start+iAverageIntervalSeconds);
@@ -165,11 +165,11 @@ namespace DalleRex.PrimeLogControl
 								double totalValue = 0.0;
 								while ((start <= endtime) && (i < a_objAverage.Readings))
 								{
-									double flDatum = a_objAverage.Data[i];
-									// Igore bad values
-									if (flDatum != LoggingFunction.NO_VALUE)
+									double dblDatum = a_objAverage.Data[i];
+									// Ignore bad values
+									if (dblDatum != LoggingFunction.NO_VALUE)
 									{
-										totalValue = totalValue + flDatum;
+										totalValue = totalValue + dblDatum;
 									}
 									i++;
 									start = (uint)(start+iAverageIntervalSeconds);

@@ -29,7 +29,7 @@ namespace DalleRex.PrimeLogControl
 	public class ProgressBarUpdateEventArgs : EventArgs
 	{
 		private enProgressType m_enProgressType;
-		private string m_strProgString = "";
+		private string m_strProgressValue = "";
 		public enProgressType ProgressType
 		{
 			get
@@ -41,14 +41,14 @@ namespace DalleRex.PrimeLogControl
 		{
 			get
 			{
-				return m_strProgString;
+				return m_strProgressValue;
 			}
 		}
 		
-		public ProgressBarUpdateEventArgs(enProgressType a_enProgressType, string a_strProgString)
+		public ProgressBarUpdateEventArgs(enProgressType a_enProgressType, string a_strProgressValue)
 		{
 			m_enProgressType = a_enProgressType;
-			m_strProgString = a_strProgString;
+			m_strProgressValue = a_strProgressValue;
 		}
 	}
 }

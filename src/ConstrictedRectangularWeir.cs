@@ -6,7 +6,7 @@ using DalleRex.PrimeLog ;
 namespace DalleRex.PrimeLogControl
 {
 	/// <summary>
-	/// Summary description for ConstrictedRectangularWeirApplication.
+	/// Summary description for ConstrictedRectangularWeir.
 	/// </summary>
 	public class ConstrictedRectangularWeir:AnalogueApplication
 	{
@@ -87,13 +87,13 @@ namespace DalleRex.PrimeLogControl
 			 * */
 
 			
-			double dbl2g = (double)2 * 9.8066 ;
+			double dbl2g = 2 * 9.8066 ;
 			
 			// 0.001 m is added to the head before the 3/2 power.
 			double dblH1 = dblH + 0.001 ;
 
 			// Both lookup tables are keyed on this ratio from 0 to 1. A notch wider than the
-			// channel reads past the end of either table and throws IndexOutOfRangeException.
+			// channel makes LookupKb read past its table and throw IndexOutOfRangeException.
 			double dblbB = m_fltNotchWidth / m_fltChannelWidth ;
 
 
@@ -110,19 +110,19 @@ namespace DalleRex.PrimeLogControl
 
 			//Calculate the QC term
 			
-			double l_QC1 = dblCe ;
-			l_QC1 *= (double)2/3 ;
-			l_QC1 *= Math.Sqrt(dbl2g) ;
+			double l_dblQ = dblCe ;
+			l_dblQ *= (double)2/3 ;
+			l_dblQ *= Math.Sqrt(dbl2g) ;
 			// The effective width is the notch width plus the Kb correction, both in metres.
-			l_QC1 *= m_fltNotchWidth+dblKbC ;
-			l_QC1 *= Math.Pow(dblH1, (double)3/2);
+			l_dblQ *= m_fltNotchWidth+dblKbC ;
+			l_dblQ *= Math.Pow(dblH1, (double)3/2);
 
 
 
 			// Multiplying by 1000 turns m3/s into L/s. Example: notch 1, channel 2, crest 1, head
 			// 0.5 gives Ce 0.5980 and Kb 0.003064, so 0.5980 * 2/3 * 4.4287 * 1.003064 * 0.501^1.5
 			// = 0.628 m3/s, about 628 L/s.
-			return l_QC1 *1000 ;
+			return l_dblQ *1000 ;
 		}
 
 		/// <summary>
@@ -160,25 +160,25 @@ namespace DalleRex.PrimeLogControl
 
 
 					} ;
-					int result = Lut.GetUpperBound(0);
-					while(result>0)
+					int intIndex = Lut.GetUpperBound(0);
+					while(intIndex>0)
 					{
-						l_dblDifference = a_dblbB - Lut[result].Param1;
+						l_dblDifference = a_dblbB - Lut[intIndex].Param1;
 
 						if(l_dblDifference>0)
 						{
 							break;
 						}
-						result--;
+						intIndex--;
 					}
-					if(result == 0)
+					if(intIndex == 0)
 						return .0024500 ;
 
-					// Calculate the fractional part of the difference difference
-					l_dblDifference  = l_dblDifference / ( Lut[result+1].Param1-Lut[result].Param1);
+					// Calculate the fractional part of the difference
+					l_dblDifference  = l_dblDifference / ( Lut[intIndex+1].Param1-Lut[intIndex].Param1);
 
 
-					return Lut[result].Param2 + ((Lut[result+1].Param2-Lut[result].Param2) * l_dblDifference);
+					return Lut[intIndex].Param2 + ((Lut[intIndex+1].Param2-Lut[intIndex].Param2) * l_dblDifference);
 
 		}
 
@@ -187,7 +187,7 @@ namespace DalleRex.PrimeLogControl
 		/// hP / 2.5. The integer part of bB * 40 picks the row, and the fraction blends it with the
 		/// next row. bB of exactly 1.0 uses the repeated last row.
 		/// </summary>
-		public double LookupCe(double a_bB, double a_hP)
+		public double LookupCe(double a_dblbB, double a_dblhP)
 		{
 			doubleLookup[]
 				Lut = new doubleLookup[]
@@ -236,23 +236,23 @@ namespace DalleRex.PrimeLogControl
 					new doubleLookup(0.5995  ,   0.1949	)
 				} ;
 
-			a_bB *= 40;
-			int bufferIndex = (int)a_bB;
-			a_bB -= bufferIndex; // This 40:0 equals 39:1 ie should never equal 40:0
+			a_dblbB *= 40;
+			int intRow = (int)a_dblbB;
+			a_dblbB -= intRow; // bB of exactly 1.0 gives row 40 with fraction 0, hence the repeated last row
 
-			double low = Lut[bufferIndex].Param2 * (a_hP / 2.5) + Lut[bufferIndex].Param1;
-			double high = Lut[bufferIndex+1].Param2 * (a_hP / 2.5) + Lut[bufferIndex+1].Param1;
+			double low = Lut[intRow].Param2 * (a_dblhP / 2.5) + Lut[intRow].Param1;
+			double high = Lut[intRow+1].Param2 * (a_dblhP / 2.5) + Lut[intRow+1].Param1;
 
-			return low + (high - low) * a_bB ;
+			return low + (high - low) * a_dblbB ;
 		}
 		
 		/// <summary>
 		/// Only the total is worked out from the converted readings. Minimum and maximum keep the
 		/// default handling.
 		/// </summary>
-		public override bool Derived(enLogFuncType a_intLoggingFunc)
+		public override bool Derived(enLogFuncType a_enFuncType)
 		{
-			if (a_intLoggingFunc == enLogFuncType.FUNC_TOTAL)
+			if (a_enFuncType == enLogFuncType.FUNC_TOTAL)
 				//Override the function
 				return true ;
 

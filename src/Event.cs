@@ -10,13 +10,13 @@ namespace DalleRex.PrimeLogControl
 	/// </summary>
 	public class Event
 	{
-		private enEventType m_intEventType;
+		private enEventType m_enEventType;
 		private int m_intOutput = -1;
 		private byte m_ucCVR;
 		private float m_fltHiThreshold;
 		private float m_fltLoThreshold;
 		private float m_fltDeadband;
-		private uint m_intVolThres;
+		private uint m_ulVolThres;
 		private byte m_ucAlarm;
 
 		private CmdEventTrigger m_objCmdEventTrigger = new CmdEventTrigger();
@@ -27,11 +27,11 @@ namespace DalleRex.PrimeLogControl
 		{
 			get
 			{
-				return m_intEventType;
+				return m_enEventType;
 			}
 			set
 			{
-				m_intEventType = value;
+				m_enEventType = value;
 			}
 		}
 		public int Output
@@ -93,11 +93,11 @@ namespace DalleRex.PrimeLogControl
 		{
 			get
 			{
-				return m_intVolThres;
+				return m_ulVolThres;
 			}
 			set
 			{
-				m_intVolThres = value;
+				m_ulVolThres = value;
 			}
 		}
 		public byte Alarm
@@ -125,7 +125,7 @@ namespace DalleRex.PrimeLogControl
 			a_objEventTrigger.HighThreshold = a_objEventTrigger.HighReturn = a_objEventTrigger.LowThreshold = a_objEventTrigger.LowReturn = 0;
 			a_objEventTrigger.Alarm = m_ucAlarm;
 
-			switch(m_intEventType)
+			switch(m_enEventType)
 			{
 				case enEventType.EVENT_GTTHRES:
 					a_objEventTrigger.HighThreshold = (short)a_objChannel.UnCalValue(m_fltHiThreshold+m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
@@ -174,22 +174,22 @@ namespace DalleRex.PrimeLogControl
 
 		public int UnPackEventBlock(CmdEventTrigger a_objEventTrigger, Channel a_objChannel)
 		{
-			float fltHiTemp = 0, fltLoTemp = 0;
+			float fltTrigger = 0, fltReturn = 0;
 
 			m_ucCVR = a_objEventTrigger.CVR;
 
-			if(m_ucCVR == 16 || m_ucCVR == 17)//Digital CVRs
+			if(m_ucCVR == sCVRFunction.CVR_DIG1_STATE || m_ucCVR == sCVRFunction.CVR_DIG2_STATE)//Digital CVRs
 			{
 				switch(a_objEventTrigger.EventTrigger)
 				{
 					case 0x01 :
-						m_intEventType = enEventType.EVENT_DIGLOW;
+						m_enEventType = enEventType.EVENT_DIGLOW;
 						break;
 					case 0x10 :
-						m_intEventType = enEventType.EVENT_DIGHIGH;
+						m_enEventType = enEventType.EVENT_DIGHIGH;
 						break;
 					case 0x11 :
-						m_intEventType = enEventType.EVENT_DIGBOTH;
+						m_enEventType = enEventType.EVENT_DIGBOTH;
 						break;
 				}
 			}
@@ -198,35 +198,35 @@ namespace DalleRex.PrimeLogControl
 				switch(a_objEventTrigger.EventTrigger)
 				{
 					case 0x01 :
-						m_intEventType = enEventType.EVENT_GTTHRES;
+						m_enEventType = enEventType.EVENT_GTTHRES;
 						break;
 					case 0x02 :
-						m_intEventType = enEventType.EVENT_LTTHRES;
+						m_enEventType = enEventType.EVENT_LTTHRES;
 						break;
 					case 0x03:
-						m_intEventType = enEventType.EVENT_OUTTHRES;
+						m_enEventType = enEventType.EVENT_OUTTHRES;
 						break;
 					default:
-						m_intEventType = enEventType.EVENT_NOTSET;
+						m_enEventType = enEventType.EVENT_NOTSET;
 						break;
 				}
 			}
 
-			m_fltDeadband = (float)((float)a_objEventTrigger.HighThreshold - (float)a_objEventTrigger.HighReturn) / 2.0F;
+			m_fltDeadband = ((float)a_objEventTrigger.HighThreshold - (float)a_objEventTrigger.HighReturn) / 2.0F;
 			m_fltHiThreshold = (float)a_objChannel.CalValue(a_objEventTrigger.HighThreshold - (short)m_fltDeadband, true, false, (eCVRNumber)cvr);
 			m_fltLoThreshold = (float)a_objChannel.CalValue(a_objEventTrigger.LowThreshold + (a_objEventTrigger.LowReturn - a_objEventTrigger.LowThreshold) / 2, true, false, (eCVRNumber)cvr);
 
-			if(m_intEventType == enEventType.EVENT_GTTHRES)
+			if(m_enEventType == enEventType.EVENT_GTTHRES)
 			{
-				fltHiTemp = (float)a_objChannel.CalValue(a_objEventTrigger.HighThreshold, true, false, (eCVRNumber)cvr);
-				fltLoTemp = (float)a_objChannel.CalValue(a_objEventTrigger.HighReturn, true, false, (eCVRNumber)cvr);
-				m_fltDeadband = (fltHiTemp - fltLoTemp) / 2.0F;
+				fltTrigger = (float)a_objChannel.CalValue(a_objEventTrigger.HighThreshold, true, false, (eCVRNumber)cvr);
+				fltReturn = (float)a_objChannel.CalValue(a_objEventTrigger.HighReturn, true, false, (eCVRNumber)cvr);
+				m_fltDeadband = (fltTrigger - fltReturn) / 2.0F;
 			}
 			else
 			{
-				fltHiTemp = (float)a_objChannel.CalValue(a_objEventTrigger.LowThreshold, true, false, (eCVRNumber)cvr);
-				fltLoTemp = (float)a_objChannel.CalValue(a_objEventTrigger.LowReturn, true, false, (eCVRNumber)cvr);
-				m_fltDeadband = (fltLoTemp - fltHiTemp) / 2.0F;
+				fltTrigger = (float)a_objChannel.CalValue(a_objEventTrigger.LowThreshold, true, false, (eCVRNumber)cvr);
+				fltReturn = (float)a_objChannel.CalValue(a_objEventTrigger.LowReturn, true, false, (eCVRNumber)cvr);
+				m_fltDeadband = (fltReturn - fltTrigger) / 2.0F;
 			}
 
 			m_ucAlarm = a_objEventTrigger.Alarm;
@@ -242,7 +242,7 @@ namespace DalleRex.PrimeLogControl
 			a_objOutputTrigger.VolumeThreshold = 0;
 			a_objOutputTrigger.EventTrigger = Convert.ToByte((a_objDigOutput.ActiveHigh == true)?0x80:0x00);
 
-			switch(m_intEventType)
+			switch(m_enEventType)
 			{
 				case enEventType.EVENT_GTTHRES:		a_objOutputTrigger.HighThreshold = (short)a_objChannel.UnCalValue(m_fltHiThreshold+m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
 					a_objOutputTrigger.HighReturn = (short)a_objChannel.UnCalValue(m_fltHiThreshold-m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
@@ -265,7 +265,7 @@ namespace DalleRex.PrimeLogControl
 					a_objOutputTrigger.EventTrigger |= 0x04;
 					break;
 				case enEventType.EVENT_VOLACTIVE:	a_objOutputTrigger.EventTrigger |= 0x05;
-					a_objOutputTrigger.VolumeThreshold = m_intVolThres;
+					a_objOutputTrigger.VolumeThreshold = m_ulVolThres;
 					break;
 				default:
 					a_objOutputTrigger.EventTrigger = 0x00;
@@ -275,63 +275,63 @@ namespace DalleRex.PrimeLogControl
 			return 0;
 		}
 
-		public int UnPackOutputBlock(int a_intOutput, DigitalOutput objDigOutput, CmdOutputTrigger a_objOutputTrigger, Channel a_objChannel)
+		public int UnPackOutputBlock(int a_intOutput, DigitalOutput a_objDigOutput, CmdOutputTrigger a_objOutputTrigger, Channel a_objChannel)
 		{
-			float fltHiTemp = 0, fltLoTemp = 0;
+			float fltTrigger = 0, fltReturn = 0;
 
 			m_ucCVR = a_objOutputTrigger.CVR;
 			m_intOutput = a_intOutput;
-			objDigOutput.ActiveHigh = Convert.ToBoolean(a_objOutputTrigger.EventTrigger & 0x80);
-			objDigOutput.OutputAvailable = false;
+			a_objDigOutput.ActiveHigh = Convert.ToBoolean(a_objOutputTrigger.EventTrigger & 0x80);
+			a_objDigOutput.OutputAvailable = false;
 
 			a_objOutputTrigger.EventTrigger &= 0x7F;
 
 			switch(a_objOutputTrigger.EventTrigger)
 			{
 				case 0x01 :
-					m_intEventType = enEventType.EVENT_GTTHRES;
+					m_enEventType = enEventType.EVENT_GTTHRES;
 					break;
 				case 0x02 :
-					m_intEventType = enEventType.EVENT_LTTHRES;
+					m_enEventType = enEventType.EVENT_LTTHRES;
 					break;
 				case 0x03 :
-					m_intEventType = enEventType.EVENT_OUTTHRES;
+					m_enEventType = enEventType.EVENT_OUTTHRES;
 					break;
 				case 0x04 :
-					m_intEventType = enEventType.EVENT_INTHRES;
+					m_enEventType = enEventType.EVENT_INTHRES;
 					break;
 				case 0x05 :
-					m_intEventType = enEventType.EVENT_VOLACTIVE;
+					m_enEventType = enEventType.EVENT_VOLACTIVE;
 					break;
 				default :
-					m_intEventType = enEventType.EVENT_NOTSET;
+					m_enEventType = enEventType.EVENT_NOTSET;
 					m_intOutput = -1;
-					objDigOutput.OutputAvailable = true;
+					a_objDigOutput.OutputAvailable = true;
 					break;
 			}
 
-			if(m_intEventType != enEventType.EVENT_VOLACTIVE)
+			if(m_enEventType != enEventType.EVENT_VOLACTIVE)
 			{
-				m_fltDeadband = (float)((float)a_objOutputTrigger.HighThreshold - (float)a_objOutputTrigger.HighReturn) / 2.0F;
+				m_fltDeadband = ((float)a_objOutputTrigger.HighThreshold - (float)a_objOutputTrigger.HighReturn) / 2.0F;
 				m_fltHiThreshold = (float)a_objChannel.CalValue(a_objOutputTrigger.HighThreshold - (short)m_fltDeadband, true, false, (eCVRNumber)m_ucCVR);
 				m_fltLoThreshold = (float)a_objChannel.CalValue(a_objOutputTrigger.LowThreshold + (a_objOutputTrigger.LowReturn - a_objOutputTrigger.LowThreshold) / 2, true, false, (eCVRNumber)m_ucCVR);
 
-				if(m_intEventType == enEventType.EVENT_GTTHRES)
+				if(m_enEventType == enEventType.EVENT_GTTHRES)
 				{
-					fltHiTemp = (float)a_objChannel.CalValue(a_objOutputTrigger.HighThreshold, true, false, (eCVRNumber)m_ucCVR);
-					fltLoTemp = (float)a_objChannel.CalValue(a_objOutputTrigger.HighReturn, true, false, (eCVRNumber)m_ucCVR);
-					m_fltDeadband = (fltHiTemp - fltLoTemp) / 2.0F;
+					fltTrigger = (float)a_objChannel.CalValue(a_objOutputTrigger.HighThreshold, true, false, (eCVRNumber)m_ucCVR);
+					fltReturn = (float)a_objChannel.CalValue(a_objOutputTrigger.HighReturn, true, false, (eCVRNumber)m_ucCVR);
+					m_fltDeadband = (fltTrigger - fltReturn) / 2.0F;
 				}
 				else
 				{
-					fltHiTemp = (float)a_objChannel.CalValue(a_objOutputTrigger.LowThreshold, true, false, (eCVRNumber)m_ucCVR);
-					fltLoTemp = (float)a_objChannel.CalValue(a_objOutputTrigger.LowReturn, true, false, (eCVRNumber)m_ucCVR);
-					m_fltDeadband = (fltLoTemp - fltHiTemp) / 2.0F;
+					fltTrigger = (float)a_objChannel.CalValue(a_objOutputTrigger.LowThreshold, true, false, (eCVRNumber)m_ucCVR);
+					fltReturn = (float)a_objChannel.CalValue(a_objOutputTrigger.LowReturn, true, false, (eCVRNumber)m_ucCVR);
+					m_fltDeadband = (fltReturn - fltTrigger) / 2.0F;
 				}
 			}
 			else
 			{
-				m_intVolThres = a_objOutputTrigger.VolumeThreshold;
+				m_ulVolThres = a_objOutputTrigger.VolumeThreshold;
 			}
 
 			return 0;

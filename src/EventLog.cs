@@ -38,10 +38,10 @@ namespace DalleRex.PrimeLogControl
 		private void PopulateProgramReadbackEvent(int a_intChannelNum)
 		{
 			m_intChannel = a_intChannelNum;
-			System.Globalization.CultureInfo aCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Globalization.CultureInfo objSavedCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
 			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
 			m_dtDateTime = DateTime.Now;
-			System.Threading.Thread.CurrentThread.CurrentCulture = aCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = objSavedCulture;
 		}
 	}
 
@@ -75,11 +75,11 @@ namespace DalleRex.PrimeLogControl
 		{
 			Event objEvent = null;
 
-			foreach(Event evevev in arEvents)
+			foreach(Event objCandidate in arEvents)
 			{
-				if(evevev.EventType == eEventType)
+				if(objCandidate.EventType == eEventType)
 				{
-					objEvent = evevev;
+					objEvent = objCandidate;
 					break;
 				}
 			}
@@ -87,43 +87,40 @@ namespace DalleRex.PrimeLogControl
 			return objEvent;
 		}
 
-		public int AppendData(int a_intSlave, Logger a_objLogger, ref byte[] a_chrpData)
+		public int AppendData(int a_intSlave, Logger a_objLogger, ref byte[] a_bytData)
 		{
 			EventLogEntry strctLogEntry = new EventLogEntry();
 
-			strctLogEntry.m_dtDateTime = m_objJC.JulianToDateTime(m_objJC.LoggerTimeToJulian(BitConverter.ToUInt32(a_chrpData, 0)));
-			strctLogEntry.EventType = (DalleRex.CommonData.EventType)(a_chrpData[4] & 0x07);
+			strctLogEntry.m_dtDateTime = m_objJC.JulianToDateTime(m_objJC.LoggerTimeToJulian(BitConverter.ToUInt32(a_bytData, 0)));
+			strctLogEntry.EventType = (DalleRex.CommonData.EventType)(a_bytData[4] & 0x07);
 			strctLogEntry.EventType -= 1;
-			strctLogEntry.EventState = a_chrpData[4] >> 3;
-
-			Channel objLoggerChan;
+			strctLogEntry.EventState = a_bytData[4] >> 3;
 
 			switch(strctLogEntry.EventType)
 			{
 				case DalleRex.CommonData.EventType.Event_ChangeOfState:
-					strctLogEntry.m_bytCVR = a_chrpData[5];
+					strctLogEntry.m_bytCVR = a_bytData[5];
 					strctLogEntry.m_intChannel = PLUtility.Instance.CVRToChannel(strctLogEntry.m_bytCVR);
 					break;
 
 				case DalleRex.CommonData.EventType.Event_Threshold:
-					strctLogEntry.m_bytCVR = a_chrpData[5];
+					strctLogEntry.m_bytCVR = a_bytData[5];
 					strctLogEntry.m_intChannel = PLUtility.Instance.CVRToChannel(strctLogEntry.m_bytCVR) + (a_intSlave * 3);
 					switch((ThresholdEventState)strctLogEntry.EventState)
 					{
 						case ThresholdEventState.ThresholdEventState_Low:
-							strctLogEntry.m_dblThreshold = a_objLogger.LoggChannel[strctLogEntry.m_intChannel].m_objLoggerData[0].mEvent[0].LowThreshold;
+							strctLogEntry.m_dblThreshold = a_objLogger.LoggChannel[strctLogEntry.m_intChannel].m_objLoggerData[(int)enLogFuncType.FUNC_AVERAGE].mEvent[(int)enEventNum.EVENT_INTERNAL].LowThreshold;
 							break;
 						case ThresholdEventState.ThresholdEventState_High:
-							strctLogEntry.m_dblThreshold = a_objLogger.LoggChannel[strctLogEntry.m_intChannel].m_objLoggerData[0].mEvent[0].HighThreshold;
+							strctLogEntry.m_dblThreshold = a_objLogger.LoggChannel[strctLogEntry.m_intChannel].m_objLoggerData[(int)enLogFuncType.FUNC_AVERAGE].mEvent[(int)enEventNum.EVENT_INTERNAL].HighThreshold;
 							break;
 					}
 
-					objLoggerChan = a_objLogger.LoggChannel[strctLogEntry.m_intChannel];
-					strctLogEntry.m_dblValue = (double)objLoggerChan.CalValue(a_chrpData[7] << 8 | a_chrpData[6], true, true, (eCVRNumber)strctLogEntry.m_bytCVR);					
+					strctLogEntry.m_dblValue = a_objLogger.LoggChannel[strctLogEntry.m_intChannel].CalValue(a_bytData[7] << 8 | a_bytData[6], true, true, (eCVRNumber)strctLogEntry.m_bytCVR);					
 					break;
 
 				case DalleRex.CommonData.EventType.Event_System:
-					strctLogEntry.m_bytCVR = a_chrpData[5];
+					strctLogEntry.m_bytCVR = a_bytData[5];
 					break;
 
 				default:
@@ -132,7 +129,7 @@ namespace DalleRex.PrimeLogControl
 					break;
 			}
 
-			Array.Copy(a_chrpData, 5, strctLogEntry.EventData, 0, 3);
+			Array.Copy(a_bytData, 5, strctLogEntry.EventData, 0, 3);
 			m_arEventData.Add(strctLogEntry);
 
 			return m_arEventData.Count;

@@ -100,9 +100,9 @@ namespace DalleRex.PrimeLogControl
 			return m_fltA + (m_fltB * h) + (m_fltC * h * h) + (m_fltD * Math.Pow(h, m_fltN)) ;
 		}
 
-		public override bool Derived(enLogFuncType a_intLoggingFunc)
+		public override bool Derived(enLogFuncType a_enFuncType)
 		{
-			if (a_intLoggingFunc == enLogFuncType.FUNC_TOTAL)
+			if (a_enFuncType == enLogFuncType.FUNC_TOTAL)
 				//Override the function
 				return true ;
 

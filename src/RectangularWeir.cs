@@ -5,7 +5,7 @@ using DalleRex.PrimeLog ;
 namespace DalleRex.PrimeLogControl
 {
 	/// <summary>
-	/// Summary description for RectangularWeirApplication.
+	/// Summary description for RectangularWeir.
 	/// </summary>
 	public class RectangularWeir:AnalogueApplication
 	{
@@ -75,26 +75,26 @@ namespace DalleRex.PrimeLogControl
 
 			// Gravity is in m/s2, so width and head are taken in metres and the result is in m3/s
 			// before the factor of 1000.
-			double l_dblg2 = (double)2 * 9.8066 ;
+			double l_dblg2 = 2 * 9.8066 ;
 			double l_dblb0  = m_fltWidth - 0.0009;
 			double l_dblHPlus = l_dblH+0.001 ;
 			
 			//Calculate the Q term
-			double l_Q1 = l_dblC0 ;
-			l_Q1 *= (double)2/3 ;
-			l_Q1 *= Math.Sqrt(l_dblg2) ;
-			l_Q1 *= l_dblb0 ;
-			l_Q1 *= Math.Pow(l_dblHPlus, (double)3/2);
+			double l_dblQ = l_dblC0 ;
+			l_dblQ *= (double)2/3 ;
+			l_dblQ *= Math.Sqrt(l_dblg2) ;
+			l_dblQ *= l_dblb0 ;
+			l_dblQ *= Math.Pow(l_dblHPlus, (double)3/2);
 			
 			// Refer to Consworks user manual eqn 8.23
 
-			return l_Q1 * 1000 ;
+			return l_dblQ * 1000 ;
 
 		}
 		
-		public override bool Derived(enLogFuncType a_intLoggingFunc)
+		public override bool Derived(enLogFuncType a_enFuncType)
 		{
-			if (a_intLoggingFunc == enLogFuncType.FUNC_TOTAL)
+			if (a_enFuncType == enLogFuncType.FUNC_TOTAL)
 				//Override the function
 				return true ;
 			

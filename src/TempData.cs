@@ -13,7 +13,7 @@ namespace DalleRex.PrimeLogControl
     {
 		private int m_intSize;
 		private uint m_ulStart;
-		private ArrayList m_bytData;
+		private ArrayList m_arData;
 
 		#region properties
 		public int Size
@@ -44,18 +44,18 @@ namespace DalleRex.PrimeLogControl
 		{
 			get
 			{
-				return m_bytData.Count;
+				return m_arData.Count;
 			}
 		}
 		public ArrayList Data
 		{
 			get
 			{
-				return m_bytData;
+				return m_arData;
 			}
 			set
 			{
-				m_bytData = value;
+				m_arData = value;
 			}
 		}
 		#endregion
@@ -76,7 +76,7 @@ namespace DalleRex.PrimeLogControl
 
 			if(m_ulStart == 0)
 			{
-				m_bytData = new ArrayList();
+				m_arData = new ArrayList();
 				m_intSize = a_intSize;
 				m_ulStart = a_ulTime;
 			}
@@ -86,15 +86,15 @@ namespace DalleRex.PrimeLogControl
 				switch(a_intSize)
 				{
 					case (int)SaveRetrieveForm.enSizes.SIZE_FLOW:
-						m_bytData.Add(a_bytData[i]);
+						m_arData.Add(a_bytData[i]);
 						break;
 
 					case (int)SaveRetrieveForm.enSizes.SIZE_CONCENTRATION:
-						m_bytData.Add(BitConverter.ToUInt16(a_bytData, i++));
+						m_arData.Add(BitConverter.ToUInt16(a_bytData, i++));
 						break;
 
 					case (int)SaveRetrieveForm.enSizes.SIZE_VOLUME:
-						m_bytData.Add(BitConverter.ToUInt32(a_bytData, i));
+						m_arData.Add(BitConverter.ToUInt32(a_bytData, i));
 						i += 3;
 						break;
 				}
@@ -103,7 +103,7 @@ namespace DalleRex.PrimeLogControl
 
 		public void ClearAllData()
 		{
-			m_bytData = new ArrayList();
+			m_arData = new ArrayList();
 			m_intSize = 0;
 			m_ulStart = 0;
 		}

@@ -5,7 +5,7 @@ using DalleRex.PrimeLog ;
 namespace DalleRex.PrimeLogControl
 {
 	/// <summary>
-	/// Summary description for VNotchWeirApplication.
+	/// Summary description for VNotchWeir.
 	/// </summary>
 	public class VNotchWeir:AnalogueApplication
 	{
@@ -73,25 +73,25 @@ namespace DalleRex.PrimeLogControl
 
 			//See: ISO 1438:1980
 
-			//convert from m to ft
+			//Unit conversion factors
 
 
-			double l_dblConv = 28.339 ;
+			double l_dblCfsToLitresPerSec = 28.339 ;
 			// Metres to feet for the head and K. 28.339 turns ft3/s into L/s.
-			double l_dblConv2 = 3.28 ;
+			double l_dblMetresToFeet = 3.28 ;
 			double l_dblPi = 3.14159265359 ;
 
-			double l_dblHead = a_dblValue * l_dblConv2 ;
+			double l_dblHead = a_dblValue * l_dblMetresToFeet ;
 
 
 
 
-		   // The angle must be halved. 
+		   // The full angle; it is halved below. 
 			double l_dblTheta = m_fltNotchAngle ;
 			double l_dblC	  = LookupC(l_dblTheta);
 			// Both table lookups take the full angle in degrees. K is scaled by the same
 			// metre-to-foot factor as the head.
-			double l_dblK     = LookupK(l_dblTheta)* l_dblConv2;
+			double l_dblK     = LookupK(l_dblTheta)* l_dblMetresToFeet;
 
 		   // Convert to radians. 
 			l_dblTheta = l_dblTheta/180.0*l_dblPi;
@@ -104,7 +104,7 @@ namespace DalleRex.PrimeLogControl
 			a_dblValue *= Math.Pow(l_dblHead+l_dblK, 2.5);
 			
 			// Convert ft3/s to L/s
-			return a_dblValue * l_dblConv ;
+			return a_dblValue * l_dblCfsToLitresPerSec ;
 		}
 		
 		/// <summary>
@@ -134,27 +134,26 @@ namespace DalleRex.PrimeLogControl
 
 			double l_dblDifference=0;
 
-			// 14 is the index of the last entry. It must change whenever the table length does.
-			int result = 14;
-			while(result>=0)
+			int intIndex = Lut.Length - 1;
+			while(intIndex>=0)
 			{
-				l_dblDifference = a_dblTheta - Lut[result].Param1;
+				l_dblDifference = a_dblTheta - Lut[intIndex].Param1;
 
 				if(l_dblDifference>0)
 				{
 					break;
 				}
-				result--;
+				intIndex--;
 
 			}
-			if(result < 0)
+			if(intIndex < 0)
 				return .002723;
 
-			// Calculate the fractional part of the difference difference
-			l_dblDifference  = l_dblDifference / (Lut[result+1].Param1-Lut[result].Param1);
+			// Calculate the fractional part of the difference
+			l_dblDifference  = l_dblDifference / (Lut[intIndex+1].Param1-Lut[intIndex].Param1);
 
 
-			return Lut[result].Param2 + ((Lut[result+1].Param2-Lut[result].Param2) * l_dblDifference);
+			return Lut[intIndex].Param2 + ((Lut[intIndex+1].Param2-Lut[intIndex].Param2) * l_dblDifference);
 
 		}
 		
@@ -184,32 +183,31 @@ namespace DalleRex.PrimeLogControl
 				new doubleLookup(  90.0 , .5779)
 			} ;
 
-			// The last index of the table, tied to its length as in LookupK.
-			int result = 14;
+			int intIndex = Lut.Length - 1;
 
-			while(result>=0)
+			while(intIndex>=0)
 			{
-				l_dblDifference = a_dblTheta - Lut[result].Param1;
+				l_dblDifference = a_dblTheta - Lut[intIndex].Param1;
 
 				if(l_dblDifference>0)
 				{
 					break;
 				}
-				result--;
+				intIndex--;
 			}
-			if(result < 0)
+			if(intIndex < 0)
 				return .5921;
 			
-			// Calculate the fractional part of the difference difference
-			l_dblDifference  = l_dblDifference / (Lut[result+1].Param1-Lut[result].Param1);
+			// Calculate the fractional part of the difference
+			l_dblDifference  = l_dblDifference / (Lut[intIndex+1].Param1-Lut[intIndex].Param1);
 
-			return Lut[result].Param2 + ((Lut[result+1].Param2-Lut[result].Param2) * l_dblDifference);
+			return Lut[intIndex].Param2 + ((Lut[intIndex+1].Param2-Lut[intIndex].Param2) * l_dblDifference);
 
 		}
 
-		public override bool Derived(enLogFuncType a_intLoggingFunc)
+		public override bool Derived(enLogFuncType a_enFuncType)
 		{
-			if (a_intLoggingFunc == enLogFuncType.FUNC_TOTAL)
+			if (a_enFuncType == enLogFuncType.FUNC_TOTAL)
 				//Override the function
 				return true ;
 			

@@ -88,9 +88,9 @@ namespace DalleRex.PrimeLogControl
 			return l_dblQ * 1000 ;
 		}
 
-		public override bool Derived(enLogFuncType a_intLoggingFunc)
+		public override bool Derived(enLogFuncType a_enFuncType)
 		{
-			if (a_intLoggingFunc == enLogFuncType.FUNC_TOTAL)
+			if (a_enFuncType == enLogFuncType.FUNC_TOTAL)
 				//Override the function
 				return true ;
 

@@ -124,20 +124,20 @@ namespace DalleRex.PrimeLogControl
 
 		public float BatteryState(long a_lngBatteryLevel, int a_intBatteryType)
 		{
-			float fltPercentage = 0.0F;
+			float fltVoltage = 0.0F;
 
 			switch(a_intBatteryType)
 			{
-				case 1: fltPercentage = 3.6F - ((0.6F * ((float)m_intLogger3_6V - (float)a_lngBatteryLevel)) / (m_intLogger3_6V - m_intLogger3V));
+				case 1: fltVoltage = 3.6F - ((0.6F * ((float)m_intLogger3_6V - (float)a_lngBatteryLevel)) / (m_intLogger3_6V - m_intLogger3V));
 						break;
-				case 2: fltPercentage = 9.0F - (3.0F * (m_intModem9V - a_lngBatteryLevel) / (m_intModem9V - m_intModem6V));
+				case 2: fltVoltage = 9.0F - (3.0F * (m_intModem9V - a_lngBatteryLevel) / (m_intModem9V - m_intModem6V));
 						break;
-				case 3: if((fltPercentage = 9.0F - (3 * (m_intAux9V - (float)a_lngBatteryLevel) / (m_intAux9V - m_intAux6V))) < 0)
-							fltPercentage = 0;
+				case 3: if((fltVoltage = 9.0F - (3 * (m_intAux9V - (float)a_lngBatteryLevel) / (m_intAux9V - m_intAux6V))) < 0)
+							fltVoltage = 0;
 						break;
 			}
 
-			return fltPercentage;
+			return fltVoltage;
 		}
 		#endregion
 	}

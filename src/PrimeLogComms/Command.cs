@@ -207,19 +207,19 @@ namespace DalleRex.PrimeLogComms
 	/// </summary>
 	public class CmdCVR : Command
 	{
-		private byte[] m_bytList = new byte[0];
+		private byte[] m_bytCvrList = new byte[0];
 
 		public CmdCVR() : base(CmdCode.Cvr, 0) { }
 
 		/// <summary>Selects the CVRs to read.</summary>
 		public void Init(byte[] a_bytCvrList)
 		{
-			m_bytList = (byte[])a_bytCvrList.Clone();
-			m_bytData = new byte[4 * m_bytList.Length];
+			m_bytCvrList = (byte[])a_bytCvrList.Clone();
+			m_bytData = new byte[4 * m_bytCvrList.Length];
 		}
 
-		public byte[] List { get { return m_bytList; } }
-		internal override byte[] Key { get { return m_bytList; } }
+		public byte[] List { get { return m_bytCvrList; } }
+		internal override byte[] Key { get { return m_bytCvrList; } }
 	}
 
 	/// <summary>Factory reset of the board: sending it (read or write) clears its memory.</summary>

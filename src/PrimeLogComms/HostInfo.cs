@@ -61,13 +61,13 @@ namespace DalleRex.PrimeLogComms
 			public short GroundLevel { get; private set; }
 			public float ZeroReading { get; private set; }
 
-			internal AnalogueEntry(byte[] a_bytData, int o)
+			internal AnalogueEntry(byte[] a_bytData, int a_intOffset)
 			{
-				Sensor = a_bytData[o];
-				Calib = BitConverter.ToInt16(a_bytData, o + 2);
-				Range = BitConverter.ToSingle(a_bytData, o + 4);
-				GroundLevel = BitConverter.ToInt16(a_bytData, o + 8);
-				ZeroReading = BitConverter.ToSingle(a_bytData, o + 12);
+				Sensor = a_bytData[a_intOffset];
+				Calib = BitConverter.ToInt16(a_bytData, a_intOffset + 2);
+				Range = BitConverter.ToSingle(a_bytData, a_intOffset + 4);
+				GroundLevel = BitConverter.ToInt16(a_bytData, a_intOffset + 8);
+				ZeroReading = BitConverter.ToSingle(a_bytData, a_intOffset + 12);
 			}
 		}
 
@@ -120,10 +120,10 @@ namespace DalleRex.PrimeLogComms
 			public int Sensor { get; private set; }
 			public float Calib { get; private set; }
 
-			internal DigitalEntry(byte[] a_bytData, int o)
+			internal DigitalEntry(byte[] a_bytData, int a_intOffset)
 			{
-				Sensor = a_bytData[o];
-				Calib = BitConverter.ToSingle(a_bytData, o + 4);
+				Sensor = a_bytData[a_intOffset];
+				Calib = BitConverter.ToSingle(a_bytData, a_intOffset + 4);
 			}
 		}
 

@@ -43,7 +43,7 @@ namespace DalleRex.CommonLib
 		public DoubleValue()
 		{
 			//
-			// Required for Win32 Form Designer support
+			// Required for Windows Forms Designer support
 			//
 			InitializeComponent();
 		}
@@ -105,7 +105,7 @@ namespace DalleRex.CommonLib
 			this.textDoubleValue.Font = null;
 			this.textDoubleValue.Name = "textDoubleValue";
 			this.textDoubleValue.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.keyFPValidate);
-			this.textDoubleValue.Validating += new System.ComponentModel.CancelEventHandler(this.textChlorineValue_TextChanged);
+			this.textDoubleValue.Validating += new System.ComponentModel.CancelEventHandler(this.textDoubleValue_Validating);
 			// 
 			// DoubleValue
 			// 
@@ -124,7 +124,7 @@ namespace DalleRex.CommonLib
 
 		#region Control events
 
-		private void textChlorineValue_TextChanged(object sender, System.ComponentModel.CancelEventArgs e)
+		private void textDoubleValue_Validating(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			if (this.textDoubleValue.Text != "")
 				double.TryParse(textDoubleValue.Text, out m_dblValue);	// no number (a lone sign, pasted letters): 0

@@ -105,16 +105,15 @@ namespace DalleRex.DateTimeControl
 		/// </summary>
 		public DateTimeControl(Control control)
 		{
-			string text = "";
+			string strOldCaption = control.Text;
              
-			text = control.Text;
 		
 			control.Text = "DalleRex Date Time Control";
              
-			IntPtr hWnd = Win32.FindWindow(null, control.Text);
-			_hWndParent = hWnd;
+			IntPtr hWndParent = Win32.FindWindow(null, control.Text);
+			_hWndParent = hWndParent;
 
-			control.Text = text; 
+			control.Text = strOldCaption; 
 			
 			Win32.InitCommonControlsExType init = new Win32.InitCommonControlsExType();
 			init.dwICC = ICC_DATE_CLASSES;
@@ -134,7 +133,7 @@ namespace DalleRex.DateTimeControl
 				Top,
 				Width,
 				Height,
-				hWnd,
+				hWndParent,
 				0,0,
 				null);
 	
@@ -214,13 +213,13 @@ namespace DalleRex.DateTimeControl
 			   Win32.SystemTime st = new Win32.SystemTime();
             
 				// The return code is not checked. If the picker leaves st unfilled, its zero
-				// fields make the cast to DateTime throw.
+				// fields make the conversion to DateTime throw.
 				Win32.SendMessageSystemTime(
 					_hWnd,
 					DTM_GETSYSTEMTIME,
 					0, ref st);
 
-				return (DateTime)st;
+				return st;
 			}
 
 			set
