@@ -14,7 +14,7 @@ namespace PrimeLogExample
 		public static int Main()
 		{
 			// The device: a PrimeLog 2 (options 0x002) with one analogue and one digital input pair,
-			// and its factory transducer calibration in NVR (PCAL 256 / 2.56 = 100).
+			// and its factory transducer calibration in NVR (PCAL 0x6400 = 25600 / 2.56 = 10000).
 			using (LoggerSimulator objDevice = new LoggerSimulator(4711, 0x002, 0x24, 0x01, 1, 1))
 			{
 				objDevice.SetNvr(0, 444, 0x00, 0x64);
@@ -37,7 +37,7 @@ namespace PrimeLogExample
 				Report("WriteConfig", objLogger.WriteConfig(true, true), objLogger);
 
 				// The logger logs a few raw readings.
-				objDevice.AddLoggedValues(0, 12, 100, 120, 140, 160);
+				objDevice.AddLoggedValues(0, sCVRFunction.CVR_ANALOG_AVG, 100, 120, 140, 160);
 
 				// Another program run reads the logger back.
 				Logger objReader = new Logger(objPort);

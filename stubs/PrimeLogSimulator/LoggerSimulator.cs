@@ -120,10 +120,10 @@ namespace PrimeLogSimulator
 			lock (m_objLock)
 			{
 				Function objFunc = m_objBoards[a_intSlave].Functions[a_bytCvr];
-				uint uiCount = BitConverter.ToUInt32(objFunc.Block, 20);
-				bool blnCyclic = (objFunc.Block[1] & 0x07) == 3;
+				uint uiArea = BitConverter.ToUInt32(objFunc.Block, 20);
+				bool blnCyclic = (objFunc.Block[1] & PLUtility.CMD_MODE_BITS) == PLUtility.CMD_CYCLIC_MODE;
 				foreach (uint uiValue in a_uiValues)
-					if (blnCyclic || uiCount == 0 || objFunc.Values.Count < uiCount)
+					if (blnCyclic || uiArea == 0 || objFunc.Values.Count < uiArea)
 						objFunc.Values.Add(uiValue);
 			}
 		}
@@ -289,7 +289,7 @@ namespace PrimeLogSimulator
 					// The allocation follows from the functions and the event ring, so a write only acknowledges.
 					return a_blnWrite ? bytNone : Fit(Words(LOGGING_MEMORY, FreeMemory(a_objBoard)), a_intLen);
 				case CmdCode.Logging:
-					return LoggingFunction(a_objBoard, a_bytKey, a_blnWrite, a_bytPayload, a_intLen);
+					return LoggingFunctionReply(a_objBoard, a_bytKey, a_blnWrite, a_bytPayload, a_intLen);
 				case CmdCode.LoggedData:
 					return LoggedValues(a_objBoard, a_bytKey, a_intLen);
 				case CmdCode.EventStatus:
@@ -323,19 +323,19 @@ namespace PrimeLogSimulator
 					return bytNone;
 				default:
 					// Plain storage: host blocks, phone numbers, sensor set-up, triggers, tables.
-					string strName = (byte)a_enCode + ":" + BitConverter.ToString(a_bytKey);
+					string strKey = (byte)a_enCode + ":" + BitConverter.ToString(a_bytKey);
 					if (a_blnWrite)
 					{
-						a_objBoard.Blocks[strName] = a_bytPayload;
+						a_objBoard.Blocks[strKey] = a_bytPayload;
 						return bytNone;
 					}
 					byte[] bytStored;
-					a_objBoard.Blocks.TryGetValue(strName, out bytStored);
+					a_objBoard.Blocks.TryGetValue(strKey, out bytStored);
 					return Fit(bytStored ?? bytNone, a_intLen);
 			}
 		}
 
-		private byte[] LoggingFunction(Board a_objBoard, byte[] a_bytKey, bool a_blnWrite, byte[] a_bytPayload, int a_intLen)
+		private byte[] LoggingFunctionReply(Board a_objBoard, byte[] a_bytKey, bool a_blnWrite, byte[] a_bytPayload, int a_intLen)
 		{
 			a_bytKey = Fit(a_bytKey, 2);
 			byte bytCvr = a_bytKey[0];
@@ -464,7 +464,7 @@ namespace PrimeLogSimulator
 
 		private static bool IsCyclic(DataLogging a_objFunc)
 		{
-			return (a_objFunc.LogParam & 0x07) == 3 && a_objFunc.ValueCount != 0;
+			return (a_objFunc.LogParam & PLUtility.CMD_MODE_BITS) == PLUtility.CMD_CYCLIC_MODE && a_objFunc.ValueCount != 0;
 		}
 
 		private static uint Interval(byte a_bytIndex)

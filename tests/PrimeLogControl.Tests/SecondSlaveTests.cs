@@ -9,9 +9,9 @@ using Xunit;
 namespace PrimeLogControl.Tests
 {
 	/// <summary>
-	/// Jobs on the second slave of a PrimeLog 4 that each went wrong through one slipped line.
+	/// Jobs on the second slave (slave 1) of a PrimeLog 4.
 	/// </summary>
-	public class SlipTests : IDisposable
+	public class SecondSlaveTests : IDisposable
 	{
 		private LoggerSimulator m_objDevice;
 
@@ -35,7 +35,7 @@ namespace PrimeLogControl.Tests
 			Logger objLogger = new Logger(new SerialPortSettings { PortName = "127.0.0.1:" + m_objDevice.Port });
 			objLogger.NewConfig = true;
 			objLogger.Version = 2;
-			objLogger.SiteName = "Slip";
+			objLogger.SiteName = "Second slave";
 			return objLogger;
 		}
 
@@ -70,17 +70,17 @@ namespace PrimeLogControl.Tests
 			return objEvent;
 		}
 
-		// (b) Logger.2.cs:886, (d) Logger.5.cs:151
+		// ReadConfig and SetEvents put slave 1's triggers and outputs on its own channels and outputs.
 		[Fact]
 		public void TriggersOfTheSecondSlave_ComeBackOnItsChannelAndOutput()
 		{
-			const int DIG = 3;
+			const int DIG2A = (int)enChanNum.CHANNEL_DIG2A;
 			Logger objLogger = Start(0x003, 2, 2);
-			LoggerData objAverage = Function(objLogger, DIG, enLogFuncType.FUNC_AVERAGE);
+			LoggerData objAverage = Function(objLogger, DIG2A, enLogFuncType.FUNC_AVERAGE);
 			objAverage.MeasurementInterval = PLUtility.Instance.MeasIntToIndex(900);
 			objAverage.LoggingMode = enLogFuncMode.LOG_CYCLIC;
-			Trigger(objLogger, DIG, enEventNum.EVENT_INTERNAL, enEventType.EVENT_GTTHRES, enChanNum.CHANNEL_DIG1A).HighThreshold = 50;
-			Event objOutput = Trigger(objLogger, DIG, enEventNum.EVENT_OUTPUT1, enEventType.EVENT_LTTHRES, enChanNum.CHANNEL_DIG1A);
+			Trigger(objLogger, DIG2A, enEventNum.EVENT_INTERNAL, enEventType.EVENT_GTTHRES, enChanNum.CHANNEL_DIG1A).HighThreshold = 50;
+			Event objOutput = Trigger(objLogger, DIG2A, enEventNum.EVENT_OUTPUT1, enEventType.EVENT_LTTHRES, enChanNum.CHANNEL_DIG1A);
 			objOutput.LowThreshold = 20;
 			objOutput.Output = 2;                       // the first output of slave 1
 			objLogger.DigOutput[0].ActiveHigh = false;
@@ -88,17 +88,17 @@ namespace PrimeLogControl.Tests
 			Assert.Equal(enComms.COMMS_NO_ERR, objLogger.WriteConfig(true, true));
 
 			Logger objReader = ReadBack();
-			Event objRead = Function(objReader, DIG, enLogFuncType.FUNC_AVERAGE).mEvent[(int)enEventNum.EVENT_INTERNAL];
+			Event objRead = Function(objReader, DIG2A, enLogFuncType.FUNC_AVERAGE).mEvent[(int)enEventNum.EVENT_INTERNAL];
 			Assert.Equal(enEventType.EVENT_GTTHRES, objRead.EventType);
 			Assert.Equal(50, objRead.HighThreshold, 3);
-			objRead = Function(objReader, DIG, enLogFuncType.FUNC_AVERAGE).mEvent[(int)enEventNum.EVENT_OUTPUT1];
+			objRead = Function(objReader, DIG2A, enLogFuncType.FUNC_AVERAGE).mEvent[(int)enEventNum.EVENT_OUTPUT1];
 			Assert.Equal(enEventType.EVENT_LTTHRES, objRead.EventType);
 			Assert.Equal(2, objRead.Output);
 			Assert.Equal(20, objRead.LowThreshold, 3);
 			Assert.True(objReader.DigOutput[2].ActiveHigh);
 		}
 
-		// (i) Logger.5.cs:25
+		// ReadAutoZero addresses the slave it is given.
 		[Fact]
 		public void ReadAutoZero_ReadsTheSlaveAskedFor()
 		{
